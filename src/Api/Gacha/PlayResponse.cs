@@ -1,0 +1,31 @@
+using App.Api.Base;
+using App.Api.DomainModel;
+
+namespace App.Api.Gacha
+{
+    /// <summary>
+    /// ガチャを回す(ガチャに必要なアイテムをプレイした数分だけ使う)レスポンス
+    /// </summary>
+    public sealed class PlayResponse : ResponseBase
+    {
+        /// <summary>
+        /// ガチャ結果のキャラクターレア度リスト
+        /// </summary>
+        public GachaResultInfo[] gacha_result_infos;
+
+        /// <summary>
+        /// ガチャ情報
+        /// </summary>
+        public GachaInfo gacha_info;
+
+        /// <summary>
+        /// ユーザーのキャラクター情報リスト
+        /// </summary>
+        public UserCharacterInfo[] user_character_infos;
+
+        /// <summary>
+        /// 交換したアイテム情報リスト
+        /// </summary>
+        public ItemAmountInfo[] item_amount_infos;
+    }
+}

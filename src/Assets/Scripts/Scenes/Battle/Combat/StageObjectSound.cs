@@ -1,0 +1,6 @@
+using UnityEngine;
+using App.Common;
+
+public class StageObjectSound : MonoBehaviour {
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ReporterConsole : MonoBehaviour
+{
+    [SerializeField]
+    private GameObject reporterPrefab;
+
+    void Start()
+    {
+    }
+}

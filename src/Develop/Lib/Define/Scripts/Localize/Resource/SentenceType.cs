@@ -1,0 +1,10 @@
+namespace App.Localize
+{
+    public enum SentenceType
+    {
+        [StringValue("header")]
+        Header,
+        [StringValue("footer")]
+        Footer
+    }
+}

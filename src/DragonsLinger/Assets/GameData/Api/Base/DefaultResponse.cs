@@ -1,0 +1,9 @@
+namespace App.Api.Base
+{
+    public sealed class DefaultResponse : ResponseBase
+    {
+        public DefaultResponse()
+        {
+        }
+    }
+}

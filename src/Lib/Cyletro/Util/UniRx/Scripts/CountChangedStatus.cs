@@ -1,0 +1,10 @@
+namespace UniRx
+{
+    public enum CountChangedStatus
+    {
+        Increment,
+        Decrement,
+        Empty,
+        Max
+    }
+}

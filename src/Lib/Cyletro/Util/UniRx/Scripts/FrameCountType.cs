@@ -1,0 +1,9 @@
+namespace UniRx
+{
+    public enum FrameCountType
+    {
+        Update,
+        FixedUpdate,
+        EndOfFrame
+    }
+}

@@ -1,0 +1,7 @@
+namespace UniRx
+{
+    public interface ICancelable : System.IDisposable
+    {
+        bool IsDisposed { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace UniRx
+{
+    public interface IConnectableObservable<T> : IObservable<T>
+    {
+        System.IDisposable Connect();
+    }
+}

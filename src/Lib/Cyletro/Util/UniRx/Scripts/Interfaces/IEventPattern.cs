@@ -1,0 +1,8 @@
+namespace UniRx
+{
+    public interface IEventPattern<TSender, TEventArgs>
+    {
+        TSender Sender { get; }
+        TEventArgs EventArgs { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace UniRx
+{
+    public interface IMessageBroker
+    {
+        void Publish<T>(T message);
+        IObservable<T> Receive<T>();
+    }
+}

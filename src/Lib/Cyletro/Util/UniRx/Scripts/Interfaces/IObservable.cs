@@ -1,0 +1,7 @@
+namespace UniRx
+{
+    public interface IObservable<T>
+    {
+        System.IDisposable Subscribe(IObserver<T> observer);
+    }
+}

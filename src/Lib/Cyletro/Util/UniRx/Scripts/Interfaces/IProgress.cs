@@ -1,0 +1,7 @@
+namespace UniRx
+{
+    public interface IProgress<T>
+    {
+        void Report(T value);
+    }
+}

@@ -1,0 +1,7 @@
+namespace UniRx
+{
+    public interface IReactiveProperty<T> : IReadOnlyReactiveProperty<T>, IObservable<T>
+    {
+        new T Value { get; set; }
+    }
+}

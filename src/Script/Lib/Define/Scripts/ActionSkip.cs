@@ -1,0 +1,12 @@
+namespace App.Scene.Battle.UI.Tutorial
+{
+    public enum ActionSkip
+    {
+        TouchScreen,
+        TouchBattleSkill,
+        TouchSpecialSkill,
+        PullPlayer,
+        PassTurn,
+        EnemyCollided
+    }
+}

@@ -1,0 +1,14 @@
+namespace App.Scene.Battle.UI.Tutorial
+{
+    public enum EffectType
+    {
+        EnemyFocus,
+        PlayerPullFocus,
+        BattleSkillFocus,
+        SpecialSkillFocus,
+        EnemyAttackFocus,
+        EnemyHateFocus,
+        PlayerHateFocus,
+        None
+    }
+}

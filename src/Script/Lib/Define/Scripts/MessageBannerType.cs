@@ -1,0 +1,8 @@
+namespace App.Scene.Battle.UI
+{
+    public enum MessageBannerType
+    {
+        win,
+        lose,
+    }
+}

@@ -1,0 +1,9 @@
+namespace App.Scene.Battle.UI.Tutorial
+{
+    public enum StepStatus
+    {
+        current,
+        pending,
+        complete
+    }
+}

@@ -1,0 +1,8 @@
+namespace App.View.Control
+{
+    internal enum MultiType
+    {
+        Host = 0,
+        Guest = 1
+    }
+}

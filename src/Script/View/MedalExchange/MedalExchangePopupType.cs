@@ -1,0 +1,11 @@
+namespace App.View.MedalExchange
+{
+    /// <summary>
+    /// メダル交換ポップアッププリセット.
+    /// </summary>
+    internal enum MedalExchangePopupType
+    {
+        Confirm = 0,
+        Result = 1,
+    }
+}

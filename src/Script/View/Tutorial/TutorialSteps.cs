@@ -1,0 +1,33 @@
+namespace App.View.Tutorial
+{
+    public enum TutorialSteps
+    {
+        ShowMissionDescPopup,
+        TapHeaderNews,
+        TapNewsPopupMission,
+        TapReceiveTutorialMissionReward,
+        BackFromMission,
+        ShowGachaDescPopup,
+        TapFooterGacha,
+        TapFriendGacha,
+        TapExecuteFriendGachaOnce,
+        ShowSynthesisDescPopup,
+        TapFooterCharacter,
+        TapHomeSynthesis,
+        SelectSynthesisBaseCharacter,
+        TapAddSynthesisMaterial,
+        SelectSynthesisMaterialCharacter,
+        TapBtnSyntesisMaterialSelectOk,
+        ShowOpenSkillBeforePopup,
+        TapBtnStartSyntesis,
+        ShowOpenSkillAfterPopup,
+        TapBtnSynthesisResultOk,
+        ShowJobChangeDescPopup,
+        TapFooterCharacterForJobChange,
+        TapHomeJobChange,
+        SelectJobChangeBaseCharacter,
+        TapJobSelect,
+        TapJobChangeExecute,
+        ShowEndPopup
+    }
+}

@@ -1,0 +1,35 @@
+using App.Api.Base;
+using System;
+
+using Type = System.Type;
+
+namespace App.Api.Fireball.Acardships
+{
+    /// <summary>
+    /// カードをロック解除する
+    /// </summary>
+    public sealed class UnlockPutParam : ParamBase
+    {
+        public int id;
+
+        public UnlockPutParam(int user_character_id)
+        {
+            id = user_character_id;
+        }
+
+        public override string GetUrl()
+        {
+            return string.Format("/api/v1/fireball/acardships/{0}/unlock.json", this.id);
+        }
+
+        public override HttpMethod GetMethod()
+        {
+            return HttpMethod.Put;
+        }
+
+        public override Type GetResponseType()
+        {
+            return typeof(DefaultResponse);
+        }
+    }
+}
