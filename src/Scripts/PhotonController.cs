@@ -148,7 +148,7 @@ public class PhotonController : Photon.MonoBehaviour
     /// <summary>
     /// 次の処理に向けて同期
     /// </summary>
-    public void SetNextActionSync(string actionName, byte[] bytes)
+    public void SetNextActionSync(string actionName, byte[] bytes = null)
     {
         StartCoroutine(WaitInitData(actionName, bytes));
     }

@@ -47,7 +47,7 @@ namespace App.Util
 
             var builder = new StringBuilder(length);
 
-            using (var rng = new RNGCryptoServiceProvider())
+            var rng = new RNGCryptoServiceProvider();
             {
                 var buffer = new byte[4];
                 Enumerable.Range(0, length).ForEach(_ =>

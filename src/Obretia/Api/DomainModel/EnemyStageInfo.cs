@@ -1,4 +1,5 @@
 using System;
+using App.Api.EnumModel;
 using App.Define.Resource;
 using App.Util;
 using UnityEngine;

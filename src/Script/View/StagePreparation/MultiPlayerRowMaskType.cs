@@ -7,6 +7,7 @@ namespace App.View.StagePreparation
     {
         None = 0,
         Wanted = 1,
-        DeckSelect = 2
+        DeckSelect = 2,
+        Hide = 3
     }
 }

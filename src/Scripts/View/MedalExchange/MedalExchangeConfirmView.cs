@@ -126,7 +126,7 @@ namespace App.View.MedalExchange
             view.onClickBtnSubmit = onClickBtnSubmit;
             var message = viewGO.GetChildComponent<UILabel>(Controls.Message);
             var title = MonsumLocalization.Get(LocalizationKey.medal_exchange_popup_result_title);
-            if (popupType == MedalExchangePopupType.confirm)
+            if (popupType == MedalExchangePopupType.Confirm)
             {
                 message.text = MonsumLocalization.Get(LocalizationKey.medal_exchange_popup_confirm_message);
                 if (eventInfo == null)
@@ -165,7 +165,7 @@ namespace App.View.MedalExchange
         /// <returns>ボタン情報.</returns>
         private PopupButtonInfo[] GetButtonInfos()
         {
-            if (this.popupType == MedalExchangePopupType.confirm)
+            if (this.popupType == MedalExchangePopupType.Confirm)
             {
                 return new PopupButtonInfo[]
                 {

@@ -15,7 +15,7 @@ namespace App.Define
 		/// <summary>
 		/// 勧告画面.
 		/// </summary>
-		PurchaseNoticeSceneView,
+		PurcharseNoticeSceneView,
 
 		/// <summary>
 		/// 利用規約同意確認画面.

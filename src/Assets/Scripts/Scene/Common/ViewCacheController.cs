@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using App.Api.DomainModel;
-using App.Api.DomainModel.GameConfig;
+using static App.Api.DomainModel.GameConfig;
 using App.Define.Resource;
 using App.View.Character.Box;
 using App.View.Character.Common;

@@ -141,7 +141,7 @@ namespace App.Scene.Title
                         // AssetBundleDataをダウンロードしてからBootSceneへ.
                         DownloadAssetBundleDataJSON((data) =>
                         {
-                            LoadSceneAsync(SceneTypes.BootScene, LoadingView.LoadingTypes.Scene, false, new DownloadSceneArgument()
+                            LoadSceneAsync(SceneTypes.DownloadScene, LoadingView.LoadingTypes.Scene, false, new DownloadSceneArgument()
                             {
                                 LatestAssetBundleData = data
                             });
@@ -180,7 +180,7 @@ namespace App.Scene.Title
                     // AssetBundleDataをダウンロードしてからBootSceneへ.
                     DownloadAssetBundleDataJSON((data) =>
                     {
-                        LoadSceneAsync(SceneTypes.BootScene, LoadingView.LoadingTypes.Scene, false, new DownloadSceneArgument()
+                        LoadSceneAsync(SceneTypes.DownloadScene, LoadingView.LoadingTypes.Scene, false, new DownloadSceneArgument()
                         {
                             LatestAssetBundleData = data
                         });

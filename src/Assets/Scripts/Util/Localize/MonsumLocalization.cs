@@ -119,7 +119,7 @@ namespace App.Localize
         /// <summary>
         /// 最終ログイン時間を取得
         /// </summary>
-        public static string GetLastAccessedAtStr(long lastAccessedAt)
+        public static string GetLastAccessedAtStr(this long lastAccessedAt)
         {
             var interval = App.Util.DateTimeUtil.CreateDateTime(App.Util.DateTimeUtil.UnixNow) - App.Util.DateTimeUtil.CreateDateTime(lastAccessedAt);
 

@@ -74,7 +74,7 @@ namespace App.View.Home
 
                 animator = gameObject.GetComponentInChildren<Animator>();
               });
-        var unixNow = APIUtil.GetUnixTime();
+        var unixNow = DateTimeUtil.UnixNow;
         characterMessages = MonsumCache.StaticData.home_character_messages
           .Where(x => x.gender_key == CharacterInfo.gender_key && x.personality_key == CharacterInfo.personality_key)
           .Where(x => x.AppTimeZone == MonsumUtil.AppTimeZoneNow || x.AppTimeZone == AppTimeZone.all)

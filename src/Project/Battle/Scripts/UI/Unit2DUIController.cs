@@ -4,6 +4,7 @@ using App.Manager;
 using App.Common;
 using App.Scene.Battle.Unit;
 using App.Define;
+using App.Define.Battle;
 
 namespace App.Scene.Battle.UI
 {

@@ -1323,7 +1323,7 @@ namespace App.Scene.Common
 				case SceneViewTypes.DownloadSceneView:
 					return Resources.Load<GameObject>(PrefabDirectoryPath.ViewDownload.StringValue() + sceneViewType);
 				// タイトル
-				case SceneViewTypes.PurchaseNoticeSceneView:
+				case SceneViewTypes.PurcharseNoticeSceneView:
 				case SceneViewTypes.TermsOfUseSceneView:
 				case SceneViewTypes.TitleSceneView:
 					return Resources.Load<GameObject>(PrefabDirectoryPath.ViewTitle.StringValue() + sceneViewType);
@@ -1575,20 +1575,20 @@ namespace App.Scene.Common
 				});
         }
 
-		public void StartApiRequestAsync(ParamBase param, Action<bool, ResponseBase> completion = null, ScheduledNotifier<float> progress = null, bool updateDomainModel = true, bool retryOnly = false, bool handleError = true)
+		public void StartApiRequestAsync(ParamBase param, Action<bool, ResponseBase> completion = null, ScheduledNotifier<float> progress = null, bool updateDomainModel = true, bool retryOnly = false, bool handleError = true, bool showErrorDialogOnFailure = true, bool useCache = true, bool showLoadingView = true, bool enablePopupError = true)
 		{
-			LoadingView.Instance.IsConnecting = true;
+			LoadingView.Instance.IsConnecting = showLoadingView;
 
-			ApiClient.StartAsync(param, handleError,
-				reteyOnly: retryOnly,
-				updateDomainModel: updateDomainModel,
+			ApiClient.StartAsync(param, handleError && showErrorDialogOnFailure && enablePopupError,
+				retryOnly: retryOnly,
+				updateDomainModel: updateDomainModel || !useCache,
 				// サーバーメンテナンス
-				serverMaintenance: () =>
+				onMaintanance: () =>
 				{
 					LoadSceneAsync(SceneTypes.DownloadScene, isAdditive: false);
 				},
 				// ダウンロードメンテ
-				downloadMaintenance: () =>
+				needResourceUpdate: () =>
 				{
 					PopupManager.Instance.Show(
 						LocalizationKey.download_maintenance_1,
@@ -1611,7 +1611,7 @@ namespace App.Scene.Common
 						290
 					);
 				},
-				showReturnTitle: () =>
+				onRequireTitle: () =>
 				{
 					var loadingType = LoadingView.Instance.LoadingType;
 					PopToScene(SceneTypes.TitleScene,

@@ -3,6 +3,7 @@ using System.Linq;
 using App.Api.EnumModel;
 using App.Data.Cache;
 using App.Define;
+using RoleColorDefine = App.Define.RoleColorDefine;
 using App.Define.Battle;
 using App.Util;
 using UnityEngine;

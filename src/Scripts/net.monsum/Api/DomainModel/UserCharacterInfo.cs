@@ -125,7 +125,7 @@ namespace App.Api.DomainModel
 
         public bool IsLatest
         {
-            get { return updated_times > APIUtil.GetUnixTime(DateTime.Now.AddHours(-latestHours)); }
+            get { return updated_times > DateTimeUtil.GetUnixTime(DateTime.Now.AddHours(-latestHours)); }
         }
 
         public bool IsLocked

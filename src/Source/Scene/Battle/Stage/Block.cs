@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace App.Scene.Battle.Stage
 {
+    using Common = App.Common;
     public class Block : MapObject
     {
         protected const float CHECK_GROUND_RAYCAST_SIZE_Y = .1f;

@@ -2,6 +2,7 @@ using UnityEngine;
 
 namespace App.Scene.Battle.Stage
 {
+    using Common = App.Common;
     public class BlockDamage : Block
     {
         [Header("ダメージ")]

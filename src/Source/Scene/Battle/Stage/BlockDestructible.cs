@@ -3,6 +3,7 @@ using UnityEngine;
 
 namespace App.Scene.Battle.Stage
 {
+    using Common = App.Common;
     public sealed class BlockDestructible : BlockDamage
     {
         UI.BlockGraphicsController graphicController;
@@ -181,7 +182,7 @@ namespace App.Scene.Battle.Stage
             var objectBoxInfo = Common.Singleton<MasterController>.Instance.battleData.preparationResponse.object_box_colors.FirstOrDefault(x => x.object_name == this.gameObject.name);
             if (objectBoxInfo != null)
             {
-                UnityEngine.Object obj = Resources.Load(unitType == Define.Battle.UnitType.Player ? Define.Resource.PrefabStageObject.TreasureBox.StringValue() : Define.Resource.PrefabStageObject.TreasureBoxStatic.StringValue());
+                UnityEngine.Object obj = Resources.Load(unitType == Define.Battle.UnitType.Player ? Define.Resource.PrefabStageObject.TreasureDrop.StringValue() : Define.Resource.PrefabStageObject.TreasureStaticDrop.StringValue());
 
                 Vector3 pos = this.transform.position;
                 pos.y -= ((transform.GetComponent<MeshRenderer>().bounds.size.y * 0.5f) * transform.localScale.y);

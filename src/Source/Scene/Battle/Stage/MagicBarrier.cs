@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace App.Scene.Battle.Stage
 {
+    using Common = App.Common;
     public sealed class MagicBarrier : BlockDamage
     {
         public int turnDuration;

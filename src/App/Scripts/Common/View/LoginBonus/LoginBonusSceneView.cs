@@ -65,7 +65,7 @@ namespace App.View.LoginBonus
 				});
 				this.sheetGrid.Reposition();
 				this.messageLabel.text = value.message;
-				if (value.LoginBonusCategory == XLoginBonusCategory.NORMAL)
+				if (value.LoginBonusCategory == Api.EnumModel.LoginBonusCategory.NORMAL)
 				{
 					this.background.mainTexture = this.normalTexture;
 				}
@@ -187,7 +187,7 @@ namespace App.View.LoginBonus
 
 		private IEnumerator GetTextAsyncAnimation(IObserver<Unit> observer)
 		{
-			if (this.XloginLog.LoginBonusCategory == XLoginBonusCategory.NORMAL)
+			if (this.XloginLog.LoginBonusCategory == Api.EnumModel.LoginBonusCategory.NORMAL)
 			{
 				this.NormalTitleAnimation.gameObject.SetActive(true);
 				return this.NormalTitleAnimation.AsyncAnimation(observer);

@@ -10,6 +10,7 @@ using App.Scene.Battle.Unit;
 using App.Scene.Battle.Rule;
 using App.Data.Cache;
 using App.Api.DomainModel;
+using App.Api.EnumModel;
 using App.Scene.Battle.Stage;
 
 namespace App.Scene.Battle.Unit

@@ -30,6 +30,6 @@ namespace App.View.Gacha {
             [StringValue("CurrentChargeStoneAmount/Label")] LabelChargeStoneAmount
         }
 
-        private static readonly string PrefabPath = Resource.PrefabDirectoryPath.ViewGacha.StringValue() + typeof(GachaDiscountOnlyOnceConfirmPopupView).Name;
+        private static readonly string PrefabPath = Define.Resource.PrefabDirectoryPath.ViewGacha.StringValue() + typeof(GachaDiscountOnlyOnceConfirmPopupView).Name;
     }
 }

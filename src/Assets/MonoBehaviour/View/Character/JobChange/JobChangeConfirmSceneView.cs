@@ -1,11 +1,12 @@
 using UnityEngine;
+using App.Api.DomainModelDecorator;
 using System.Linq;
 using UniRx;
 
 // ReSharper disable once CheckNamespace
 namespace App.View.Character.JobChange
 {
-	internal sealed class JobChangeConfirmSceneView : Common.MonsumSceneViewBase
+	internal sealed class JobChangeConfirmSceneView : App.View.Common.MonsumSceneViewBase
 	{
 		private static readonly Vector3 ArrowBasePosition = new Vector3(0f, 0f, 0f);
 
@@ -137,7 +138,7 @@ namespace App.View.Character.JobChange
 			// アローのアニメーション
 			var arrowGO = this.FindChildGO(Controls.Arrow);
 			arrowGO.transform.localPosition = ArrowBasePosition;
-			Common.iTweenWrapper.iTweenValueTo(
+			App.Common.iTweenWrapper.iTweenValueTo(
 				arrowGO,
 				arrowGO.transform.localPosition,
 				arrowGO.transform.localPosition + ArrowMoveDiff,
@@ -191,7 +192,7 @@ namespace App.View.Character.JobChange
 
 		private void ResetBtnSubmit(Localize.LocalizationKey localizationKey, bool disable = false)
 		{
-			var button = this.GetChildComponent<Common.MonsumButton>(Controls.BtnSubmit);
+			var button = this.GetChildComponent<App.View.Common.MonsumButton>(Controls.BtnSubmit);
 			button.InteractionEnabled = !disable;
 			button.SetGrayOut(disable);
 			this.GetChildComponent<UILabel>(Controls.BtnSubmitLabel).text = Localize.MonsumLocalization.Get(localizationKey);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using App.Api.DomainModelDecorator;
 
 // ReSharper disable once CheckNamespace
 namespace App.View.Character.JobChange

@@ -6,7 +6,7 @@ using System.Linq;
 // ReSharper disable once CheckNamespace
 namespace App.View.Character.JobChange
 {
-	internal sealed class JobChangeJobSelectSceneView : Common.MonsumSceneViewBase
+	internal sealed class JobChangeJobSelectSceneView : App.View.Common.MonsumSceneViewBase
 	{
 		private enum Controls
 		{

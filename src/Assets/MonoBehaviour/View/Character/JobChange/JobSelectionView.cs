@@ -188,7 +188,7 @@ namespace App.View.Character.JobChange
 				.TakeUntilDisable(this)
 				.Subscribe(_ =>
 				{
-					Common.Singleton<Manager.SoundManager>.Instance.PlaySe(global::App.Define.SEType.S0002Button, 0);
+					App.Common.Singleton<Manager.SoundManager>.Instance.PlaySe(global::App.Define.SEType.S0002Button, 0);
 					OnClickCharacterIconAction.Invoke(TargetCharacterInfo);
 				})
 				.AddTo(this);

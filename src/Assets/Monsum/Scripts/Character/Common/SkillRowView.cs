@@ -15,7 +15,7 @@ namespace App.View.Character.Common
     internal sealed class SkillRowView : MonoBehaviour
     {
         #region Prefab
-        private static readonly string PrefabPath = Resource.PrefabDirectoryPath.ViewCharacterCommon.StringValue()
+        private static readonly string PrefabPath = Define.Resource.PrefabDirectoryPath.ViewCharacterCommon.StringValue()
                                                     + typeof(SkillRowView).Name;
         #endregion
 

@@ -10,7 +10,7 @@ namespace App.View.Character.Common
     /// </summary>
     sealed class TwinkleEffectView : MonoBehaviour
     {
-        private static readonly string BasePrefabPath = Resource.PrefabDirectoryPath.ViewCharacterCommon.StringValue();
+        private static readonly string BasePrefabPath = Define.Resource.PrefabDirectoryPath.ViewCharacterCommon.StringValue();
         private UISpriteAnimation uiSpriteAnim;
         #region Initializer
         /// <summary>

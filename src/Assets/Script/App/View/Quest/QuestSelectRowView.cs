@@ -236,7 +236,7 @@ namespace App.View.Quest
 				.TakeUntilDisable(this)
 				.Subscribe(_ =>
 				{
-					Common.Singleton<SoundManager>.Instance.PlaySe(Define.SEType.S0002Button);
+					Singleton<SoundManager>.Instance.PlaySe(Define.SEType.S0002Button);
 					OnClick ();
 				})
 				.AddTo(this);

@@ -18,6 +18,11 @@ namespace App.Define.Battle
         /// <summary>
         /// スキル攻撃.
         /// </summary>
-        special
+        special,
+
+        /// <summary>
+        /// 敵からの攻撃.
+        /// </summary>
+        enemy
     }
 }

@@ -36,5 +36,17 @@ namespace App.Define.Battle
 		/// </summary>
 		[StringValue("Red")]
 		OverKill = 4,
+
+		/// <summary>
+		/// 赤色(毒で倒した).
+		/// </summary>
+		[StringValue("Red")]
+		Critical = 5,
+
+		/// <summary>
+		/// 紫色(毒).
+		/// </summary>
+		[StringValue("Purple")]
+		Light = 6,
 	}
 }

@@ -59,5 +59,9 @@ namespace App.Define.Character
 		/// 取得日時.
 		/// </summary>
 		Created,
+		/// <summary>
+		/// 標準.
+		/// </summary>
+		Default,
 	}
 }

@@ -12,7 +12,7 @@ using App.Scene.Common;
 using App.View.BattleResult;
 using App.View.Character.Detail;
 using App.View.Common;
-using App.View.LoadingView;
+using static App.View.LoadingView;
 using App.View.Window;
 using App.View.Control;
 using App.Api.Define.Enum;

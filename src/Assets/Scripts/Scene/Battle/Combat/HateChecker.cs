@@ -16,35 +16,35 @@ namespace App.Scene.Battle.Combat
         public HateChecker(HateInfo hateInfo)
         {
             DamageMultpier = hateInfo.damage_multiplier;
-            this.HateDataList.Add(HateTypes.collision, new HateData()
+            this.HateDataList.Add(HateTypes.Collision, new HateData()
             {
                 Hate = hateInfo.collision
             });
-            this.HateDataList.Add(HateTypes.hit_enemy, new HateData()
+            this.HateDataList.Add(HateTypes.HitEnemy, new HateData()
             {
                 Hate = hateInfo.hit_enemy
             });
-            this.HateDataList.Add(HateTypes.hp_recovery, new HateData()
+            this.HateDataList.Add(HateTypes.Hp, new HateData()
             {
                 Hate = hateInfo.hp_recovery
             });
-            this.HateDataList.Add(HateTypes.clear_state, new HateData()
+            this.HateDataList.Add(HateTypes.ClearState, new HateData()
             {
                 Hate = hateInfo.clear_state
             });
-            this.HateDataList.Add(HateTypes.buff, new HateData()
+            this.HateDataList.Add(HateTypes.Buff, new HateData()
             {
                 Hate = hateInfo.buff
             });
-            this.HateDataList.Add(HateTypes.debuff, new HateData()
+            this.HateDataList.Add(HateTypes.Debuff, new HateData()
             {
                 Hate = hateInfo.debuff
             });
-            this.HateDataList.Add(HateTypes.clear_buff, new HateData()
+            this.HateDataList.Add(HateTypes.ClearBuff, new HateData()
             {
                 Hate = hateInfo.clear_buff
             });
-            this.HateDataList.Add(HateTypes.break_ability, new HateData()
+            this.HateDataList.Add(HateTypes.BreakAbility, new HateData()
             {
                 Hate = hateInfo.break_ability
             });

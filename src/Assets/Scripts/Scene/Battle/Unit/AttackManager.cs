@@ -9,7 +9,7 @@ namespace App.Scene.Battle.Unit {
     using App.Api.DomainModel;
     using App.Api.EnumModel;
     using App.Common;
-    using App.Data.Cache.MonsumCache;
+    using static App.Data.Cache.MonsumCache;
     using App.Define.Battle;
     using App.Manager;
     using App.Scene.Battle.Combat;

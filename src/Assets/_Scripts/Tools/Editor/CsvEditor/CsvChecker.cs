@@ -7,7 +7,6 @@ using App.Api.EnumModel;
 using App.Api.DomainModel;
 using App.Data.Master;
 using App.Api.NetworkModel;
-using App.Util.NetworkModel;
 
 namespace Tools.CsvEditor
 {
@@ -540,12 +539,12 @@ namespace Tools.CsvEditor
         void StageEnemies()
         {
 
-            var fileNames = MonSumFileUtils.GetFilesName(Resource.DirectoryPathFromRoot.StageEnemy.StringValue(), "csv", string.Empty);
+            var fileNames = MonSumFileUtils.GetFilesName(App.Define.Resource.DirectoryPathFromRoot.StageEnemy.StringValue(), "csv", string.Empty);
 
             fileNames.ForEach(x =>
             {
-                csvPath = Resource.CsvFilePath.StageEnemy.StringValue() + x;
-                var data = CsvUtil.LoadCsvAsArray(Resource.CsvFilePath.StageEnemy.StringValue() + x, true);
+                csvPath = App.Define.Resource.CsvFilePath.StageEnemy.StringValue() + x;
+                var data = CsvUtil.LoadCsvAsArray(App.Define.Resource.CsvFilePath.StageEnemy.StringValue() + x, true);
 
                 for (int i = 0; i < data.Length; ++i)
                 {
@@ -568,12 +567,12 @@ namespace Tools.CsvEditor
         {
 
 
-            var fileNames = MonSumFileUtils.GetFilesName(Resource.DirectoryPathFromRoot.StagePlayer.StringValue(), "csv", string.Empty);
+            var fileNames = MonSumFileUtils.GetFilesName(App.Define.Resource.DirectoryPathFromRoot.StagePlayer.StringValue(), "csv", string.Empty);
 
             fileNames.ForEach(x =>
             {
-                csvPath = Resource.CsvFilePath.StagePlayer.StringValue() + x;
-                var data = CsvUtil.LoadCsvAsArray(Resource.CsvFilePath.StagePlayer.StringValue() + x, true);
+                csvPath = App.Define.Resource.CsvFilePath.StagePlayer.StringValue() + x;
+                var data = CsvUtil.LoadCsvAsArray(App.Define.Resource.CsvFilePath.StagePlayer.StringValue() + x, true);
 
                 for (int i = 0; i < data.Length; ++i)
                 {
@@ -634,7 +633,7 @@ namespace Tools.CsvEditor
                 return;
             }
 
-            string[] names = MonSumFileUtils.GetFilesName(Resource.DirectoryPathFromRoot.SoundObjects.StringValue(), "prefab", string.Empty);
+            string[] names = MonSumFileUtils.GetFilesName(App.Define.Resource.DirectoryPathFromRoot.SoundObjects.StringValue(), "prefab", string.Empty);
 
             if (!names.Any(x => x == value))
             {

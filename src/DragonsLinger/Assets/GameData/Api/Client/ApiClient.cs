@@ -487,7 +487,7 @@ namespace App.Api.Client
                 headers.Add("X-Resource-Version", MonsumCache.ResourceVersionCode);
                 headers.Add("X-Request-Code", requestCode);
             }
-            headers.Add("X-Bundle-Version", APIUtil.BundleVersion);
+            headers.Add("X-Bundle-Version", BundleVersionUtil.GetAppVersion());
             return headers;
         }
 

@@ -47,7 +47,7 @@ namespace App.View.Tutorial
 			[StringValue("Panel/Container/BtnJobChangeExecute")] BtnJobChangeExecute,
 		}
 
-		private static readonly string PrefabPath = Resource.PrefabDirectoryPath.ViewTutorial.StringValue() +
+		private static readonly string PrefabPath = Define.Resource.PrefabDirectoryPath.ViewTutorial.StringValue() +
 		                                            typeof (UITutorialView).Name;
 
 		public static UITutorialView CreateInstance(GameObject parent)

@@ -17,7 +17,7 @@ namespace App.View.Setting
     {
         #region property
 
-        private static readonly string PrefabPath = Resource.PrefabDirectoryPath.ViewSetting.StringValue() + typeof(StoneDetailPopupView).Name;
+        private static readonly string PrefabPath = Define.Resource.PrefabDirectoryPath.ViewSetting.StringValue() + typeof(StoneDetailPopupView).Name;
         private ItemInfo ChargeStone
         {
             set

@@ -22,7 +22,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using GameDataManager = App.Data.MasterData.GameDataManager;
 using StagePreparationScene = App.Scene.Main.StagePreparationScene;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 

@@ -26,7 +26,7 @@ namespace App.View.StagePreparation
 		// 定数
 		//-----------------------------------------------------
 
-	    private static readonly string PrefabPath = ALBELOREnumEx.StringValue(Resource.PrefabDirectoryPath.ViewStagePreparation) + typeof(SupportUserRowView).Name;
+	    private static readonly string PrefabPath = ALBELOREnumEx.StringValue(Define.Resource.PrefabDirectoryPath.ViewStagePreparation) + typeof(SupportUserRowView).Name;
 		
 		private static GameObject _prefab = null;	// Prefab
 

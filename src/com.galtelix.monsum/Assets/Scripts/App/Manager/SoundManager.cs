@@ -158,7 +158,7 @@ namespace App.Manager
                 this.completePlayBgmAction = completion;
 
                 this.CurrentBgm = bgm;
-                this.bgmAudioSource.clip = Resources.Load<AudioClip>(Resource.DirectoryPath.BGM.StringValue() + bgm.StringValue());
+                this.bgmAudioSource.clip = Resources.Load<AudioClip>(Define.Resource.DirectoryPath.BGM.StringValue() + bgm.StringValue());
                 this.bgmAudioSource.loop = true;
 
                 if (fadeInTime == 0f)
@@ -245,7 +245,7 @@ namespace App.Manager
 
         public void PlayJingle(JingleType jingle)
         {
-            this.jingleAudioSource.clip = Resources.Load<AudioClip>(Resource.DirectoryPath.Jingle.StringValue() + jingle.StringValue());
+            this.jingleAudioSource.clip = Resources.Load<AudioClip>(Define.Resource.DirectoryPath.Jingle.StringValue() + jingle.StringValue());
             this.jingleAudioSource.volume = SEVolume;
             this.jingleAudioSource.Play();
         }
@@ -253,7 +253,7 @@ namespace App.Manager
         public void PlaySe(SEType se, int channel = 0)
         {
             var as_ = this.seAudioSources.ElementAt(channel);
-            as_.clip = Resources.Load<AudioClip>(Resource.DirectoryPath.SE.StringValue() + se.StringValue());
+            as_.clip = Resources.Load<AudioClip>(Define.Resource.DirectoryPath.SE.StringValue() + se.StringValue());
             as_.volume = SEVolume;
             as_.Play();
         }

@@ -182,7 +182,7 @@ namespace App.Manager
                 yield break;
             }
 
-            if (LoadingView.Instance.LoadingType != LoadingType.None)
+            if (LoadingView.Instance.LoadingType != LoadingView.LoadingTypes.None)
             {
                 if (this.ActiveScene is Scene.Main.StagePreparationScene)
                 {
@@ -196,7 +196,7 @@ namespace App.Manager
                 yield return new WaitForSeconds(CoroutineWaitSeconds);
             }
 
-            while (LoadingView.Instance.LoadingType != LoadingType.None ||
+            while (LoadingView.Instance.LoadingType != LoadingView.LoadingTypes.None ||
                 PopupManager.Instance.IsOpened ||
                 DialogManager.Instance.IsOpened)
             {

@@ -576,7 +576,7 @@ public class MasterControllerPhoton : Photon.MonoBehaviour
 		// 操作対象だった場合次のプレイヤーに変更する.
 		if(PhotonNetwork.isMasterClient)
 		{
-            Controller.ReadyNextAction(leavePlayerUid: uid);
+            Controller.ReadyNextAction(uid: uid);
         }
 
 		// PlayerListが変わった後実行される処理を登録する

@@ -2,7 +2,6 @@ using UnityEngine;
 using UniRx;
 using System.Collections;
 using System.Collections.Generic;
-using DG.Tweening;
 using System.Linq;
 using App.Scene.Battle.Combat;
 using App.Common;

@@ -3,7 +3,7 @@ namespace App.View.Home
     using System;
     using Api.DomainModel;
     using Api.EnumModel;
-    using Common;
+    using App.Common;
     using Define;
     using Localize;
     using UnityEngine;

@@ -6,7 +6,7 @@ namespace App.View.Home
     using UnityEngine;
     using Api.DomainModel;
     using Api.EnumModel;
-    using Common;
+    using App.Common;
     using Define;
     using UniRx;
     using Util;

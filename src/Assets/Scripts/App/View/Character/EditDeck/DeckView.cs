@@ -12,7 +12,7 @@ namespace App.View.Character.EditDeck
 {
 	internal sealed class DeckView : MonoBehaviour
 	{
-		private static readonly string PrefabPath = ACLEnumEx.StringValue(PrefabDirectoryPath.ViewCharacterEditDeck) + typeof (DeckView).Name;
+		private static readonly string PrefabPath = ALBELOREnumEx.StringValue(PrefabDirectoryPath.ViewCharacterEditDeck) + typeof (DeckView).Name;
 		private const int HorizontalSideMargin = 30;
 
 		private DeckInfo _deckInfo;

@@ -17,7 +17,7 @@ namespace App.View.Character.JobChange
 	/// </summary>
 	sealed class JobChangeAnimationView : MonoBehaviour
 	{
-		private static readonly string PrefabPath = ACLEnumEx.StringValue(PrefabDirectoryPath.ViewCharacterJobChange) + typeof (JobChangeAnimationView).Name;
+		private static readonly string PrefabPath = ALBELOREnumEx.StringValue(PrefabDirectoryPath.ViewCharacterJobChange) + typeof (JobChangeAnimationView).Name;
 
 		const int MaterialSeDelaySeconds = 2;
 		const int EffectJingleDelaySeconds = 3;

@@ -6,7 +6,7 @@ namespace App.Scene.Battle.Unit {
     using App.Api.EnumModel;
     using App.Common;
     using App.Data;
-    using App.Data.Cache.MonsumCache;
+    using static App.Data.Cache.MonsumCache;
     using App.Define.Battle;
     using App.Manager;
     using App.Scene.Battle.Unit.Interfaces;

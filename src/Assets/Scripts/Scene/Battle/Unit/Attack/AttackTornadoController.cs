@@ -2,7 +2,7 @@ namespace App.Scene.Battle.Unit {
     using UnityEngine;
     using System.Linq;
     using App.Common;
-    using App.Data.Cache.MonsumCache;
+    using static App.Data.Cache.MonsumCache;
     using App.Api.DomainModel;
     using App.Define.Battle;
     using App.Scene.Battle.Unit.Interfaces;

@@ -25,7 +25,7 @@ namespace App.View.Mission {
                 if (string.IsNullOrEmpty (value.image)) {
                     texture.gameObject.SetActive (false);
                     UIWidget widget = this.GetComponent<UIWidget> ();
-                    widget.bottomAnchor.target = ACLUnityEx.FindChildGO (this, Controls.Description).transform;
+                    widget.bottomAnchor.target = ALBELORUnityEx.FindChildGO (this, Controls.Description).transform;
                     widget.bottomAnchor.Set (0f, -20f);
                     widget.ResetAndUpdateAnchors ();
                 } else {

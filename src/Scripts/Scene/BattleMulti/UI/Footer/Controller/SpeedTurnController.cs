@@ -23,7 +23,7 @@ namespace App.Scene.Battle.UI.Footer
 
 		// 残りターン数を表示するLabel
 		[SerializeField]
-		private LanrimexGameFontLabel speed_turn_label;
+		private MonsumGameFontLabel speed_turn_label;
 		
 		private bool isNotPermitShow = true;
 		

@@ -17,11 +17,11 @@ namespace App.Scene.Battle.UI.Footer
 		[SerializeField]
 		private GameObject gold_treasure;
 
-		public LanrimexGameFontLabel bronce_label;
+		public MonsumGameFontLabel bronce_label;
 
-		public LanrimexGameFontLabel silver_label;
+		public MonsumGameFontLabel silver_label;
 		
-		public LanrimexGameFontLabel gold_label;
+		public MonsumGameFontLabel gold_label;
 
 		public void InitData()
 		{

@@ -28,7 +28,7 @@ namespace App.Scene.Battle.UI.Menu
 		private UITexture character_potrait;
 		
 		[SerializeField]
-		private LanrimexGameFontLabel CharacterLevelLabel;
+		private MonsumGameFontLabel CharacterLevelLabel;
 		
 		[SerializeField]
 		private UISprite CharacterLevelSprite;
@@ -43,16 +43,16 @@ namespace App.Scene.Battle.UI.Menu
 		private UISprite IconDamageType;
 		
 		[SerializeField]
-		private LanrimexGameFontLabel RarityCount;
+		private MonsumGameFontLabel RarityCount;
 		
 		[SerializeField]
 		private UISprite JobSprite;
 		
 		[SerializeField]
-		private LanrimexGameFontLabel job_lavel;
+		private MonsumGameFontLabel job_lavel;
 
 		[SerializeField]
-		private LanrimexGameFontLabel name_character;
+		private MonsumGameFontLabel name_character;
 		
 		[SerializeField]
 		private StatusMenuBattleSkill battle_skill_1;
@@ -68,7 +68,7 @@ namespace App.Scene.Battle.UI.Menu
 		
 		[Header("Abilities")]
 		[SerializeField]
-		private LanrimexGameFontLabel[] ability_labels;
+		private MonsumGameFontLabel[] ability_labels;
 		
 		private void Update() {
 			if (Input.touchCount == 0) {

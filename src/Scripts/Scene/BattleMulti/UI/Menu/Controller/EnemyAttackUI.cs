@@ -14,13 +14,13 @@ namespace App.Scene.Battle.UI.Menu
 		private UISprite icon;
 		
 		[SerializeField]
-		private LanrimexGameFontLabel attack_name;
+		private MonsumGameFontLabel attack_name;
 		
 		[SerializeField]
-		private LanrimexGameFontLabel current_turn;
+		private MonsumGameFontLabel current_turn;
 		
 		[SerializeField]
-		private LanrimexGameFontLabel attack_turn;
+		private MonsumGameFontLabel attack_turn;
 		
 		/// <summary>
 		/// EnemyAttackUIの表示に利用する情報を与えて、描画を行う.

@@ -35,7 +35,7 @@ namespace App.Scene.Battle.UI.Menu
 				return;
 			}
 			
-			photon.photonView.RPC("ShowStamp", PhotonTargets.All, LanrimexCache.Uid, this.stampName);
+			photon.photonView.RPC("ShowStamp", PhotonTargets.All, MonsumCache.Uid, this.stampName);
 
 			battleStampMenu.Close();
 		}

@@ -13,10 +13,10 @@ namespace App.Scene.Battle.UI.Menu
 	public class StartQuestMenu : MonoBehaviour {
 
         [SerializeField]
-		private LanrimexGameFontLabel quest_name;
+		private MonsumGameFontLabel quest_name;
 
 		[SerializeField]
-		private LanrimexGameFontLabel stage_name;
+		private MonsumGameFontLabel stage_name;
 
 		public void InitData ( ){
 			this.quest_name.text = MasterController.Instance.battleData.preparationResponse.quest_name;

@@ -4,7 +4,6 @@ namespace App.View.Home.PageView
     using Common;
     using Define;
     using Scene.Common;
-    using SimpleJSON;
     using UnityEngine;
 
     internal sealed class ShopPageView : PageViewBase

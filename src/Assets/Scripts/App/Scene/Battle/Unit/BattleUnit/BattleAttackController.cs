@@ -3,6 +3,7 @@ using UnityEngine;
 using App.Api.EnumModel;
 
 namespace App.Scene.Battle.Unit {
+  using Common = App.Common;
   public class BattleAttackController : BattleUnitInfo, App.Scene.Battle.Unit.Interfaces.IBattleUnitInfo {
     private BattlePlayerInfo battleUnitInfo;
     private Transform attackTransformRef;

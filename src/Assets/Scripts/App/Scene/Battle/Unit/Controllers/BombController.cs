@@ -7,6 +7,7 @@ using System.Linq;
 using UnityEngine;
 
 namespace App.Scene.Battle.Unit {
+  using Common = App.Common;
   public class BombController : ExplosionController {
     Vector3[] pathBomb;
     float percentage;

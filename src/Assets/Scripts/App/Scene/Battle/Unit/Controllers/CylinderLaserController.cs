@@ -12,6 +12,7 @@ using App.Define;
 using App.Define.Battle;
 
 namespace App.Scene.Battle.Unit {
+  using Common = App.Common;
   public class CylinderLaserController : LaserAttackController {
     Transform parentEffect;
     Vector3 toPos;

@@ -8,6 +8,7 @@ using App.Manager;
 using App.Scene.Battle.Unit.Interfaces;
 
 namespace App.Scene.Battle.Unit {
+  using Common = App.Common;
   public class ExplosionController : NormalAttackController {
     public ExplosionController() {
     }

@@ -13,6 +13,7 @@ using App.Scene.Battle.Unit.Interfaces;
 using System.Linq;
 
 namespace App.Scene.Battle.Unit {
+  using Common = App.Common;
   public class LaserAttackController : NormalAttackController {
     protected ParticleSystem attackParticleSystem;
     protected float radiusMultiplier;

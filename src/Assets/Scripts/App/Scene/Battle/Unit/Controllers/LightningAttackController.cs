@@ -8,6 +8,7 @@ using App.Define.Battle;
 using App.Manager;
 
 namespace App.Scene.Battle.Unit {
+  using Common = App.Common;
   public class LightningAttackController : AttackDistanceBase {
     public LightningAttackController() {
     }

@@ -5,7 +5,6 @@ using App.Define.Master;
 using App.Manager;
 using App.Scene.Battle.Unit;
 using App.Scene.Battle.UI;
-using DG.Tweening;
 using UnityEngine;
 #pragma warning disable 618
 namespace App.Scene.Battle.Controller

@@ -919,7 +919,7 @@ namespace App.Scene.Battle.Unit
 
         private void SetColorGuide()
         {
-            if (characterInfo.CollisionType == CollisionType.Reflection)
+            if (characterInfo.CollisionType == CollisionType.reflection)
             {
                 graphicController.GuideController.SetColor(characterInfo.CollisionType, colorGuideReflectionBase, colorGuideReflectionHead);
             }

@@ -385,7 +385,7 @@ namespace App.View.Character.Synthesis
 
         internal void RunPotentialOpenAnimation(int endLevel, Action<PotentialInfo> withAction, Action onCompete)
         {
-            potentialIconViews = ACLUnityEx.FindChildGO(this, Controls.PotentialGrid)
+            potentialIconViews = ALBELORUnityEx.FindChildGO(this, Controls.PotentialGrid)
                                            .GetComponentsInChildren<PotentialIconView>()
                                            .Skip(PotentialLevel)
                                            .Take(endLevel - PotentialLevel)

@@ -71,7 +71,7 @@ namespace App.View.Download
 
         private const int MaxPage = 12;
 		
-        private static readonly string PrefabPath = Resource.PrefabDirectoryPath.ViewDownload.StringValue() + typeof(TextureAnimationView).Name;
+        private static readonly string PrefabPath = Define.Resource.PrefabDirectoryPath.ViewDownload.StringValue() + typeof(TextureAnimationView).Name;
         private static readonly float WaitSec = 4.0f;
         private static readonly float FadeSec = 1.5f;
         

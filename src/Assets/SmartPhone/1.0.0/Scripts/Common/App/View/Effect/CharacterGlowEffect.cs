@@ -2,6 +2,7 @@ using System;
 using App.Common;
 using App.Data.Cache;
 using App.Define;
+using RoleColorDefine = App.Define.RoleColorDefine;
 using App.Util;
 using App.View.Common;
 using UniRx;

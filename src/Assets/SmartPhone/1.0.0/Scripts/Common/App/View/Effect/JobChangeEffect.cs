@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace App.View.Effect
 {
-	using Path = Resource.PrefabDirectoryPath;
+	using Path = Define.Resource.PrefabDirectoryPath;
 
 	/// <summary>
 	/// 職業変更時のエフェクト.

@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace App.View.Effect
 {
-	using Path = Resource.PrefabDirectoryPath;
+	using Path = Define.Resource.PrefabDirectoryPath;
 
 	/// <summary>
 	/// レベル上昇時のエフェクト.

@@ -25,7 +25,7 @@ namespace App.View.StagePreparation
 
 		private const float AdjustScrollTime = 0.2f;
 		
-		private static readonly string PrefabPath = (Resource.PrefabDirectoryPath.ViewStagePreparation.StringValue() + typeof(StagePreparationMultiPlayerDeckView).Name);
+		private static readonly string PrefabPath = (Define.Resource.PrefabDirectoryPath.ViewStagePreparation.StringValue() + typeof(StagePreparationMultiPlayerDeckView).Name);
 
 		private App.Api.DomainModel.DeckInfo _deckInfo;
 

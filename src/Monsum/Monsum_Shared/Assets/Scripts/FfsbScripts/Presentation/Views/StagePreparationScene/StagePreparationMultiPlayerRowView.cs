@@ -22,7 +22,7 @@ namespace App.View.StagePreparation
 	/// </summary>
 	internal sealed class StagePreparationMultiPlayerRowView : MonoBehaviour
 	{
-		private static readonly string PrefabPath = (Resource.PrefabDirectoryPath.ViewStagePreparation.StringValue() + typeof(StagePreparationMultiPlayerRowView).Name);
+		private static readonly string PrefabPath = (Define.Resource.PrefabDirectoryPath.ViewStagePreparation.StringValue() + typeof(StagePreparationMultiPlayerRowView).Name);
 		private static GameObject _prefab;
 		private static GameObject Prefab
 		{

@@ -19,7 +19,7 @@ namespace App.View.StagePreparation
 	/// </summary>
 	internal sealed class StagePreparationMultiRoomRowView : MonoBehaviour
 	{
-		private static readonly string PrefabPath = (Resource.PrefabDirectoryPath.ViewStagePreparation.StringValue() + typeof(StagePreparationMultiRoomRowView).Name);
+		private static readonly string PrefabPath = (Define.Resource.PrefabDirectoryPath.ViewStagePreparation.StringValue() + typeof(StagePreparationMultiRoomRowView).Name);
 		private static GameObject _prefab;
 		private static GameObject Prefab
 		{

@@ -1,0 +1,13 @@
+namespace App.Api.EnumModel
+{
+    /// <summary>
+    /// 時間帯.
+    /// </summary>
+    public enum AppTimeZone
+    {
+        all,
+        morning,
+        afternoon,
+        night,
+    }
+}

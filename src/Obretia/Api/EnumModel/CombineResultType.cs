@@ -1,0 +1,11 @@
+namespace App.Api.EnumModel
+{
+    /// <summary>
+    /// 合成結果.
+    /// </summary>
+    public enum CombineResultType
+    {
+        great,
+        ultra,
+    }
+}

@@ -1,0 +1,12 @@
+namespace App.Api.EnumModel
+{
+    /// <summary>
+    /// 性別.
+    /// </summary>
+    public enum GenderType
+    {
+        unknown,
+        male,
+        female,
+    }
+}

@@ -1,0 +1,13 @@
+namespace App.Api.EnumModel
+{
+    /// <summary>
+    /// メダルショップの商品タブ.
+    /// </summary>
+    public enum MedalShopContentTabType
+    {
+        character,
+        material,
+        ticket,
+        other,
+    }
+}

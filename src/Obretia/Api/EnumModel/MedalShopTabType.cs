@@ -1,0 +1,12 @@
+namespace App.Api.EnumModel
+{
+    /// <summary>
+    /// メダルショップのタブ.
+    /// </summary>
+    public enum MedalShopTabType
+    {
+        normal,
+        limited,
+        sp_event,
+    }
+}

@@ -1,0 +1,10 @@
+namespace App.Api.EnumModel
+{
+    /// <summary>
+    /// モードの種類.
+    /// </summary>
+    public enum ModeType
+    {
+        change_parameter,
+    }
+}

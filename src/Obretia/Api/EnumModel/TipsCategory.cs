@@ -1,0 +1,10 @@
+namespace App.Api.EnumModel
+{
+    /// <summary>
+    /// Tipsのカテゴリ.
+    /// </summary>
+    public enum TipsCategory
+    {
+        all,
+    }
+}

@@ -1,0 +1,9 @@
+namespace App.View.Common
+{
+    /// <summary>
+    /// ゲーム用フォントで表示するラベル.
+    /// </summary>
+    public class MonsumGameFontLabel : UILabel
+    {
+    }
+}

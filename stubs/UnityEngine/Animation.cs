@@ -1,0 +1,199 @@
+// Stands in for the engine's animation types (Animator, clips, controllers, curves): they keep state and move nothing.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public struct AnimatorStateInfo
+	{
+		internal int m_Hash;
+		internal float m_Time, m_Length;
+		internal bool m_Loop;
+		public bool IsName(string name) { return Animator.StringToHash(name) == m_Hash; }
+		public bool IsTag(string tag) { return false; }
+		public int fullPathHash { get { return m_Hash; } }
+		public int shortNameHash { get { return m_Hash; } }
+		public int nameHash { get { return m_Hash; } }
+		public float normalizedTime { get { return m_Time; } }
+		public float length { get { return m_Length; } }
+		public bool loop { get { return m_Loop; } }
+	}
+
+	public class Animator : Behaviour
+	{
+		Dictionary<int, object> parameters = new Dictionary<int, object>();
+		HashSet<int> played = new HashSet<int>();
+		int stateHash;
+		float startTime, startNormalized;
+		float m_Speed = 1f;
+		bool stopped;
+
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+		public bool isInitialized { get { return gameObject.activeInHierarchy && enabled; } }
+		public bool applyRootMotion { get; set; }
+		public float speed { get { return m_Speed; } set { Advance(); m_Speed = value; } }
+		public int layerCount { get { return 1; } }
+
+		// Carries the elapsed time into the start mark so a speed change keeps the state's progress.
+		void Advance()
+		{
+			startNormalized = ElapsedNormalized();
+			startTime = Time.time;
+		}
+		AnimationClip Clip(int hash)
+		{
+			if (runtimeAnimatorController == null) { return null; }
+			foreach (AnimationClip c in runtimeAnimatorController.animationClips) { if (c != null && StringToHash(c.name) == hash) { return c; } }
+			return null;
+		}
+		float ElapsedNormalized()
+		{
+			if (stopped) { return startNormalized; }
+			AnimationClip c = Clip(stateHash);
+			float len = c != null && c.length > 0f ? c.length : 1f;
+			return startNormalized + (Time.time - startTime) * m_Speed / len;
+		}
+
+		public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
+		public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
+		public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			bool same = stateNameHash == stateHash && !stopped;
+			float from = same && float.IsNegativeInfinity(normalizedTime) ? ElapsedNormalized() : (float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime);
+			stateHash = stateNameHash;
+			played.Add(stateNameHash);
+			startNormalized = from;
+			startTime = Time.time;
+			stopped = false;
+		}
+		public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(stateName, layer, normalizedTime); }
+		public void Stop() { Advance(); stopped = true; }
+		public void StartPlayback() { }
+		public void StopPlayback() { }
+		public void Rebind() { }
+		public void Update(float deltaTime) { startTime -= deltaTime; }
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			AnimationClip c = Clip(stateHash);
+			AnimatorStateInfo info = new AnimatorStateInfo();
+			info.m_Hash = stateHash;
+			info.m_Time = ElapsedNormalized();
+			info.m_Length = c != null ? c.length : 1f;
+			info.m_Loop = c != null && c.wrapMode == WrapMode.Loop;
+			return info;
+		}
+		public bool HasState(int layerIndex, int stateID) { return played.Contains(stateID) || Clip(stateID) != null; }
+
+		T Get<T>(int id) { object v; return parameters.TryGetValue(id, out v) && v is T ? (T)v : default(T); }
+		public void SetFloat(string name, float value) { parameters[StringToHash(name)] = value; }
+		public void SetFloat(int id, float value) { parameters[id] = value; }
+		public float GetFloat(string name) { return Get<float>(StringToHash(name)); }
+		public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }
+		public void SetBool(int id, bool value) { parameters[id] = value; }
+		public bool GetBool(string name) { return Get<bool>(StringToHash(name)); }
+		public void SetInteger(string name, int value) { parameters[StringToHash(name)] = value; }
+		public void SetInteger(int id, int value) { parameters[id] = value; }
+		public int GetInteger(string name) { return Get<int>(StringToHash(name)); }
+		public void SetTrigger(string name) { parameters[StringToHash(name)] = true; }
+		public void SetTrigger(int id) { parameters[id] = true; }
+		public void ResetTrigger(string name) { parameters.Remove(StringToHash(name)); }
+
+		// CRC-32 of the name, as the engine hashes state and parameter names.
+		public static int StringToHash(string name)
+		{
+			uint crc = 0xFFFFFFFF;
+			foreach (byte b in System.Text.Encoding.UTF8.GetBytes(name ?? ""))
+			{
+				crc ^= b;
+				for (int k = 0; k < 8; k++) { crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1; }
+			}
+			return (int)~crc;
+		}
+	}
+
+	public class RuntimeAnimatorController : Object
+	{
+		AnimationClip[] m_Clips = new AnimationClip[0];
+		public AnimationClip[] animationClips { get { return m_Clips; } set { m_Clips = value ?? new AnimationClip[0]; } }
+	}
+
+	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+
+	public class AnimationClip : Object
+	{
+		List<AnimationEvent> m_Events = new List<AnimationEvent>();
+		float m_FrameRate = 60f;
+		public float length { get; set; }
+		public float frameRate { get { return m_FrameRate; } set { m_FrameRate = value; } }
+		public WrapMode wrapMode { get; set; }
+		public bool legacy { get; set; }
+		public AnimationEvent[] events { get { return m_Events.ToArray(); } set { m_Events = new List<AnimationEvent>(value ?? new AnimationEvent[0]); } }
+		public void AddEvent(AnimationEvent evt) { m_Events.Add(evt); }
+	}
+
+	public class AnimationEvent
+	{
+		public string functionName { get; set; }
+		public string stringParameter { get; set; }
+		public float floatParameter { get; set; }
+		public int intParameter { get; set; }
+		public Object objectReferenceParameter { get; set; }
+		public float time { get; set; }
+		public AnimationEvent() { functionName = ""; stringParameter = ""; }
+	}
+
+	[Serializable]
+	public struct Keyframe
+	{
+		public float time;
+		public float value;
+		public float inTangent;
+		public float outTangent;
+		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
+		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+	}
+
+	[Serializable]
+	public class AnimationCurve
+	{
+		List<Keyframe> m_Keys = new List<Keyframe>();
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+		public AnimationCurve() { }
+		public Keyframe[] keys
+		{
+			get { return m_Keys.ToArray(); }
+			set { m_Keys = new List<Keyframe>(value ?? new Keyframe[0]); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); }
+		}
+		public int length { get { return m_Keys.Count; } }
+		public Keyframe this[int index] { get { return m_Keys[index]; } }
+		public WrapMode preWrapMode { get; set; }
+		public WrapMode postWrapMode { get; set; }
+		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
+		public int AddKey(Keyframe key)
+		{
+			int i = m_Keys.FindIndex(k => k.time > key.time);
+			if (i < 0) { i = m_Keys.Count; }
+			m_Keys.Insert(i, key);
+			return i;
+		}
+		// Linear between the keys on both sides; the end keys hold beyond the ends.
+		public float Evaluate(float time)
+		{
+			if (m_Keys.Count == 0) { return 0f; }
+			if (time <= m_Keys[0].time) { return m_Keys[0].value; }
+			for (int i = 1; i < m_Keys.Count; i++)
+			{
+				Keyframe a = m_Keys[i - 1], b = m_Keys[i];
+				if (time <= b.time) { return b.time > a.time ? Mathf.LerpUnclamped(a.value, b.value, (time - a.time) / (b.time - a.time)) : b.value; }
+			}
+			return m_Keys[m_Keys.Count - 1].value;
+		}
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
+		}
+		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) { return Linear(timeStart, valueStart, timeEnd, valueEnd); }
+	}
+}
