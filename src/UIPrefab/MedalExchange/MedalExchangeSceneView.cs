@@ -5,7 +5,6 @@ using App.Api.DomainModel;
 using App.Api.EnumModel;
 using App.Data.Cache;
 using App.Localize;
-using App.Utility;
 using App.View.Common;
 using UniRx;
 

@@ -286,7 +286,7 @@ namespace App.View.BattleResult
         {
             PopupManager.Instance.ShowContents(
                 title: PopupTitleKey,
-                buttonInfo: new PopupButtonInfo()
+                button: new PopupButtonInfo()
                 {
                     ButtonBgType = PopupButtonBgType.BtnPositive,
                     TitleKey = LocalizationKey.btn_ok,
@@ -295,8 +295,8 @@ namespace App.View.BattleResult
                         PopupManager.Instance.Close(onClose);
                     },
                 },
-                contentView: this.gameObject,
-                onComplete: () =>
+                contents: this.gameObject,
+                onOpenComplete: () =>
                 {
                     uiTable.Reposition();
                     uiGrid.Reposition();

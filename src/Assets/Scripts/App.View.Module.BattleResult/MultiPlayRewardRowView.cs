@@ -5,7 +5,6 @@ using UnityEngine;
 using UniRx;
 
 using App.Api.DomainModel;
-using App.Model;
 using App.View.Character;
 using App.View.Character.Common;
 using App.Define.Resource;

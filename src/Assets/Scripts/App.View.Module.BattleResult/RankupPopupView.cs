@@ -6,7 +6,6 @@ using UniRx;
 using App.Api.DomainModel;
 using App.Define.Resource;
 using App.Manager;
-using App.Model;
 using App.Localize;
 using App.View.Common;
 using App.View.Window;
@@ -78,7 +77,7 @@ namespace App.View.BattleResult
 
             PopupManager.Instance.ShowContents(
                 title: MonsumLocalization.Get(LocalizationKey.popup_title_rankup),
-                buttonInfo: new PopupButtonInfo()
+                button: new PopupButtonInfo()
                 {
                     ButtonBgType = PopupButtonBgType.BtnPositive,
                     TitleKey = LocalizationKey.btn_ok,
@@ -90,7 +89,7 @@ namespace App.View.BattleResult
                         });
                     },
                 },
-                contentView: go
+                contents: go
             );
 
         }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngineEx;
 using UnityEngine.SceneManagement;
 
 namespace App.Common {

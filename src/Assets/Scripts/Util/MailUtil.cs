@@ -1,4 +1,3 @@
-using App.Util.Core.Extension.System;
 
 namespace App.Util
 {

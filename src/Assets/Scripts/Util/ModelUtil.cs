@@ -6,9 +6,6 @@ using App.Data.Master;
 using App.Manager;
 using App.Scene.Battle;
 using App.Scene.Battle.Unit;
-using App.Util.Core.Extension.System;
-using App.Util.Core.Extension.System.Collections;
-using App.Util.Core.Extension.Unity;
 using UnityEngine;
 
 namespace App.Util

@@ -2,9 +2,6 @@ using UnityEngine;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;
-using App.Util.Core.Extension.System;
-using App.Util.Core.Extension.Unity;
-using App.Util.Core.Extension.System.Collections;
 
 namespace App.Util
 {

@@ -4,9 +4,6 @@ using System.Linq;
 using App.Api.EnumModel;
 using App.Common;
 using App.Data.Cache;
-using App.Util.Core.Extension.System;
-using App.Util.Core.Extension.System.Collections;
-using App.Util.Core.Extension.Unity;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using App.Util.Core.Extension.System.Collections;
 
 namespace App.Util
 {

@@ -11,7 +11,6 @@ namespace App.View.Common
 	using App.View.StagePreparation;
 	using UniRx;
 	using UnityEngine;
-	using UnityEngineEx.ComponentModel;
 
 	/// <summary>
 	/// キャラクター絞り込み・並び替えヘッダーView

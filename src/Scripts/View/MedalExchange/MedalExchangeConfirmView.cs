@@ -156,7 +156,7 @@ namespace App.View.MedalExchange
         /// </summary>
         private void ShowPopup(string title)
         {
-            PopupManager.Instance.ShowContents(title, GetButtonInfos(), onOpen: this.onOpen, obj: gameObject);
+            PopupManager.Instance.ShowContents(title, GetButtonInfos(), null, contents: gameObject, onOpenComplete: this.onOpen);
         }
 
         /// <summary>

@@ -168,7 +168,7 @@ namespace App.Scene.Friend
                             }
                         }, null, true, false, true);
                     });
-                    this.FadeOut(completion: action);
+                    this.FadeOut(onComplete: action);
                 };
                 friendMenu.OnClickFriendInvite = () =>
                 {
@@ -230,7 +230,7 @@ namespace App.Scene.Friend
                             {
                                 DialogManager.Instance.ShowOK(LocalizationKey.friend_search_message_invalid_search_number);
                             }
-                        }, delaySeconds: 0.1f);
+                        }, delaySec: 0.1f);
                     }, null, true, false, false);
                 };
             }

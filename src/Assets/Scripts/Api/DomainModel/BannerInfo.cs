@@ -1,6 +1,5 @@
 using System;
 using App.Api.EnumModel;
-using App.Scene.Main.Web;
 using UnityEngine;
 
 namespace App.Api.DomainModel

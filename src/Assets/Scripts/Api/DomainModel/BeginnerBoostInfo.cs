@@ -1,5 +1,4 @@
 using System;
-using App.Scene.Main.Web;
 using UnityEngine;
 using App.Data.Cache;
 

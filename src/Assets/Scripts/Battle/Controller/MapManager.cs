@@ -3,7 +3,6 @@ using App.Api.EnumModel;
 using App.Define;
 using App.Define.Battle;
 using App.Manager;
-using App.Scene.Battle.Observer;
 using App.Scene.Battle.Stage;
 using App.Scene.Battle.Unit;
 using App.Scene.Battle.UI;
@@ -15,7 +14,6 @@ using App.Common;
 using System.Collections;
 using System;
 using Tools.StageCreator;
-using App.Manager.Server;
 using Object = UnityEngine.Object;
 
 namespace App.Scene.Battle.Controller

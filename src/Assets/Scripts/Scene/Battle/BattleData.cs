@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using ALBELOR.Extensions;
+using App.Data.Cache;
 using App.Api.DomainModel;
 using App.Api.Stages;
 using App.Common;

@@ -72,11 +72,11 @@ namespace App.Scene.Download
                     {
                 	    if (MonsumCache.IsTutorialBattleCompleted)
                 	    {
-                	        LoadSceneAsync(SceneTypes.MainScene, LoadingView.LoadingTypes.Count, argument: new MainSceneArgument { ShowOshirasePopup = true, ShowContinousBonusPopup = true, ShowEventPagePopup = true});
+                	        LoadSceneAsync(SceneTypes.MainScene, LoadingView.LoadingTypes.Scene, argument: new MainSceneArgument { ShowOshirasePopup = true, ShowContinousBonusPopup = true, ShowEventPagePopup = true});
                 	    }
                 	    else //チュートリアル未完了の場合チュートリアルバトルに戻る
                 	    {
-                	        LoadSceneAsync(SceneTypes.BattleScene, LoadingView.LoadingTypes.Recommend, false, new BattleSceneArgument
+                	        LoadSceneAsync(SceneTypes.BattleScene, LoadingView.LoadingTypes.BattleStart, false, new BattleSceneArgument
                 	        {
                 	            StageKey = GameConfig.Cache.tutorial_stage_key,
                 	            DeckId = MonsumCache.CurrentDeck.id,
@@ -117,7 +117,7 @@ namespace App.Scene.Download
 
                                 LoadSceneAsync(
                                     SceneTypes.BattleScene,
-                                    LoadingView.LoadingTypes.Recommend,
+                                    LoadingView.LoadingTypes.BattleStart,
                                     false,
                                     new BattleSceneArgument
                                         {

@@ -1,11 +1,6 @@
 using App.Api;
 using App.Api.Users;
-using App.Api.Gems;
 using App.Api.Base;
-using App.Api.Dungeons;
-using App.Api.WorldDungeons;
-using App.Api.Gacha.Recovery;
-using App.Common.Scene;
 using App.Data.Cache;
 using App.Define;
 using App.Localize;
@@ -16,11 +11,8 @@ using App.View;
 using App.View.Common;
 using App.View.Gacha;
 using App.View.Home;
-using App.View.Purchase;
 using App.View.Setting;
 using App.View.Title;
-using App.View.WorldDungeon;
-using GrowthForce;
 using System;
 using UnityEngine;
 

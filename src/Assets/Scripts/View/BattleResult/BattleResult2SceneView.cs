@@ -214,7 +214,7 @@ namespace App.View.BattleResult
             SoundManager.Instance.PlaySe(SEType.S2000ExpUp);
 
             Action<object> onCompleted = v => OnCompleteExpAnimation(info);
-            iTweenWrapper.iTweenValueTo(gameObject, info.before_exp_current, info.exp_current, time, v => SetExp(info, (float)v), onComplete: onCompleted, easetype: iTween.EaseType.linear);
+            iTweenWrapper.iTweenValueTo(gameObject, info.before_exp_current, info.exp_current, time, v => SetExp(info, (float)v), onComplete: onCompleted, easeType: iTween.EaseType.linear);
         }
 
         private void OnCompleteExpAnimation(RankupInfo rankupInfo)

@@ -9,7 +9,6 @@ using App.Define;
 using App.Define.Resource;
 using App.Localize;
 using App.Manager;
-using App.Manager.CharacterManager;
 using App.View.Character.Common;
 using App.View.Giftship;
 

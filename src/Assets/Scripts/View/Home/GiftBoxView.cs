@@ -4,7 +4,6 @@ using System.Collections;
 using App.Api.DomainModel;
 using App.Common;
 using App.Data.Cache;
-using App.Define.Window.Button;
 using App.Define.Resource;
 using App.Localize;
 using App.Manager;

@@ -1,12 +1,9 @@
 using App.Common;
 using App.Data.Cache;
 using App.Define;
-using App.Define.Window.Button;
-using App.Define.GameOptions;
 using App.Define.Battle;
 using App.Define.Resource;
 using App.Localize;
-using App.Core;
 using App.Manager;
 using App.Util;
 using System;

@@ -37,9 +37,7 @@ using App.View.Quest;
 using App.View.Home;
 using App.View.Tutorial;
 using App.View.MedalExchange;
-using App.View.Synthesis;
 using App.View.Window;
-using ACL;
 
 namespace App.Scene.Common
 {
@@ -774,7 +772,7 @@ namespace App.Scene.Common
 					PopupManager.Instance.ShowContents(
 						title: missionInfo.name,
 						button: new PopupButtonInfo { TitleKey = LocalizationKey.btn_ok, OnClick = () => PopupManager.Instance.Close() },
-						anim: true,
+						animate: true,
 						contents: popup.gameObject
 					);
                     var param = new App.Api.Missions.OpenPostParam { mission_key = missionInfo.mission_key};
@@ -832,8 +830,7 @@ namespace App.Scene.Common
 					TitleKey = LocalizationKey.btn_ok,
 					OnClick = () => PopupManager.Instance.Close(onClose)
 				},
-				contents: giftshipPopup.gameObject,
-				contentsHeight: 10
+				contents: giftshipPopup.gameObject
 			);
 		}
 
@@ -1454,8 +1451,7 @@ namespace App.Scene.Common
 					TitleKey = LocalizationKey.btn_close, 
 					OnClick = () => PopupManager.Instance.Close(),
 				},
-				contents: popup.gameObject,
-				contentsHeight: 10
+				contents: popup.gameObject
 			);
 		}
 

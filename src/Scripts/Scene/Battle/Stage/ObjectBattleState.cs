@@ -2,7 +2,6 @@ using App.Common;
 using App.Define;
 using App.Scene.Battle.Combat;
 using App.Scene.Battle.Effect;
-using App.Scene.Battle.Skill.State;
 using App.Scene.Battle.Unit;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using UnityEngine;
 using App.Api.DomainModel;
 using App.View.Effect;
 using App.View.Character.Common;
-using Common.DataCache;
 using App.View.Common;
 using UniRx;
 using App.Api.Fireball;

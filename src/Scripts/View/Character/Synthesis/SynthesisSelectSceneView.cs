@@ -9,8 +9,6 @@ using App.Common;
 using App.Data.Cache;
 using App.Localize;
 using App.Scene.Common;
-using Common.DataCache;
-using DataCache;
 using App.Define;
 using App.View.Character.Common;
 using App.View.Common;

@@ -2,7 +2,6 @@ using System;
 using App.Api.StaticData;
 using App.Data.Cache;
 using UnityEngine;
-using Util;
 
 namespace App.Api.DomainModel
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using App.Api.EnumModel;
 using UnityEngine;
-using Util;
 
 namespace App.Api.DomainModel
 {

@@ -6,7 +6,6 @@ using App.Api.DomainModel;
 using App.Common;
 using App.Api;
 using App.Api.EnumModel;
-using App.Configure;
 using App.Manager;
 using App.Data.Cache;
 using App.Define;
@@ -14,11 +13,7 @@ using App.Define.Battle;
 using App.Scene.Battle.Effect;
 using App.Scene.Battle.Unit.Interfaces;
 using App.Scene.Battle.Combat;
-using App.Scene.Battle.Rule;
-using App.Table;
-using App.UI;
 using App.Util;
-using GameTemplate;
 
 namespace App.Scene.Battle.Unit
 {

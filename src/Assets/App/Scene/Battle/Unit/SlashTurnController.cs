@@ -5,12 +5,9 @@ using App.Common;
 using App.Manager;
 using App.Define;
 using App.Scene.Battle.Combat;
-using App.Scene.Battle.Rule;
 using App.Scene.Battle.Unit.Interfaces;
 using App.Scene.Battle.Effect;
-using App.Configure;
 using App.Util;
-using App.Scene.Battle.Level;
 
 namespace App.Scene.Battle.Unit
 {

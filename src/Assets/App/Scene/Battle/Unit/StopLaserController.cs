@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
-using App.Configure;
 using App.Define;
 using App.Manager;
 using System;
 using App.Define.Battle;
 using App.Scene.Battle.Unit;
-using App.Scene.Battle.Rule;
 using App.Data.Cache;
 using App.Api.DomainModel;
 using App.Api.EnumModel;

@@ -10,7 +10,6 @@ using App.Define;
 using App.Manager;
 using App.Scene.Battle.Unit;
 using App.Scene.Battle.Combat;
-using App.Uitility.Logger;
 using App.Api.EnumModel;
 using App.View.Common;
 using App.Define.Battle;

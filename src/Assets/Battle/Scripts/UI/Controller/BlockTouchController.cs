@@ -14,7 +14,7 @@ namespace App.Scene.Battle.UI
 		{
 			get
 			{
-				Collider2D activeCollider = (PhotonNetwork.inRoom) ? polygonCollider : boxCollider; 
+				Collider2D activeCollider = (PhotonNetwork.inRoom) ? (Collider2D)polygonCollider : boxCollider; 
 				return activeCollider;
 			}
 		}
@@ -23,7 +23,7 @@ namespace App.Scene.Battle.UI
 		{
 			get
 			{
-				Collider2D otherCollider = (PhotonNetwork.inRoom) ? boxCollider : polygonCollider; 
+				Collider2D otherCollider = (PhotonNetwork.inRoom) ? (Collider2D)boxCollider : polygonCollider; 
 				return otherCollider;
 			}
 		}

@@ -1,11 +1,9 @@
 using UnityEngine;
 using App.Scene.Battle.UI.Menu;
 using App.Common;
-using App.Scene.Battle.CameraBattle;
 using App.Api.EnumModel;
 using App.Manager;
 using App.Define;
-using App.Uitility.Logger;
 
 namespace App.Scene.Battle.UI.Button
 {

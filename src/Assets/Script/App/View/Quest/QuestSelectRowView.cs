@@ -140,7 +140,7 @@ namespace App.View.Quest
 				labelBoost.text = string.Join(" / " ,questState.quest_boost_infos.Select(x => x.QuestBoostType.GetDisplayString(x.increase_ratio)).ToArray());
 				var boostExpire = dataGetTime + questState.quest_boost_time_left;
 				boostCountDownTimer.StartCountDown(this, DateTimeUtil.CreateDateTime(boostExpire), _ => { },
-						onCompleted: () => {
+						completed: () => {
 							labelBoost.text = string.Empty;
 						}
 					);
@@ -186,7 +186,7 @@ namespace App.View.Quest
 					{
 						labelRemainTime.text = MonsumLocalization.Get(LocalizationKey.quest_open_time_prefix) + MonsumLocalization.GetCountDownStr(ticks);
 					},
-					onCompleted: () =>
+					completed: () =>
 					{
 						box.enabled = true;
 						this.SetGrayOut(false);
@@ -201,7 +201,7 @@ namespace App.View.Quest
 					{
 						labelRemainTime.text = MonsumLocalization.Get(LocalizationKey.quest_remain_time_prefix) + MonsumLocalization.GetCountDownStr(ticks);
 					},
-					onCompleted: () =>
+					completed: () =>
 					{
 						this.OnQuestEnd();
 					});

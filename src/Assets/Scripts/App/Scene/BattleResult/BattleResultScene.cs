@@ -1,7 +1,6 @@
 using System;
 using App.Api.Base;
 using App.Api.DomainModel;
-using App.Api.PostParams.Stages;
 using App.Api.Stages;
 using App.Data.Cache;
 using App.Define;
@@ -15,7 +14,6 @@ using App.View.Common;
 using static App.View.LoadingView;
 using App.View.Window;
 using App.View.Control;
-using App.Api.Define.Enum;
 
 namespace App.Scene.BattleResult
 {

@@ -2,13 +2,10 @@ using System;
 using System.Linq;
 using UnityEngine;
 using App.Api.Base;
-using App.Api.Helpers;
 using App.Data.Cache;
-using App.Define.Scene;
 using App.Api.Profiles.Vars;
 using App.Api.Fireball.Acardships;
 using App.Api.DomainModel;
-using App.Resources;
 using App.Define;
 using App.Manager;
 using App.View.Window;
@@ -86,7 +83,7 @@ namespace App.Scene.Common
 					}, new PopupButtonInfo () {
 						TitleKey = LocalizationKey.btn_cancel,
 						OnClick = () => { PopupManager.Instance.Close (); }
-					}, false, closeOnTouchGrayOut: true, contentsObj: vv.gameObject);
+					}, false, true, vv.gameObject);
 				};
 				v.OnLongPressCharacterIconAction = userCharacterInfo => {
 					if (userCharacterInfo == null) {
@@ -187,7 +184,7 @@ namespace App.Scene.Common
 							TitleKey = LocalizationKey.btn_yes,
 							OnClick = () => PopupManager.Instance.Close (() => { pushSynthesisConfirmSceneView (); }),
 						}
-					}, contentsObj: CharacterWarningPopupView.CreateInstance (new [] { userCharacterInfo }, CharacterWarningPopupView.PopupType.SynthesisBase).gameObject);
+					}, null, contents: CharacterWarningPopupView.CreateInstance (new [] { userCharacterInfo }, CharacterWarningPopupView.PopupType.SynthesisBase).gameObject);
 				} else {
 					pushSynthesisConfirmSceneView ();
 				}
@@ -462,7 +459,7 @@ namespace App.Scene.Common
 						                  },
 						                  new PopupButtonInfo() {
 												TitleKey = LocalizationKey.btn_no,
-												OnClick = () => PopupManager.Instance.Close(false, closedAction: () => {
+												OnClick = () => PopupManager.Instance.Close(false, onCloseComplete: () => {
 													PopupManager.Instance.Show(LocalizationKey.shop_popup_title_no_to,
 														(int)ageType == 0 ? LocalizationKey.shop_popup_message_no_to_child : LocalizationKey.shop_popup_message_no_to_adult,
 														new PopupButtonInfo() {
@@ -546,7 +543,7 @@ namespace App.Scene.Common
 		{
 			PopupManager.Instance.ShowConfirm (MonsumLocalization.Get (LocalizationKey.friend_request),
 				MonsumLocalization.GetWithFormat (LocalizationKey.popup_message_confirm_friend_request, name),
-				onTapYesBtn: new PopupButtonInfo () {
+				positiveButton: new PopupButtonInfo () {
 					ButtonBgType = PopupButtonBgType.BtnPositive,
 					TitleKey = LocalizationKey.btn_yes,
 					OnClick = () => PopupManager.Instance.Close (() => {
@@ -571,7 +568,7 @@ namespace App.Scene.Common
 						}, null, true, false, true);		
 					}),
 				}, 
-			                                   onTapNoBtn: new PopupButtonInfo () {
+			                                   negativeButton: new PopupButtonInfo () {
 					ButtonBgType = PopupButtonBgType.BtnNegative,
 					TitleKey = LocalizationKey.btn_no,
 					OnClick = () => PopupManager.Instance.Close (),
@@ -586,7 +583,7 @@ namespace App.Scene.Common
 		{
 			if (MonsumCache.DynamicData.header_info.max_stamina < calculatedCost) {
 				PopupManager.Instance.Show (LocalizationKey.dialog_not_enough_stamina, LocalizationKey.dialog_not_enough_stamina_long, 
-					onTapYesBtn: new PopupButtonInfo () {
+					button: new PopupButtonInfo () {
 						TitleKey = LocalizationKey.btn_ok,
 						OnClick = () => PopupManager.Instance.Close (),
 					}
@@ -629,7 +626,7 @@ namespace App.Scene.Common
 					MonsumCache.ResetCanDailyAction("EventPageOpen");
 				}
 			};
-			PopupManager.Instance.ShowWeb(LocalizationKey.btn_event_info, url, onWebViewCallAction: m.WebViewCallReceiver, onClose: onClose, closeOnTouchGrayOut: true, onClickCheckBoxAction: !enableCheckBox ? null : onClickCheckBoxAction);
+			PopupManager.Instance.ShowWeb(LocalizationKey.btn_event_info, url, jsCallback: m.WebViewCallReceiver, onClose: onClose, onClickOpenControl: !enableCheckBox ? null : onClickCheckBoxAction);
 		}
 	}
 }

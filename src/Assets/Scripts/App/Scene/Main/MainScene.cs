@@ -632,7 +632,7 @@ namespace App.Scene.Main
                                 ViewCacheController.Instance.InitCharacterScrollView(false, () =>
                                 {
                                     LoadingView.Instance.LoadingType = LoadingTypes.None;
-                                    FadeOut(completion: () =>
+                                    FadeOut(onComplete: () =>
                                     {
                                         ShowGachaAnimationView(
                                             homeInfo.gachapage.gacha_base_infos.First(
@@ -1278,7 +1278,7 @@ namespace App.Scene.Main
                                         PopToSceneView(SceneViewTypes.HomeSceneView, true);
                                     });
                                 };
-                                FadeOut(completion: action);
+                                FadeOut(onComplete: action);
                             });
                         }
                         else

@@ -1,8 +1,5 @@
 using App.Api.DomainModel;
 using App.Api.EnumModel;
-using App.UI.Scene.Battle.SceneRelated;
-using App.Scene.Battle.Gimmick;
-using App.Scene.Battle.Unit.Factory;
 using App.Define.Battle;
 
 namespace App.Scene.Battle.Unit

@@ -1,13 +1,10 @@
 using UnityEngine;
 using System;
-using MonsterSummonerRenewal.Util;
 using App;
 using App.Data;
 using App.Scene.Battle;
 using App.Common;
 using App.Manager;
-using App.Scene.Add;
-using App.Scene.Menu;
 using App.Scene.Title;
 
 namespace App.View.Battle

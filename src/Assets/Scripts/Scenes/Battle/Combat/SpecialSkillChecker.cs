@@ -5,10 +5,8 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-using App.Api.Model;
 using App.Api.DomainModel;
 using App.Api.EnumModel;
-using App.Api.Settings;
 using App.Common;
 using App.Define;
 using App.Define.Battle;

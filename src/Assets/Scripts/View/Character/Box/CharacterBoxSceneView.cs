@@ -1,22 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Monsum.UI;
 using UnityEngine;
 using App.Localize;
 using App.Scene.Common;
 using App.View.Character.Common;
 using App.View.Common;
 using App.Api.DomainModel;
-using Monsum.Linq;
-using App.Api.ApiModel;
-using Monsum.Data.Cache;
-using App.Api.DomainRepository;
-using Monsum.App.Api.DataRepository;
-using Monsum.App.Api;
 using App.Data.Cache;
-using App.Define.GameProgress;
-using App.Api.DataRepository;
 
 namespace App.View.Character.Box
 {

@@ -3,7 +3,6 @@ using App.Api.DomainModel;
 using App.Define.Resource;
 using App.Localize;
 using App.View.Common;
-using Monsum.Extensions.NGUI;
 using UnityEngine;
 using App.Api.DomainModelDecorator;
 

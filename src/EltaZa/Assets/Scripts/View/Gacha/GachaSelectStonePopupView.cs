@@ -6,7 +6,6 @@ using App.Define.Resource;
 using App.Localize;
 using App.Manager;
 using App.Scene.Common;
-using App.Scene.Gacha;
 using App.View.Common;
 using App.View.Window;
 using UniRx;

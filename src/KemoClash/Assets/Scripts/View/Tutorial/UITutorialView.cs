@@ -7,7 +7,6 @@ using App.Define;
 using App.Localize;
 using App.Manager;
 using App.View.Character.Common;
-using App.View.ItemBoxOpen;
 using App.View.Mission;
 using App.View.Window;
 using UniRx;

@@ -1,5 +1,3 @@
-using System;
-using App.Common;
 using UnityEngine;
 
 namespace App.View.Window
@@ -24,14 +22,6 @@ namespace App.View.Window
 			tween.method = UITweener.Method.EaseOut;
 			tween.enabled = false;
 			return tween;
-		}
-
-		/// <summary>
-		/// 開く(reverse=false)・閉じる(reverse=true)アニメーションを再生し、終わったらonCompleteを呼ぶ
-		/// </summary>
-		internal static void Play(this UITweener tween, bool reverse, Action onComplete)
-		{
-			iTweenWrapper.Play(tween, reverse, onComplete);
 		}
 	}
 }

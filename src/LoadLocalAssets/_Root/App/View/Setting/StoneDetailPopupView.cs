@@ -2,12 +2,10 @@ using System;
 using UnityEngine;
 using App.Localize;
 using App.Manager;
-using App.Window;
 using App.Data.Cache;
 using App.Define;
 using App.View.Window;
 using App.Api.DomainModel;
-using App.Utility;
 
 namespace App.View.Setting
 {

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using App.View.Common;
 using App.Localize;
-using App.Utility;
 using App.Manager;
 using App.Define;
 using UniRx;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using App.Instructions;
 using UniRx;
 using UnityEngine;
 

@@ -3,16 +3,12 @@ using System.Linq;
 using App.Api.DomainModel;
 using App.Api.EnumModel;
 using App.Common;
-using App.Common.Extension;
 using App.Define;
 using App.Define.Resource;
-using App.Extension;
 using App.Localize;
 using App.Manager;
 using App.Scene.Common;
 using App.View.Common;
-using App.View.Common.Extension;
-using CommonModel;
 using UniRx;
 using UnityEngine;
 

@@ -4,16 +4,11 @@ using App.Api.EnumModel;
 using App.Api.DomainModel;
 using App.Data.Cache;
 using App.Define;
-using App.Define.Persistence;
-using App.Define.Setting;
-using App.Scene.Battle.Rule;
 using App.Scene.Battle.Combat;
 using App.Scene.Battle.Unit.Interfaces;
 using App.Scene.Battle.Unit;
-using App.Scene.Battle.Level;
 using App.Scene.Battle.Stage;
 using App.Util;
-using App.Configure;
 using App.Define.Battle;
 
 namespace App.Scene.Battle.Unit

@@ -1,7 +1,6 @@
 using App.Api.DomainModel;
 using App.Common;
 using App.Define.Battle;
-using App.Manager.Master;
 using UnityEngine;
 
 namespace App.Scene.Battle.Unit

@@ -3,7 +3,6 @@ using System.Reflection;
 using UnityEngine;
 using App.Common;
 using App.Manager;
-using App.Scene.Battle.UnAssets.Scripts;
 using App.View.Common;
 using App.Localize;
 

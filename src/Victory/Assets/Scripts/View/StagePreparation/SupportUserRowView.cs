@@ -1,7 +1,5 @@
 using App.Api.DomainModel;
-using App.Attribute;
 using App.Common;
-using App.Common.Attribute;
 using App.Define;
 using App.Localize;
 using App.Manager;

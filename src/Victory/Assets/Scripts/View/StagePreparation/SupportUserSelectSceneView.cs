@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using App.Api.DomainModel;
-using App.Attribute;
 using App.Define;
 using App.Localize;
 using App.View.Common;

@@ -1,12 +1,10 @@
 using App.Localize;
 using UnityEngine;
-using App.Attribute;
 using App.Common;
 using App.Define;
 using App.Manager;
 using App.Util;
 using App.View.Common;
-using App.View.GeneralSettings;
 using UniRx;
 using App.View.Window;
 

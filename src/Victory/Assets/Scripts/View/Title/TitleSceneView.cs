@@ -1,5 +1,5 @@
 using System.Linq;
-using App.Attribute;
+using App.View.Window;
 using App.Common;
 using App.Define;
 using App.Localize;

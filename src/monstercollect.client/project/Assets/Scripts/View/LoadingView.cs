@@ -1,10 +1,6 @@
 using App.Define;
-using App.Define.API;
 using App.Define.Resource;
-using App.Exception;
-using App.View.Api;
 using App.View.Common;
-using App.View.Widgets.Windows;
 using App.Api.DomainModelDecorator;
 using App.Data.Cache;
 using System;

@@ -28,8 +28,8 @@ namespace App.View.Gacha
 			Manager.PopupManager.Instance.ShowContents(
 				gachaBaseInfo.name,
 				new Window.PopupButtonInfo { ButtonBgType = Window.PopupButtonBgType.BtnClose, TitleKey = Localize.LocalizationKey.btn_close, OnClick = () => Manager.PopupManager.Instance.Close() },
-				contentsGO: viewGO,
-				onStartFadeInComplete: () =>
+				contents: viewGO,
+				onOpenComplete: () =>
 				{
 					if (onOpenComplete != null)
 					{

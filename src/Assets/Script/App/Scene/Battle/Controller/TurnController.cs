@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Linq;
 using System.Collections.Generic;
-using App.Api.models;
 using App.Manager;
 using App.Define.Battle;
 using App.Api.EnumModel;

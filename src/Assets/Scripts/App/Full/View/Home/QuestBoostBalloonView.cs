@@ -183,9 +183,9 @@ namespace App.View.Home
                     {
                         transform.localScale = (Vector3)x;
                     },
-                iTween.LoopType.none,
-                iTween.EaseType.linear,
-                OnComplete:onUpdate);
+                loopType: iTween.LoopType.none,
+                easeType: iTween.EaseType.linear,
+                onComplete:onUpdate);
         }
 
         public void Hide()

@@ -3,8 +3,6 @@ using App.Api.DomainModel;
 using App.Api.DomainModelDecorator;
 using App.Api.EnumModel;
 using App.Define.Character;
-using App.Define.Player;
-using App.Model.Character;
 using App.Util;
 using App.View.Character.Common;
 using UniRx;

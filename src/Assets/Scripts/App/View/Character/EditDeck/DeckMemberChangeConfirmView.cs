@@ -2,7 +2,6 @@ using UnityEngine;
 using App.Api.DomainModel;
 using System;
 using App.Define.Resource;
-using App.Form;
 using App.Util;
 
 namespace App.View.Character.EditDeck

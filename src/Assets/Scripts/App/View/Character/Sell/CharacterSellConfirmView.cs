@@ -4,14 +4,12 @@ using UnityEngine;
 using App.Api;
 using App.Api.DomainModel;
 using App.Api.Fireball;
-using App.Api.Trade;
 using App.Define;
 using App.Define.Resource;
 using App.Localize;
 using App.Manager;
 using App.View.Character.Common;
 using App.View.Common;
-using App.View.Miscs.NoticesWindow;
 using App.View.Window;
 using App.Scene.Common;
 

@@ -11,7 +11,6 @@ using App.Define;
 using App.Localize;
 using App.View.Character.Common;
 using App.View.Common;
-using App.View.Miscs.NoticesWindow;
 using App.Manager;
 using App.Scene.Common;
 using App.View.Window;
@@ -226,7 +225,7 @@ namespace App.View.Character.Sell
                             () =>  PopupManager.Instance.Close(ShowConfirmPopup)
                     }
                 },
-                contentsObject: contentsObject
+                null, contents: contentsObject
                 );
         }
 
@@ -257,7 +256,7 @@ namespace App.View.Character.Sell
                             })
                     }
                 },
-                contentsObject: contentsObject
+                null, contents: contentsObject
                 );
         }
 

@@ -12,7 +12,6 @@ using App.Api.DomainModelDecorator;
 using App.Data.Cache;
 using App.View.Window;
 using App.Scene.Common;
-using ALBELOR.Core.Extensions;
 
 namespace App.View.Shop
 {

@@ -122,7 +122,7 @@ namespace App.View.Mission {
         }
 
         private void OnEnable () {
-            this.GetComponent<UIButton> ().OnClickAsObservable (delay: 0.05)
+            this.GetComponent<UIButton> ().OnClickAsObservable (delaySec: 0.05)
                 .TakeUntilDisable (this)
                 .Subscribe (_ => {
                     if (OnMissionOpen != null) {
@@ -131,7 +131,7 @@ namespace App.View.Mission {
                     }
                 }).AddTo (this);
 
-            this.GetChildComponent<UIButton> (Controls.BtnRecieve).OnClickAsObservable (delay: 0.05)
+            this.GetChildComponent<UIButton> (Controls.BtnRecieve).OnClickAsObservable (delaySec: 0.05)
                 .TakeUntilDisable (this)
                 .Subscribe (_ => {
                     OnClickRecieve ();

@@ -4,7 +4,6 @@ using UnityEngine;
 using App.Define.Resource;
 using App.Api.DomainModel;
 using App.Api.EnumModel;
-using App.View.Component;
 using App.View.Common;
 using UniRx;
 using App.Common;
@@ -158,22 +157,22 @@ namespace App.View.Mission {
         public override void OnEnableChanged (bool enable) {
             if (enable) {
                 RepositionTables ();
-                this.GetChildComponent<UIButton> (Controls.BtnFront).OnClickAsObservable (delay: 0.05)
+                this.GetChildComponent<UIButton> (Controls.BtnFront).OnClickAsObservable (delaySec: 0.05)
                     .TakeUntilDisable (this)
                     .Subscribe (_ => {
                         DisplayReceived = !DisplayReceived;
                     }).AddTo (this);
-                this.GetChildComponent<UIButton> (Controls.BtnNormal).OnClickAsObservable (delay: 0.05)
+                this.GetChildComponent<UIButton> (Controls.BtnNormal).OnClickAsObservable (delaySec: 0.05)
                     .TakeUntilDisable (this)
                     .Subscribe (_ => {
                         ActiveTab = MissionType.normal_mission;
                     }).AddTo (this);
-                this.GetChildComponent<UIButton> (Controls.BtnLimited).OnClickAsObservable (delay: 0.05)
+                this.GetChildComponent<UIButton> (Controls.BtnLimited).OnClickAsObservable (delaySec: 0.05)
                     .TakeUntilDisable (this)
                     .Subscribe (_ => {
                         ActiveTab = MissionType.time_limited_mission;
                     }).AddTo (this);
-                this.GetChildComponent<UIButton> (Controls.BtnRecieveAll).OnClickAsObservable (delay: 0.05)
+                this.GetChildComponent<UIButton> (Controls.BtnRecieveAll).OnClickAsObservable (delaySec: 0.05)
                     .TakeUntilDisable (this)
                     .Subscribe (_ => {
                         OnClickRecieveAll (this.ActiveTab);

@@ -7,7 +7,6 @@ using UniRx;
 using UniRx.Triggers;
 
 using App.Api.DomainModel;
-using App.Define.Skill;
 using App.Localize;
 using App.View.Character.Box;
 using App.Define.Resource;

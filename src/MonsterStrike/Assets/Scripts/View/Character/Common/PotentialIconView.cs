@@ -161,7 +161,7 @@ namespace App.View.Character.Common
 						if (!this.isAnimate) return;
 						this.transform.localScale = Vector3.zero;
 						this.Open (animate: false);
-						iTweenWrapper.Play (this.GetComponent <TweenScale>());
+						iTweenWrapper.Play (this.GetComponent <TweenScale>(), false);
 						this.isAnimate = false;
 					}).AddTo (this);
             }

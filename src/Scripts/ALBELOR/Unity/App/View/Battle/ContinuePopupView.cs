@@ -160,16 +160,11 @@ namespace App.View.Battle
                     OnClick      = () =>
                     {
                         App.Manager.PopupManager.Instance.Close(
-                            isCloseAll: false,
                             closeType: global::App.Manager.PopupManager.CloseType.LIFO,
-                            onFinish: () => MasterController.Instance.battleUIController.ShowContinue());
+                            onCloseComplete: () => MasterController.Instance.battleUIController.ShowContinue());
                     },
                 },
-                useControlButtons: true,
-                messageObj: gameObject,
-                messageChildId: 0,
-                settingPopupWindow: null,
-                onCloseFinish: null
+                contents: gameObject
             );
         }
 
@@ -202,7 +197,7 @@ namespace App.View.Battle
                 btnFreeStone.OnClickAsObservableWithJustOnceCommonChain(this)
                     .Subscribe(_ =>
                     {
-                        global::App.Manager.PopupManager.Instance.Close(isCloseAll: false, closeType: global::App.Manager.PopupManager.CloseType.LIFO, onFinish: () =>
+                        global::App.Manager.PopupManager.Instance.Close(closeType: global::App.Manager.PopupManager.CloseType.LIFO, onCloseComplete: () =>
                         {
                             // ここで確認ポップアップを生成する
                             ShowSubmitConfirmPopup(App.Api.DomainModel.GameConfig.Cache.FreeStone);
@@ -227,7 +222,7 @@ namespace App.View.Battle
                 btnChargeStone.OnClickAsObservableWithJustOnceCommonChain(this)
                     .Subscribe(_ =>
                     {
-                        global::App.Manager.PopupManager.Instance.Close(isCloseAll: false, closeType: global::App.Manager.PopupManager.CloseType.LIFO, onFinish: () =>
+                        global::App.Manager.PopupManager.Instance.Close(closeType: global::App.Manager.PopupManager.CloseType.LIFO, onCloseComplete: () =>
                         {
                             // ここで確認ポップアップを生成する
                             ShowSubmitConfirmPopup(App.Api.DomainModel.GameConfig.Cache.ChargeStone);
@@ -245,22 +240,18 @@ namespace App.View.Battle
             global::App.Manager.PopupManager.Instance.ShowConfirm(
                 title: GetConfirmPopupTitle(),
                 message: GetConfirmPopupMessage(itemInfo),
-                okText: new global::App.View.Window.PopupButtonInfo()
+                positiveButton: new global::App.View.Window.PopupButtonInfo()
                 {
                     ButtonBgType = global::App.View.Window.PopupButtonBgType.BtnPositive,
                     TitleKey     = LocalizationKey.ui_battle_popup_title_continue,
                     OnClick      = () => global::App.Manager.PopupManager.Instance.Close(() => onClickBtnSubmit(itemInfo, () => ShowSubmitConfirmPopup(itemInfo)))  // 実行ボタンを押したら親に処理を渡す。失敗したら、もう一度確認ポップアップを出す
                 },
-                cancelText: new global::App.View.Window.PopupButtonInfo()
+                negativeButton: new global::App.View.Window.PopupButtonInfo()
                 {
                     ButtonBgType = global::App.View.Window.PopupButtonBgType.BtnClose,
                     TitleKey     = LocalizationKey.btn_cancel,
-                    OnClick      = () => global::App.Manager.PopupManager.Instance.Close(isCloseAll: false, closeType: global::App.Manager.PopupManager.CloseType.LIFO, onFinish: MasterController.Instance.battleUIController.ShowContinue)
-                },
-                isClosePrev: false,
-                useControlButtons: true,
-                heightAdjust: 0,
-                centering: true
+                    OnClick      = () => global::App.Manager.PopupManager.Instance.Close(closeType: global::App.Manager.PopupManager.CloseType.LIFO, onCloseComplete: MasterController.Instance.battleUIController.ShowContinue)
+                }
                 );
         }
 

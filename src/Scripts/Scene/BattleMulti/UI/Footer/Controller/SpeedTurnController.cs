@@ -1,6 +1,5 @@
 namespace App.Scene.Battle.UI.Footer
 {
-	using App.Scene.Battle.Context;
 	using System.Collections;
 	using UnityEngine;
 	using App.Common;

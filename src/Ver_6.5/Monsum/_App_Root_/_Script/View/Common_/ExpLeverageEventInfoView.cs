@@ -8,7 +8,6 @@ using App.Common;
 using App.Data.Cache;
 using App.Define.Resource;
 using App.Localize;
-using App.UI;
 
 namespace App.View.Common
 {

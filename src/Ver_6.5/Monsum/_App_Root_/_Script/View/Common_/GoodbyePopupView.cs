@@ -61,7 +61,7 @@ namespace App.View.Common
                             Application.OpenURL("http://www.game.example/important/close.html");
                         },
                 }
-            }, null, false, true, gameObject, LocalizationKey.empty);
+            }, null, false, true, gameObject);
 		}
 
 		/// <summary>

@@ -1,7 +1,6 @@
 using App.Common;
 using App.Define;
 using App.Define.Resource;
-using App.Define.Master;
 using App.Manager;
 using App.Scene.Battle.Unit;
 using App.Scene.Battle.UI;

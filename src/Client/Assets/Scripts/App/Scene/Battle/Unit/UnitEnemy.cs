@@ -8,7 +8,6 @@ using App.Manager;
 using App.Scene.Battle.Stage;
 using App.Scene.Battle.UI;
 using App.Util;
-using Nightingale.ACLEx;
 using System;
 using System.Collections;
 using System.Collections.Generic;

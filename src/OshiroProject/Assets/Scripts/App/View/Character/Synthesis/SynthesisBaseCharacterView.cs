@@ -305,7 +305,7 @@ namespace App.View.Character.Synthesis
                               var stepExpEnd = Math.Min(nextLevelExp, expEnd);
                               var totalExp = nextLevelExp - beginExp;
                               var easeTime = GaugeBarTime / totalExp * (stepExpEnd - BaseUserCharacterInfoCopy.exp);
-                              gameObject.iTweenValueTo(BaseUserCharacterInfoCopy.exp,
+                              iTweenWrapper.iTweenValueTo(gameObject, BaseUserCharacterInfoCopy.exp,
                                                        stepExpEnd,
                                                        easeTime,
                                                        v =>

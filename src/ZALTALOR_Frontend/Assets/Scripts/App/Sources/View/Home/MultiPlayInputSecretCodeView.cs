@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
-using Monsum.Mobile;
 
 using MonsumConsts = App.Consts.Constants;
 using App.Define.Resource;

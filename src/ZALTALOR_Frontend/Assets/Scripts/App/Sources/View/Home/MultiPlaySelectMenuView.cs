@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UniRx;
-using Monsum.Mobile;
 
 using MonsumConsts = App.Consts.Constants;
 using App.Define.Resource;

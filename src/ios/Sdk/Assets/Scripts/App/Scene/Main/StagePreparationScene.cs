@@ -551,7 +551,7 @@ namespace App.Scene.Main
 		public void LoadBattleScene(string stageKey, int deckId, string supportCode)
 		{
 			UrlSchemeManager.Instance.Disable = true;
-			this.LoadSceneAsync(SceneTypes.BattleScene, LoadingView.LoadingTypes.Battle, false, new BattleSceneArgument
+			this.LoadSceneAsync(SceneTypes.BattleScene, LoadingView.LoadingTypes.BattleStart, false, new BattleSceneArgument
 			{
 				StageKey = stageKey,
 				DeckId = deckId,
@@ -566,7 +566,7 @@ namespace App.Scene.Main
 
 			if (MultiPlayController.Instance.IsHost == true)
 			{
-				this.LoadSceneAsync(SceneTypes.BattleScene, LoadingView.LoadingTypes.Battle, false, new BattleSceneArgument
+				this.LoadSceneAsync(SceneTypes.BattleScene, LoadingView.LoadingTypes.BattleStart, false, new BattleSceneArgument
 				{
 					StageKey = stageKey,
 					MultiPlayUserInfos = MultiPlayController.Instance.BattlePlayerInfos.Select(x => new MultiPlayUserInfo
@@ -593,7 +593,7 @@ namespace App.Scene.Main
 					return;
 				}
 
-				this.LoadSceneAsync(SceneTypes.BattleScene, LoadingView.LoadingTypes.Battle, false, new BattleSceneArgument
+				this.LoadSceneAsync(SceneTypes.BattleScene, LoadingView.LoadingTypes.BattleStart, false, new BattleSceneArgument
 				{
 					StageKey = stageKey
 				});

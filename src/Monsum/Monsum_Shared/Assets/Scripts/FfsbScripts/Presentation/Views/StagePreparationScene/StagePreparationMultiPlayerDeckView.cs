@@ -1,12 +1,8 @@
 using System;
-using App.Utility;
 using System.Linq;
-using App.Data.Holder;
 using App.Data.Master;
 using App.Define;
 using App.Localize;
-using App.Utility.Extension;
-using App.View.Skill.Common;
 using UnityEngine;
 using App.Common;
 using App.Api.DomainModel;

@@ -1,11 +1,8 @@
-using App.Utility;
 using System;
 using App.View.Control;
 using App.Scene.Battle.UI;
 using App.Localize;
-using App.Utility.Extension;
 using UnityEngine;
-using App.Data.Holder;
 using App.Data.Cache;
 using App.Common;
 using App.Manager;

@@ -1,7 +1,5 @@
 using App.Api.DomainModel;
-using App.Utility;
 using System;
-using App.Utility.Extension;
 using UnityEngine;
 using App.Localize;
 using App.View.Control;

@@ -1,11 +1,7 @@
 using App.Manager;
-using App.Common.DesignPattern;
 using App.Data;
-using App.Data.Container;
 
 using UnityEngine;
-using App.Scene.Battle.StateMachine.State;
-using App.Scene.Battle.State;
 using App.Api.EnumModel;
 
 namespace App.Scene.Battle.Unit

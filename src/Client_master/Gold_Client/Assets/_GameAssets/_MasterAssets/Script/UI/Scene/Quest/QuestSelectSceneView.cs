@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UniRx;
-using Extensions;
 using App.Common;
 using App.Api.DomainModel;
 using App.Api.EnumModel;

@@ -96,7 +96,7 @@ namespace App.View.Quest
 
                 if (QuestState != null)
                 {
-                    var labelCost = GetChildComponent<UILabel>(Controls.LabelStamina);
+                    var labelCost = this.GetChildComponent<UILabel>(Controls.LabelStamina);
                     labelCost.text = QuestState.GetCalculatedCostStringWithLabel(value.cost);
                 }
 
@@ -108,15 +108,15 @@ namespace App.View.Quest
                         UISprite submission;
                         if (i == 0)
                         {
-                            submission = GetChildComponent<UISprite>(Controls.MissionStar1);
+                            submission = this.GetChildComponent<UISprite>(Controls.MissionStar1);
                         }
                         else if (i == 1)
                         {
-                            submission = GetChildComponent<UISprite>(Controls.MissionStar2);
+                            submission = this.GetChildComponent<UISprite>(Controls.MissionStar2);
                         }
                         else
                         {
-                            submission = GetChildComponent<UISprite>(Controls.MissionStar3);
+                            submission = this.GetChildComponent<UISprite>(Controls.MissionStar3);
                         }
 
                         submission.spriteName = (!x.acheive_flag) ? ("millionstar_off") : ("millionstar_on");
@@ -182,7 +182,7 @@ namespace App.View.Quest
 
             if(StageState != null)
             {
-                var labelCost = GetChildComponent<UILabel>(Controls.LabelStamina);
+                var labelCost = this.GetChildComponent<UILabel>(Controls.LabelStamina);
                 labelCost.text = QuestState.GetCalculatedCostStringWithLabel(StageState.cost);
             }
 
@@ -196,7 +196,7 @@ namespace App.View.Quest
                 App.Util.DateTimeUtil.CreateDateTime(leftTime),
                 ticks => { },
                 () => {
-                    var labelCost = GetChildComponent<UILabel>(Controls.LabelStamina);
+                    var labelCost = this.GetChildComponent<UILabel>(Controls.LabelStamina);
                     labelCost.text = QuestState.GetDefaultCostStringWithLabel(StageState.cost);
                 });
         }

@@ -1,0 +1,106 @@
+// Stands in for the host's part of Unity: loads the first scene, runs frames and feeds input from typed commands.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Player
+{
+	public static int Main(string[] args)
+	{
+		Start(args.Length > 0 ? args[0] : "TitleScene");
+		string line;
+		while ((line = Console.ReadLine()) != null && !Engine.QuitRequested)
+		{
+			if (!Run(line, Console.Out)) break;
+		}
+		Engine.Quit();
+		return 0;
+	}
+
+	public static void Start(string scene)
+	{
+		SceneManager.LoadScene(scene);
+		Engine.RunFrame();
+	}
+
+	// Runs one command; false on `quit`.
+	public static bool Run(string line, TextWriter output)
+	{
+		var words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0) return true;
+		switch (words[0])
+		{
+			case "frames": Engine.RunFrames(int.Parse(words[1])); break;
+			case "tap": Tap(line.Trim().Substring(4).Trim()); break;
+			case "drag": Drag(new Vector2(float.Parse(words[1]), float.Parse(words[2])), new Vector2(float.Parse(words[3]), float.Parse(words[4]))); break;
+			case "screen": output.Write(Screen()); break;
+			case "quit": return false;
+			default: output.WriteLine("unknown command: " + words[0]); break;
+		}
+		return true;
+	}
+
+	public static void Tap(string path)
+	{
+		var go = GameObject.Find(path);
+		if (go == null || !go.activeInHierarchy || Array.Exists(go.GetComponents<Collider>(), c => !c.enabled))
+		{
+			Debug.Log("tap: nothing to tap at " + path);
+			return;
+		}
+		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	}
+
+	// A finger goes down at `from`, moves over ten frames and lifts at `to`.
+	public static void Drag(Vector2 from, Vector2 to)
+	{
+		const int steps = 10;
+		for (int i = 0; i <= steps + 1; i++)
+		{
+			var position = Vector2.Lerp(from, to, Mathf.Clamp01(i / (float)steps));
+			var phase = i == 0 ? TouchPhase.Began : i > steps ? TouchPhase.Ended : TouchPhase.Moved;
+			Input.SetTouches(new Touch { fingerId = 0, position = position, phase = phase, deltaPosition = i == 0 ? Vector2.zero : (to - from) / steps });
+			Input.mousePosition = position;
+			Input.SetMouseButton(0, phase != TouchPhase.Ended);
+			Engine.RunFrame();
+		}
+		Input.SetTouches();
+		Input.SetMouseButton(0, false);
+	}
+
+	// The active objects under each root, by path, with label texts, sprite names and button states.
+	public static string Screen()
+	{
+		var text = new StringBuilder();
+		var roots = new List<Transform>();
+		foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>())
+		{
+			if (t.parent == null) roots.Add(t);
+		}
+		foreach (var root in roots) Write(root, root.name, text);
+		return text.ToString();
+	}
+
+	static void Write(Transform t, string path, StringBuilder text)
+	{
+		if (!t.gameObject.activeInHierarchy) return;
+		text.Append(path);
+		foreach (var c in t.gameObject.GetComponents<Component>())
+		{
+			if (c is UILabel) text.Append(" [label \"").Append(((UILabel)c).text).Append("\"]");
+			else if (c is UISprite) text.Append(" [sprite ").Append(((UISprite)c).spriteName).Append("]");
+			else if (c is UIButton) text.Append(((UIButton)c).isEnabled ? " [button]" : " [button disabled]");
+		}
+		text.AppendLine();
+		for (int i = 0; i < t.childCount; i++)
+		{
+			var child = t.GetChild(i);
+			Write(child, path + "/" + child.name, text);
+		}
+	}
+}
