@@ -74,16 +74,26 @@ namespace Monsum.GameServer
 
         // ---- users ----
 
+        /// <summary>Registers a new user made from the seed's template, as the registration API does.</summary>
+        public UserState CreateUser(string clientCode, string name = null)
+        {
+            lock (this.gate)
+            {
+                var user = this.Seed.user.Clone();
+                user.uid = Guid.NewGuid().ToString("N");
+                user.client_code = clientCode ?? "";
+                user.name = string.IsNullOrEmpty(name) ? user.name : name;
+                user.search_number = 200000001 + this.Users.Count;
+                this.Users.RemoveAll(x => x.client_code == user.client_code && user.client_code != "");
+                this.Users.Add(user);
+                this.User = user;
+                return user;
+            }
+        }
+
         JObject Registration(Request r)
         {
-            var user = this.Seed.user.Clone();
-            user.uid = Guid.NewGuid().ToString("N");
-            user.client_code = (string)r.Body["client_code"] ?? "";
-            user.name = string.IsNullOrEmpty((string)r.Body["input_name"]) ? user.name : (string)r.Body["input_name"];
-            user.search_number = 200000001 + this.Users.Count;
-            this.Users.RemoveAll(x => x.client_code == user.client_code && user.client_code != "");
-            this.Users.Add(user);
-            this.User = user;
+            var user = this.CreateUser((string)r.Body["client_code"], (string)r.Body["input_name"]);
             return Obj("user", Obj("client_code", user.client_code, "search_number", user.search_number), "uid", user.uid);
         }
 
@@ -93,7 +103,8 @@ namespace Monsum.GameServer
             var user = this.Users.FirstOrDefault(x => !string.IsNullOrEmpty(code) && x.client_code == code);
             if (user == null)
             {
-                return Obj("uid", "", "search_number", 0, "tutorial_battle_complete_flag", false);
+                // A new user: the client keeps this flag through registration, so it is the template's.
+                return Obj("uid", "", "search_number", 0, "tutorial_battle_complete_flag", this.Seed.user.tutorial_battle_complete);
             }
             this.User = user;
             return Obj("uid", user.uid, "search_number", user.search_number, "tutorial_battle_complete_flag", user.tutorial_battle_complete);

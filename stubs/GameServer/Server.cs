@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -69,12 +70,28 @@ namespace Monsum.GameServer
             this.MapRoutes();
         }
 
-        /// <summary>Loads the seed (default: seed.json beside the program) and starts listening on 127.0.0.1:<paramref name="port"/>.</summary>
+        /// <summary>
+        /// Loads the seed (default: seed.json beside the program, else stubs/GameServer/seed.json from the working folder or src/)
+        /// and starts listening on 127.0.0.1:<paramref name="port"/> (0: a free port, see <see cref="Port"/>).
+        /// </summary>
         public static GameServer Start(int port, string seedPath = null)
         {
+            var assembly = Assembly.GetExecutingAssembly();
+            seedPath = seedPath ?? new[]
+            {
+                Path.GetDirectoryName(new Uri(assembly.CodeBase).LocalPath), Path.GetDirectoryName(assembly.Location),
+                AppDomain.CurrentDomain.BaseDirectory, "stubs/GameServer", "../stubs/GameServer",
+            }.Select(x => Path.Combine(x, "seed.json")).FirstOrDefault(File.Exists);
             if (seedPath == null)
             {
-                seedPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "seed.json");
+                throw new FileNotFoundException("No seed.json found; pass its path.");
+            }
+            if (port == 0)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
             }
             var server = new GameServer(port, Seed.Load(seedPath));
             server.listener.Prefixes.Add("http://127.0.0.1:" + port + "/");

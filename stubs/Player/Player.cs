@@ -22,6 +22,7 @@ public static class Player
 
 	public static void Start(string scene)
 	{
+		System.Reflection.Assembly.Load("Assembly-CSharp");
 		SceneManager.LoadScene(scene);
 		Engine.RunFrame();
 	}

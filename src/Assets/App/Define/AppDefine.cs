@@ -12,7 +12,7 @@ namespace App.Define
         public static string ApiUrlPrefix = "http://localhost:3000";
 
         /// <summary>アセットバンドルのURL.</summary>
-        public static string AssetBundleUrlPrefix = "https://assets-dev.example/1.0.0";
+        public static string AssetBundleUrlPrefix = "http://localhost:3000";
 
         /// <summary>スタブデータを使うかどうか.</summary>
         public static bool UseStub = false;

@@ -2,12 +2,9 @@ using UnityEngine;
 
 namespace App.Util
 {
-	public class MonsumUIUtils
+	public static class MonsumUIUtils
 	{
-		public MonsumUIUtils ()
-		{
-		}
-	    public static Vector3 GetLocalPosRelativeParent(Transform target, Transform relativeTarget)
+	    public static Vector3 GetLocalPosRelativeParent(this Transform target, Transform relativeTarget)
 	    {
 	        var localPos = target.localPosition;
 

@@ -27,7 +27,7 @@ namespace App.Scene.Battle.UI
         /// </summary>
         public int turnsAttackBoss;
 
-        public BattleUIValues( int currentLifePlayer, int maxLifePlayer, bool showBossBar, int maxLifeBoss, int turnsAttackBoss )
+        public BattleUIValues( int currentLifePlayer, int maxLifePlayer, bool showBossBar, int maxLifeBoss = 0, int turnsAttackBoss = 0 )
         {
             this.currentLifePlayer = currentLifePlayer;
             this.maxLifePlayer = maxLifePlayer;

@@ -222,9 +222,9 @@ namespace App.Scene.Friend
 
                                 this.PushSceneView(
                                     SceneViewTypes.FriendSearchResultSceneView,
-                                    isHistoryBack: true,
-                                    isPlayTransition: true,
-                                    onAdvance: action);
+                                    needFadeOut: true,
+                                    needFadeIn: true,
+                                    beforeFadeIn: action);
                             }
                             else
                             {
@@ -245,8 +245,8 @@ namespace App.Scene.Friend
                     this.ShowConfirmFriendRequest(friendCandidateInfo.name, friendCandidateInfo.from_user_id, () =>
                     {
                         this.PopSceneView(
-                            isPlayTransition: true,
-                            isEnableAutoStackBack: true);
+                            needFadeOut: true,
+                            needFadeIn: true);
                     });
                 };
             }

@@ -23,5 +23,9 @@ namespace App.Scene.Battle.SaveLoad {
 		public static implicit operator Vector3 (SerializableVector3 value) {
 			return value == null ? Vector3.zero : new Vector3 (value.x, value.y, value.z);
 		}
+
+		public static Vector3 operator * (SerializableVector3 value, float d) {
+			return (Vector3)value * d;
+		}
 	}
 }

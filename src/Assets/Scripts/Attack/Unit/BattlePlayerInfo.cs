@@ -64,7 +64,7 @@ namespace App.Scene.Battle.Unit {
     public BattlePlayerInfo() {
     }
 
-    public BattlePlayerInfo(UnitPlayer unitPlayer) : base(unitPlayer.userCharacterInfo.CharacterInfo.AbilityInfos.ToArray()) {
+    public BattlePlayerInfo(UnitPlayer unitPlayer) : base(unitPlayer.userCharacterInfo.CharacterInfo.AbilityInfos.ToArray(), new AttributeType[0], UnitType.Player) {
       var userCharacterInfo = unitPlayer.userCharacterInfo;
       graphicController = unitPlayer.graphicController;
       baseGraphicController = unitPlayer.graphicController;

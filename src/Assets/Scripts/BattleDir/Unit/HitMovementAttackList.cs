@@ -5,7 +5,6 @@ using App.Define.Battle;
 using App.Api.EnumModel;
 using App.Scene.Battle.Unit;
 
-using ObjectPoolManager = App.RuntimeData.Battle.ObjectPoolManager;
 
 
 

@@ -64,6 +64,7 @@ namespace App.Build
         {
             AppDefineAplha();
             ApiUrlPrefix = "http://localhost:3000";
+            AssetBundleUrlPrefix = "http://localhost:3000";
             serverCongif = SelectServer.ServerConfig.LocalHost;
         }
 

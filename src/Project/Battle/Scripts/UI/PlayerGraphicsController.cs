@@ -101,7 +101,7 @@ namespace App.Scene.Battle.UI
 			ShowActivePlayerEffect( false );
 		}
 
-        public void ShowActivePlayerUI( bool show )
+        public void ShowActivePlayerUI( bool show = true )
 		{
 			ShowActivePlayerEffect( show );
 		}

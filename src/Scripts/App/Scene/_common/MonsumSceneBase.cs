@@ -681,7 +681,7 @@ namespace App.Scene.Common
 								homeView.Refresh();
 							}
 							var activeView = ActiveSceneView;
-							ViewCacheController.Instance.InitCharacterScrollView(completion: () =>
+							ViewCacheController.Instance.InitCharacterScrollView(false, onComplete: () =>
 							{
 								LoadingView.Instance.LoadingType = LoadingView.LoadingTypes.None;
 
@@ -697,7 +697,7 @@ namespace App.Scene.Common
 										}
 									}
 								);
-							}, sceneView: activeView);
+							}, activeSceneView: activeView);
 						} else {
 							ReloadGiftBox(view);
 						}
@@ -720,7 +720,7 @@ namespace App.Scene.Common
 							var res = (UserLetterBulkResponse)response;
 							res.UpdateDynamicData();
 							var activeView = ActiveSceneView;
-							ViewCacheController.Instance.InitCharacterScrollView(completion: () =>
+							ViewCacheController.Instance.InitCharacterScrollView(false, onComplete: () =>
 							{
 								LoadingView.Instance.LoadingType = LoadingView.LoadingTypes.None;
 
@@ -737,7 +737,7 @@ namespace App.Scene.Common
 										onClose: () => { if (res.user_letters.IsEmpty()) { PopupManager.Instance.Close(); } }
 									);
 								}
-							}, sceneView: activeView);
+							}, activeSceneView: activeView);
 						} else {
 							ReloadGiftBox(view);
 						}
@@ -843,7 +843,7 @@ namespace App.Scene.Common
 					var res = (UserLetterResponse)response;
 					res.UpdateDynamicData();
 					view.UserLetters = res.user_letters;
-					ViewCacheController.Instance.InitCharacterScrollView(completion: () =>
+					ViewCacheController.Instance.InitCharacterScrollView(false, onComplete: () =>
 					{
 						LoadingView.Instance.LoadingType = LoadingView.LoadingTypes.None;
 						view.LoadTexturesAsync();
@@ -1080,11 +1080,11 @@ namespace App.Scene.Common
 			sceneView.SetData(
 				gachaBaseInfos: gachaBaseInfos,
 				dataGetTime: DateTimeUtil.UnixNow,
-				onGachaDetail: gachaBaseInfo =>
+				onClickDetail: gachaBaseInfo =>
                 {
                     PopupManager.Instance.ShowWeb(gachaBaseInfo.name, gachaBaseInfo.gacha_info.detail_webview_url);
                 },
-				onClickDiscountPlayOnceBtn: gachaBaseInfo =>
+				onClickOnce: gachaBaseInfo =>
 				{
 					this.CheckMaxCharacter(() =>
 					{
@@ -1098,14 +1098,14 @@ namespace App.Scene.Common
 						}
 					});
 				},
-				onClickPlayBtn: gachaBaseInfo =>
+				onClickContinuous: gachaBaseInfo =>
 				{
 					CheckMaxCharacter(() =>
 					{
 						ShowGachaSelectStonePopup(gachaBaseInfo, once: false);
 					});
 				},
-				onBack: () =>
+				onEndGacha: () =>
 				{
 					ShowGachaEndPopup(selectGachaBaseInfo);
 				},
@@ -1123,9 +1123,9 @@ namespace App.Scene.Common
 			GachaSelectStonePopupView.ShowPopup(
 				gachaBaseInfo: gachaBaseInfo,
 				once: once,
-				ownChargeStone: GameConfig.Cache.ChargeStone.Amount,
-				ownFreeStone: GameConfig.Cache.FreeStone.Amount,
-				onClick: isCharge =>
+				hasChargeStone: GameConfig.Cache.ChargeStone.Amount,
+				hasFreeStone: GameConfig.Cache.FreeStone.Amount,
+				onClickPlay: isCharge =>
 				{
 					var costInfo = once ? gachaBaseInfo.gacha_info.once_gacha_cost_info : gachaBaseInfo.gacha_info.continuous_gacha_cost_info;
 					bool isDiscount = costInfo.discount_max_count > 0 && costInfo.discount_max_count > costInfo.discount_play_count;
@@ -1138,17 +1138,17 @@ namespace App.Scene.Common
 
 					if (isCharge && stone > GameConfig.Cache.ChargeStone.Amount) {
 						NotEnoughChargeStonePopupView.ShowPopup(
-							name: gachaBaseInfo.name,
-							spendStones: stone,
-							ownStones: GameConfig.Cache.ChargeStone.Amount,
-							onClick: () => this.ShowShopStonePopup());
+							title: gachaBaseInfo.name,
+							requireNum: stone,
+							hasNum: GameConfig.Cache.ChargeStone.Amount,
+							onClickShop: () => this.ShowShopStonePopup());
 						return;
 					}
 					
 					PopupManager.Instance.ShowConfirm(
 					    title: gachaBaseInfo.name,
 					    message: MonsumLocalization.GetWithFormat(isCharge ? LocalizationKey.gacha_round_confirm : LocalizationKey.gacha_free_confirm, stone),
-					    okButton: new PopupButtonInfo
+					    positiveButton: new PopupButtonInfo
 					    {
 						    ButtonBgType = PopupButtonBgType.BtnPositive,
 						    TitleKey = LocalizationKey.btn_ok,
@@ -1161,7 +1161,7 @@ namespace App.Scene.Common
 								}
 						    })
 					    },
-					    cancelButton: new PopupButtonInfo
+					    negativeButton: new PopupButtonInfo
 					    {
 						    ButtonBgType = PopupButtonBgType.BtnNegative,
 						    TitleKey = LocalizationKey.btn_cancel,
@@ -1200,17 +1200,17 @@ namespace App.Scene.Common
 			var stone = costInfo.discount_charge_stone_num;
 			if (stone > GameConfig.Cache.ChargeStone.Amount) {
 				NotEnoughChargeStonePopupView.ShowPopup(
-					name: gachaBaseInfo.name,
-					spendStones: stone,
-					ownStones: GameConfig.Cache.ChargeStone.Amount,
-					onClick: () => this.ShowShopStonePopup());
+					title: gachaBaseInfo.name,
+					requireNum: stone,
+					hasNum: GameConfig.Cache.ChargeStone.Amount,
+					onClickShop: () => this.ShowShopStonePopup());
 				return;
 			}
 
 			GachaDiscountOnlyOnceConfirmPopupView.ShowPopup(
 				gachaBaseInfo: gachaBaseInfo,
-				ownStones: GameConfig.Cache.ChargeStone.Amount,
-				onClick: () =>
+				hasChargeStone: GameConfig.Cache.ChargeStone.Amount,
+				onClickOk: () =>
 				{
 					PopupManager.Instance.Close(false, PopupManager.CloseType.LIFO,
 						() => StartGachaApiRequestAsync(gachaBaseInfo, costInfo, true));
@@ -1227,7 +1227,7 @@ namespace App.Scene.Common
 				if (isSuccess) {
 					MonsumCache.DynamicData.user_character_infos = res.user_character_infos;
 					MonsumCache.DynamicData.item_amount_infos = res.item_amount_infos;
-					ViewCacheController.Instance.InitCharacterScrollView(completion: () =>
+					ViewCacheController.Instance.InitCharacterScrollView(false, onComplete: () =>
 					{
 						LoadingView.Instance.LoadingType = LoadingView.LoadingTypes.None;
 						var action = new Action(() => ShowGachaAnimationView(gachaBaseInfo, res.gacha_result_infos, false));
@@ -1500,7 +1500,7 @@ namespace App.Scene.Common
 					
 					SendLtvTutorialComplete(param);
 
-					ViewCacheController.Instance.InitCharacterScrollView(completion: () =>
+					ViewCacheController.Instance.InitCharacterScrollView(false, onComplete: () =>
 					{
 						LoadingView.Instance.LoadingType = LoadingView.LoadingTypes.None;
 						missionSceneView.Refresh();

@@ -40,7 +40,7 @@ public class BattleUIForegroundController : MonoBehaviour
 			return bossEscapeViewController;
 		}
 	}
-	public void ShowSpeedClear(bool value)
+	public void ShowSpeedClear(bool value = true)
 	{
 		if (value)
 		{
@@ -53,7 +53,7 @@ public class BattleUIForegroundController : MonoBehaviour
 		}
 	}
 
-	public void ShowLastMapText(bool value)
+	public void ShowLastMapText(bool value = true)
 	{
 		if (value)
 		{

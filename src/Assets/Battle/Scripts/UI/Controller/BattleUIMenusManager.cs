@@ -61,7 +61,7 @@ namespace App.Scene.Battle.UI
 			stamp_menu.GetComponent<StampMenu>().InitData(Singleton<MasterController>.Instance.Photon, Singleton<MasterController>.Instance.battleUIController.stampWindowOpenButton);
 		}
 
-		public void ShowCharacterStatusMenu(bool state, UnitPlayer unitPlayer) 
+		public void ShowCharacterStatusMenu(bool state, UnitPlayer unitPlayer = null) 
 		{
 			character_status_menu.SetActive(state);
 			if(unitPlayer != null)
@@ -142,7 +142,7 @@ namespace App.Scene.Battle.UI
 			}
 		}
 
-		public void ShowWinUI(bool state)
+		public void ShowWinUI(bool state = true)
 		{
 			win_ui.SetActive(state);
 		}

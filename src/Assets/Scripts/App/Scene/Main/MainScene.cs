@@ -601,7 +601,7 @@ namespace App.Scene.Main
                 case TutorialSteps.TapFooterGacha:
                     MonsumCache.TutorialCurrentStep = step;
                     globalMenu.SelectedPage = FooterMenuPages.Gacha;
-                    homeSceneView.SetPage(FooterMenuPages.Gacha, animation: true, isCachePageNo: true, onFinished: () =>
+                    homeSceneView.SetPage(FooterMenuPages.Gacha, needSwipeSe: false, animation: true, completion: () =>
                     {
                         ALBELORUnityEx.RunAfterDelay(this, () =>
                         {
@@ -663,7 +663,7 @@ namespace App.Scene.Main
                 case TutorialSteps.TapFooterCharacter:
                     MonsumCache.TutorialCurrentStep = step;
                     globalMenu.SelectedPage = FooterMenuPages.Character;
-                    homeSceneView.SetPage(FooterMenuPages.Character, animation: true, isCachePageNo: true, onFinished: () =>
+                    homeSceneView.SetPage(FooterMenuPages.Character, needSwipeSe: false, animation: true, completion: () =>
                     {
                         ALBELORUnityEx.RunAfterDelay(this, () =>
                         {
@@ -865,7 +865,7 @@ namespace App.Scene.Main
 
         private void TapFooterCharacterForJobChange()
         {
-            homeSceneView.SetPage(FooterMenuPages.Character, animation: true, isCachePageNo: true, onFinished: () =>
+            homeSceneView.SetPage(FooterMenuPages.Character, needSwipeSe: false, animation: true, completion: () =>
             {
                 ALBELORUnityEx.RunAfterDelay(this, () =>
                 {
@@ -1896,7 +1896,7 @@ namespace App.Scene.Main
                 }
                 else
                 {
-                    Back(completion: null);
+                    Back();
                 }
             }, showErrorDialogOnFailure: true, useCache: false, showLoadingView: true);
         }

@@ -386,7 +386,7 @@ namespace App.Scene.Battle.Combat
 					AttackManager.Instance.InstantiateAttack(battlePlayerInfo
 					                                         , battlePlayerInfo.unitPlayerRef.transform
 					                                         , Vector3.zero
-					                                         , SpecialSkillInfo.SpecialSkillShot);
+					                                         , SpecialSkillInfo.SpecialSkillShot, MasterController.Instance.attacksPlayer);
 				break;
 
 			case BehaviourType.general:
@@ -398,7 +398,7 @@ namespace App.Scene.Battle.Combat
 					AttackManager.Instance.InstantiateAttack(battlePlayerInfo
 						, battlePlayerInfo.unitPlayerRef.transform
 						, Vector3.zero
-						, SpecialSkillInfo.SpecialSkillShot);break;			
+						, SpecialSkillInfo.SpecialSkillShot, MasterController.Instance.attacksPlayer);break;			
 			}
 			case BehaviourType.division:
 				break;
@@ -433,7 +433,7 @@ namespace App.Scene.Battle.Combat
 					AttackManager.Instance.InstantiateAttack(battlePlayerInfo
 						, battlePlayerInfo.unitPlayerRef.transform
 						, position
-						, SpecialSkillInfo.SpecialSkillContact);break;
+						, SpecialSkillInfo.SpecialSkillContact, MasterController.Instance.attacksPlayer);break;
 				}
 				break;
 			}

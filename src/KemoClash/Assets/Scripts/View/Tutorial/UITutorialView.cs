@@ -70,7 +70,7 @@ namespace App.View.Tutorial
 			yesBtnInfo.TitleKey = LocalizationKey.btn_ok;
 			yesBtnInfo.OnClick = () =>
 			{
-				PopupManager.Instance.Close(() => { OnComplete(TutorialSteps.ShowMissionDescPopup); });
+				PopupManager.Instance.Close(() => { OnComplete(TutorialSteps.ShowMissionDescPopup, null); });
 			};
 			popupManager.Show(messageKey, titleokKey, yesBtnInfo);
 		}
@@ -120,7 +120,7 @@ namespace App.View.Tutorial
 			yesBtnInfo.TitleKey = LocalizationKey.btn_ok;
 			yesBtnInfo.OnClick = () =>
 			{
-				PopupManager.Instance.Close(() => { OnComplete(TutorialSteps.ShowGachaDescPopup); });
+				PopupManager.Instance.Close(() => { OnComplete(TutorialSteps.ShowGachaDescPopup, null); });
 			};
 			popupManager.Show(messageKey, titleokKey, yesBtnInfo);
 		}
@@ -162,7 +162,7 @@ namespace App.View.Tutorial
 			yesBtnInfo.TitleKey = LocalizationKey.btn_ok;
 			yesBtnInfo.OnClick = () =>
 			{
-				PopupManager.Instance.Close(() => { OnComplete(TutorialSteps.ShowSynthesisDescPopup); });
+				PopupManager.Instance.Close(() => { OnComplete(TutorialSteps.ShowSynthesisDescPopup, null); });
 			};
 			popupManager.Show(messageKey, titleokKey, yesBtnInfo);
 		}
@@ -230,7 +230,7 @@ namespace App.View.Tutorial
 				HighlightControls = null;
 				if (highlightMaterialindex == iconViewOrigins.Count())
 				{
-					OnComplete(TutorialSteps.SelectSynthesisMaterialCharacter);
+					OnComplete(TutorialSteps.SelectSynthesisMaterialCharacter, null);
 				}
 				else
 				{
@@ -256,7 +256,7 @@ namespace App.View.Tutorial
 			yesBtnInfo.TitleKey = LocalizationKey.btn_ok;
 			yesBtnInfo.OnClick = () =>
 			{
-				PopupManager.Instance.Close(() => { OnComplete(TutorialSteps.ShowOpenSkillBeforePopup); });
+				PopupManager.Instance.Close(() => { OnComplete(TutorialSteps.ShowOpenSkillBeforePopup, null); });
 			};
 			popupManager.Show(messageKey, titleokKey, yesBtnInfo);
 		}
@@ -277,7 +277,7 @@ namespace App.View.Tutorial
 			yesBtnInfo.TitleKey = LocalizationKey.btn_ok;
 			yesBtnInfo.OnClick = () =>
 			{
-				PopupManager.Instance.Close(() => { OnComplete(TutorialSteps.ShowOpenSkillAfterPopup); });
+				PopupManager.Instance.Close(() => { OnComplete(TutorialSteps.ShowOpenSkillAfterPopup, null); });
 			};
 			popupManager.Show(messageKey, titleokKey, yesBtnInfo);
 		}
@@ -297,7 +297,7 @@ namespace App.View.Tutorial
 			yesBtnInfo.TitleKey = LocalizationKey.btn_ok;
 			yesBtnInfo.OnClick = () =>
 			{
-				PopupManager.Instance.Close(() => { OnComplete(TutorialSteps.ShowJobChangeDescPopup); });
+				PopupManager.Instance.Close(() => { OnComplete(TutorialSteps.ShowJobChangeDescPopup, null); });
 			};
 			popupManager.Show(messageKey, titleokKey, yesBtnInfo);
 		}
@@ -366,7 +366,7 @@ namespace App.View.Tutorial
 			{
 				TutorialSpritePopupView.ShowPopup(TutorialPopupType.GachaPlay, () =>
 				{
-					OnComplete(TutorialSteps.ShowEndPopup);
+					OnComplete(TutorialSteps.ShowEndPopup, null);
 				});
 			});
 		}

@@ -481,7 +481,7 @@ namespace App.Scene.Battle.Controller
             ActivateOneUsePerTurn();
             
             masterController.battleData.detailData.total_turn++;
-            if (masterController.unitsController.BossInCurrentMap(onlyAlive: true))
+            if (masterController.unitsController.BossInCurrentMap(false))
             {
                 masterController.battleData.detailData.boss_battle_turn++;
                 masterController.battleUIController.speedTurnController.SetSeedTurn(false, true);
@@ -811,7 +811,7 @@ namespace App.Scene.Battle.Controller
                     masterController.unitsController.players.OrderByDescending(y =>
                         Vector3.Distance(x.transform.position, y.transform.position)).Last();
                 
-                x.LookTo(playerNearest.transform);
+                x.LookTo(playerNearest.transform, 0.5f);
             });
             
             yield return new WaitForSeconds(0.5f);

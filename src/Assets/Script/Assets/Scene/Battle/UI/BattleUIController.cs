@@ -220,7 +220,7 @@ using App.Scene.Battle.Effect;
 	    /// Show bar boss
 	    /// </summary>
 	    public bool bossBarVisible{get;set;}
-	    public void ShowBossBar(bool value)
+	    public void ShowBossBar(bool value = true)
 	    {
 			if(value == true)
 			{
@@ -342,7 +342,7 @@ using App.Scene.Battle.Effect;
 		/// <summary>
 		/// Hides camera and skill buttons when user is pulling/choosing skill.
 		/// </summary>
-		public void HideUIPull(bool value)
+		public void HideUIPull(bool value = true)
 		{
 		    FooterTopController.SkillsController.ShowEffects(!value);
 		    cameraButtons.GetComponent<UIPlayTween>().Play(value);
@@ -523,7 +523,7 @@ using App.Scene.Battle.Effect;
         /// カメラボタン/スキルボタンを表示するか
         /// </summary>
         /// <param name="isShow"></param>
-        public void ShowCameraAndSkillButtons(bool isShow)
+        public void ShowCameraAndSkillButtons(bool isShow = true)
         {
             // ラスボス死亡後はやらない
             if (MasterController.Instance.unitsController.IsLastDeadBoss) return;

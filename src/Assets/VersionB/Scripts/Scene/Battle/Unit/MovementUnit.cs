@@ -79,7 +79,7 @@ namespace App.Scene.Battle.Unit{
 			}					
 		}
 
-		public void CompleteCalculationPath(Transform target, Vector3[] path, bool lookAtPath){
+		public void CompleteCalculationPath(Transform target, Vector3[] path, bool lookAtPath = true){
 
 			for(int i=0 ; i < path.Length ; i++){
 				path[i] = new Vector3(path[i].x , target.localScale.y * 0.5f , path[i].z);

@@ -63,7 +63,7 @@ namespace App.View.Character.Common
            set
            {
                 this._potentialInfo = value;
-                this.GetChildComponent<UISprite>(Controls.IconFloatingDescription).spriteName = value.GetSpriteName(isDescription:true);
+                this.GetChildComponent<UISprite>(Controls.IconFloatingDescription).spriteName = value.GetSpriteName(isOpened:true);
                 this.GetChildComponent<UILabel>(Controls.FloatingNameLabel).text = value.PotentialKindInfo.name;
                 this.GetChildComponent<UILabel>(Controls.FloatingDescriptionLabel).text = value.value_str;
             }

@@ -342,7 +342,7 @@ namespace App.Scene.Battle.Unit
             {
                 // Enemy tìm kiếm mục tiêu
                 x.UpdateTargetPlayer();
-                x.LookTo(x.TargetPlayer.transform, duration: 0.5f, doLog: true);
+                x.LookTo(x.TargetPlayer.transform, 0.5f);
             });
             yield return new WaitForSeconds(0.5f);
             if (UpdateHighestHatePlayer() || isNeverLock)
@@ -354,7 +354,7 @@ namespace App.Scene.Battle.Unit
                     {
                         // Effect di chuyển đến nhân vật mục tiêu của enemy
                         Transform t = Singleton<EffectManager>.Instance.Spawn("hate_target",
-                            position: x.graphicController.unitEffects.top.position);
+                            x.graphicController.unitEffects.top.position);
                         var center = (HighestHatePlayer.transform.position + x.transform.position) / 3;
                         center.y = 9;
                         Vector3[] path = { center, (HighestHatePlayer.graphicController.unitEffects.top.position) };
@@ -533,8 +533,8 @@ namespace App.Scene.Battle.Unit
                 var fade = enemies[i].GetComponent<FadeUnit>();
                 fade.Fade(fadeInTime, 0f, 1f);
                 var posTransform = enemies[i].graphicController.unitEffects.bottom;
-                Singleton<EffectManager>.Instance.Spawn("enemy_appear", position: posTransform.position,
-                    size: enemies[i].enemyDynamicInfo.body_size);
+                Singleton<EffectManager>.Instance.Spawn("enemy_appear", posTransform.position,
+                    enemies[i].enemyDynamicInfo.body_size);
             }
 
             yield return new WaitForSeconds(fadeInTime + enemyAppear);
