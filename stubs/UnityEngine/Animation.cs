@@ -62,6 +62,7 @@ namespace UnityEngine
 			bool same = stateNameHash == stateHash && !stopped;
 			float from = same && float.IsNegativeInfinity(normalizedTime) ? ElapsedNormalized() : (float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime);
 			stateHash = stateNameHash;
+			lastSeconds = -1f;
 			played.Add(stateNameHash);
 			startNormalized = from;
 			startTime = Time.time;
@@ -73,6 +74,23 @@ namespace UnityEngine
 		public void StopPlayback() { }
 		public void Rebind() { }
 		public void Update(float deltaTime) { startTime -= deltaTime; }
+
+		// Each frame: an enabled animator with no state yet plays its first clip, and the events of the playing
+		// clip whose time has come are sent to its object.
+		float lastSeconds;
+		internal void Step()
+		{
+			if (!enabled || runtimeAnimatorController == null || runtimeAnimatorController.animationClips.Length == 0) { return; }
+			if (stateHash == 0) { Play(runtimeAnimatorController.animationClips[0].name); lastSeconds = -1f; }
+			AnimationClip c = Clip(stateHash);
+			if (c == null || stopped) { return; }
+			float now = ElapsedNormalized() * (c.length > 0f ? c.length : 1f);
+			foreach (AnimationEvent e in c.events)
+			{
+				if (e.time > lastSeconds && e.time <= now) { gameObject.SendMessage(e.functionName, e.stringParameter, SendMessageOptions.DontRequireReceiver); }
+			}
+			lastSeconds = now;
+		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{

@@ -51,6 +51,24 @@ namespace UnityEngine
 			return list;
 		}
 
+		internal static Type OnlyConcrete(Type baseType)
+		{
+			Type found = null;
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type[] ts;
+				try { ts = a.GetTypes(); }
+				catch (ReflectionTypeLoadException e) { ts = e.Types; }
+				foreach (Type t in ts)
+				{
+					if (t == null || t.IsAbstract || !baseType.IsAssignableFrom(t)) continue;
+					if (found != null) return null;
+					found = t;
+				}
+			}
+			return found;
+		}
+
 		internal static Type FindType(string name, Type baseType)
 		{
 			Type found;
@@ -126,8 +144,10 @@ namespace UnityEngine
 			SceneManager.ApplyPending();
 			Phase(null);
 			Phase("FixedUpdate");
+			Physics.Step();
 			Coroutines.Resume(Coroutines.Fixed);
 			Phase("Update");
+			foreach (Animator a in FindAll(typeof(Animator), false)) a.Step();
 			Invokes.Run();
 			Coroutines.Resume(Coroutines.Next);
 			Phase("LateUpdate");

@@ -148,8 +148,16 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			Component c = Own(type);
-			if (c == null && !destroyed && CanMake(type) && InPlaceholder) c = AddComponent(type);
+			if (c == null && !destroyed && InPlaceholder && CanMake(type = Concrete(type))) c = AddComponent(type);
 			return c;
+		}
+
+		// On a placeholder an abstract component type stands for the class the missing prefab carries:
+		// the one named as the object, else the only concrete one.
+		Type Concrete(Type type)
+		{
+			if (!type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) return type;
+			return Engine.FindType(name.Replace("(Clone)", "").Trim(), type) ?? Engine.OnlyConcrete(type) ?? type;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(string type)
@@ -181,7 +189,7 @@ namespace UnityEngine
 		{
 			List<Component> l = Collect(type, true, includeInactive);
 			if (l.Count > 0) return l[0];
-			if (CanMake(type) && InPlaceholder && !destroyed) return AddComponent(type);
+			if (InPlaceholder && !destroyed && CanMake(type = Concrete(type))) return AddComponent(type);
 			return null;
 		}
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }

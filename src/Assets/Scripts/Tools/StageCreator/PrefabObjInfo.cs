@@ -16,7 +16,6 @@ namespace Tools.StageCreator
         public string root;
         public string tag;
         public int layer;
-        public bool active;
         public TransformObj transform;
 
         public PrefabObjInfo(Transform target, string root)
@@ -25,7 +24,6 @@ namespace Tools.StageCreator
             this.root = root;
             tag = target.tag;
             layer = target.gameObject.layer;
-            active = target.gameObject.activeSelf;
             transform = new TransformObj(target);
             path = StageLoaderRuntime.GetPrefabPath(target);
             if (string.IsNullOrEmpty(path))
@@ -40,12 +38,14 @@ namespace Tools.StageCreator
         public void RestoreTransform(GameObject target)
         {
             target.name = name;
-            target.tag = tag;
+            if (!string.IsNullOrEmpty(tag))
+            {
+                target.tag = tag;
+            }
             target.layer = layer;
             target.transform.localPosition = transform.pos;
             target.transform.localRotation = transform.rotation;
             target.transform.localScale = transform.scale;
-            target.SetActive(active);
         }
     }
 }

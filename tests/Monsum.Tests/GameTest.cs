@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Linq;
+using App.Define;
+using Server = Monsum.GameServer.GameServer;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Monsum.Tests
+{
+	// Runs the game as the player does: from src/ (Unity's project root), with its own persistent folder and,
+	// where a job needs it, the game server's stand-in on a free port that the settings point at.
+	public abstract class GameTest : IDisposable
+	{
+		protected readonly Server Server;
+		readonly string persistent = Path.Combine(Path.GetTempPath(), "monsum-" + Guid.NewGuid().ToString("N"));
+
+		protected GameTest(bool withServer = true)
+		{
+			Environment.CurrentDirectory = SrcDir();
+			Environment.SetEnvironmentVariable("MONSUM_PERSISTENT", persistent);
+			Engine.Reset();
+			PhotonNetwork.Reset();
+			if (withServer)
+			{
+				Server = Server.Start(0);
+				AppDefine.ApiUrlPrefix = AppDefine.AssetBundleUrlPrefix = "http://127.0.0.1:" + Server.Port;
+			}
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+			if (Server != null) Server.Stop();
+			try { Directory.Delete(persistent, true); } catch (IOException) { }
+		}
+
+		static string SrcDir()
+		{
+			for (var dir = AppDomain.CurrentDomain.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir))
+			{
+				if (File.Exists(Path.Combine(dir, "src/Monsum.csproj"))) return Path.Combine(dir, "src");
+			}
+			throw new DirectoryNotFoundException("src/");
+		}
+
+		protected static string Screen { get { return Player.Screen(); } }
+
+		// Runs frames until the screen shows `text`; fails with the screen after `maxFrames`.
+		protected static void WaitFor(string text, int maxFrames = 1200)
+		{
+			for (int i = 0; i < maxFrames; i += 10)
+			{
+				if (Screen.Contains(text)) return;
+				Engine.RunFrames(10);
+			}
+			Assert.True(false, "not on screen: " + text + "\n" + Screen);
+		}
+
+		// Waits for an object and taps it.
+		protected static void Tap(string path, int maxFrames = 1200)
+		{
+			WaitFor(path + " ", maxFrames);
+			Player.Tap(path);
+			Engine.RunFrames(2);
+		}
+
+		// From the start of the game to the title screen.
+		protected static void OpenTitle()
+		{
+			Player.Start("TitleScene");
+			Tap("TitleScene/UI Root/Container/PurcharseNoticeSceneView/TouchScreen");
+			Tap("TitleScene/UI Root/Container/TermsOfUseSceneView/Container/Window/BtnPositive");
+			WaitFor("TitleScene/UI Root/Container/TitleSceneView/Container/TapToStart");
+		}
+
+		// A new player: the title screen, a nickname, registration, then the home screen.
+		protected void Register(string name = "Tester")
+		{
+			OpenTitle();
+			Player.Tap("TitleScene/UI Root/Container/TitleSceneView/Container");
+			var view = "TitleScene/UI Root/Container/UserInfoUpdateSceneView/Container/Window/";
+			WaitFor(view + "BtnSubmit");
+			GameObject.Find("TitleScene/UI Root/Container/UserInfoUpdateSceneView").GetComponentsInChildren<UIInput>(true).Single().value = name;
+			Tap(view + "BtnSubmit");
+		}
+	}
+}
