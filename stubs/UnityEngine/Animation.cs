@@ -7,16 +7,9 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		internal int m_Hash;
-		internal float m_Time, m_Length;
-		internal bool m_Loop;
+		internal float m_Time;
 		public bool IsName(string name) { return Animator.StringToHash(name) == m_Hash; }
-		public bool IsTag(string tag) { return false; }
-		public int fullPathHash { get { return m_Hash; } }
-		public int shortNameHash { get { return m_Hash; } }
-		public int nameHash { get { return m_Hash; } }
 		public float normalizedTime { get { return m_Time; } }
-		public float length { get { return m_Length; } }
-		public bool loop { get { return m_Loop; } }
 	}
 
 	public class Animator : Behaviour
@@ -30,9 +23,7 @@ namespace UnityEngine
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public bool isInitialized { get { return gameObject.activeInHierarchy && enabled; } }
-		public bool applyRootMotion { get; set; }
 		public float speed { get { return m_Speed; } set { Advance(); m_Speed = value; } }
-		public int layerCount { get { return 1; } }
 
 		// Carries the elapsed time into the start mark so a speed change keeps the state's progress.
 		void Advance()
@@ -68,12 +59,7 @@ namespace UnityEngine
 			startTime = Time.time;
 			stopped = false;
 		}
-		public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(stateName, layer, normalizedTime); }
 		public void Stop() { Advance(); stopped = true; }
-		public void StartPlayback() { }
-		public void StopPlayback() { }
-		public void Rebind() { }
-		public void Update(float deltaTime) { startTime -= deltaTime; }
 
 		// Each frame: an enabled animator with no state yet plays its first clip, and the events of the playing
 		// clip whose time has come are sent to its object.
@@ -94,29 +80,17 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			AnimationClip c = Clip(stateHash);
 			AnimatorStateInfo info = new AnimatorStateInfo();
 			info.m_Hash = stateHash;
 			info.m_Time = ElapsedNormalized();
-			info.m_Length = c != null ? c.length : 1f;
-			info.m_Loop = c != null && c.wrapMode == WrapMode.Loop;
 			return info;
 		}
 		public bool HasState(int layerIndex, int stateID) { return played.Contains(stateID) || Clip(stateID) != null; }
 
-		T Get<T>(int id) { object v; return parameters.TryGetValue(id, out v) && v is T ? (T)v : default(T); }
 		public void SetFloat(string name, float value) { parameters[StringToHash(name)] = value; }
-		public void SetFloat(int id, float value) { parameters[id] = value; }
-		public float GetFloat(string name) { return Get<float>(StringToHash(name)); }
 		public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }
-		public void SetBool(int id, bool value) { parameters[id] = value; }
-		public bool GetBool(string name) { return Get<bool>(StringToHash(name)); }
 		public void SetInteger(string name, int value) { parameters[StringToHash(name)] = value; }
-		public void SetInteger(int id, int value) { parameters[id] = value; }
-		public int GetInteger(string name) { return Get<int>(StringToHash(name)); }
 		public void SetTrigger(string name) { parameters[StringToHash(name)] = true; }
-		public void SetTrigger(int id) { parameters[id] = true; }
-		public void ResetTrigger(string name) { parameters.Remove(StringToHash(name)); }
 
 		// CRC-32 of the name, as the engine hashes state and parameter names.
 		public static int StringToHash(string name)
@@ -137,16 +111,10 @@ namespace UnityEngine
 		public AnimationClip[] animationClips { get { return m_Clips; } set { m_Clips = value ?? new AnimationClip[0]; } }
 	}
 
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
-
 	public class AnimationClip : Object
 	{
 		List<AnimationEvent> m_Events = new List<AnimationEvent>();
-		float m_FrameRate = 60f;
 		public float length { get; set; }
-		public float frameRate { get { return m_FrameRate; } set { m_FrameRate = value; } }
-		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; }
 		public AnimationEvent[] events { get { return m_Events.ToArray(); } set { m_Events = new List<AnimationEvent>(value ?? new AnimationEvent[0]); } }
 		public void AddEvent(AnimationEvent evt) { m_Events.Add(evt); }
 	}
@@ -155,9 +123,6 @@ namespace UnityEngine
 	{
 		public string functionName { get; set; }
 		public string stringParameter { get; set; }
-		public float floatParameter { get; set; }
-		public int intParameter { get; set; }
-		public Object objectReferenceParameter { get; set; }
 		public float time { get; set; }
 		public AnimationEvent() { functionName = ""; stringParameter = ""; }
 	}
@@ -184,18 +149,6 @@ namespace UnityEngine
 			get { return m_Keys.ToArray(); }
 			set { m_Keys = new List<Keyframe>(value ?? new Keyframe[0]); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); }
 		}
-		public int length { get { return m_Keys.Count; } }
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
-		public WrapMode preWrapMode { get; set; }
-		public WrapMode postWrapMode { get; set; }
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-		public int AddKey(Keyframe key)
-		{
-			int i = m_Keys.FindIndex(k => k.time > key.time);
-			if (i < 0) { i = m_Keys.Count; }
-			m_Keys.Insert(i, key);
-			return i;
-		}
 		// Linear between the keys on both sides; the end keys hold beyond the ends.
 		public float Evaluate(float time)
 		{
@@ -208,10 +161,5 @@ namespace UnityEngine
 			}
 			return m_Keys[m_Keys.Count - 1].value;
 		}
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-		}
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) { return Linear(timeStart, valueStart, timeEnd, valueEnd); }
 	}
 }

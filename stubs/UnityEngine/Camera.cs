@@ -9,7 +9,7 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		float m_Fov = 60f, m_OrthoSize = 5f, m_Near = 0.3f, m_Far = 1000f, m_Aspect = -1f;
+		float m_Fov = 60f, m_OrthoSize = 5f, m_Near = 0.3f, m_Far = 1000f;
 		Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
 		int m_CullingMask = -1;
 		CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
@@ -28,17 +28,8 @@ namespace UnityEngine
 		public RenderingPath renderingPath { get; set; }
 		public bool useOcclusionCulling { get { return m_Occlusion; } set { m_Occlusion = value; } }
 		public bool hdr { get; set; }
-		public bool allowHDR { get { return hdr; } set { hdr = value; } }
-		public Texture targetTexture { get; set; }
 		public Rect pixelRect { get { return new Rect(m_Rect.x * Screen.width, m_Rect.y * Screen.height, m_Rect.width * Screen.width, m_Rect.height * Screen.height); } }
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
-		public float aspect
-		{
-			get { Rect p = pixelRect; return m_Aspect > 0f ? m_Aspect : (p.height > 0f ? p.width / p.height : 1f); }
-			set { m_Aspect = value; }
-		}
-		public void ResetAspect() { m_Aspect = -1f; }
+		public float aspect { get { Rect p = pixelRect; return p.height > 0f ? p.width / p.height : 1f; } }
 
 		static List<Camera> Enabled()
 		{
@@ -48,7 +39,6 @@ namespace UnityEngine
 			return list;
 		}
 		public static Camera[] allCameras { get { return Enabled().ToArray(); } }
-		public static int allCamerasCount { get { return Enabled().Count; } }
 		// The first enabled camera tagged MainCamera, else the first enabled camera.
 		public static Camera main
 		{
@@ -59,7 +49,6 @@ namespace UnityEngine
 				return tagged != null ? tagged : (list.Count > 0 ? list[0] : null);
 			}
 		}
-		public static Camera current { get { return main; } }
 
 		// Half width and height of the view at the given distance in front of the camera.
 		Vector2 HalfSize(float distance)
@@ -94,6 +83,5 @@ namespace UnityEngine
 			return new Ray(near, orthographic ? transform.rotation * Vector3.forward : near - transform.position);
 		}
 		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
-		public void Render() { }
 	}
 }

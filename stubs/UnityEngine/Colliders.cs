@@ -40,7 +40,7 @@ namespace UnityEngine
 			float best = float.MaxValue;
 			for (int i = 0; i <= 16; i++)
 			{
-				Vector3 x = Vector3.LerpUnclamped(p, q, i / 16f);
+				Vector3 x = p + (q - p) * (i / 16f);
 				if (!box) { x = OnSegment(p, q, OnSegment(a, b, x)); }
 				best = Mathf.Min(best, SqrDistance(x));
 			}
@@ -61,11 +61,6 @@ namespace UnityEngine
 		public bool isTrigger { get; set; }
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 		public Bounds bounds { get { return WorldShape().bounds; } }
-		public Vector3 ClosestPoint(Vector3 position) { return WorldShape().ClosestPoint(position); }
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			return Physics.Sweep(this, ray.origin, ray.direction, maxDistance, Vector3.zero, 0f, out hitInfo);
-		}
 
 		internal virtual Shape WorldShape() { return Shape.Box(transform.position, Vector3.zero); }
 
@@ -147,36 +142,21 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		bool m_UseGravity = true, m_Sleeping;
-		float m_Mass = 1f;
 		public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
 		public bool isKinematic { get; set; }
 		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
-		public float mass { get { return m_Mass; } set { m_Mass = value; } }
-		public float drag { get; set; }
 		public bool IsSleeping() { return m_Sleeping; }
 		public void Sleep() { m_Sleeping = true; }
 		public void WakeUp() { m_Sleeping = false; }
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(Vector3 force, ForceMode mode)
-		{
-			m_Sleeping = false;
-			float dt = mode == ForceMode.Force || mode == ForceMode.Acceleration ? Time.fixedDeltaTime : 1f;
-			velocity += force * dt / (mode == ForceMode.Force || mode == ForceMode.Impulse ? m_Mass : 1f);
-		}
-		public void MovePosition(Vector3 position) { transform.position = position; }
-		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
+		// A force of one physics step on a body of mass 1.
+		public void AddForce(Vector3 force) { m_Sleeping = false; velocity += force * Time.fixedDeltaTime; }
 	}
-
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
 	public class Collision
 	{
 		public Collider collider { get; internal set; }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Vector3 relativeVelocity { get; internal set; }
 	}
 
 	public class Collider2D : Behaviour
@@ -184,11 +164,6 @@ namespace UnityEngine
 		public bool isTrigger { get; set; }
 		public Vector2 offset { get; set; }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-		public bool OverlapPoint(Vector2 point)
-		{
-			Bounds b = bounds;
-			return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
-		}
 	}
 
 	public class BoxCollider2D : Collider2D
@@ -205,28 +180,10 @@ namespace UnityEngine
 		}
 	}
 
-	public class CircleCollider2D : Collider2D
-	{
-		float m_Radius = 0.5f;
-		public float radius { get { return m_Radius; } set { m_Radius = value; } }
-		public override Bounds bounds
-		{
-			get
-			{
-				Vector3 s = Collider.LossyScale(transform);
-				float d = 2f * m_Radius * Mathf.Max(s.x, s.y);
-				return new Bounds(transform.TransformPoint(offset), new Vector3(d, d, 0f));
-			}
-		}
-	}
-
 	public class PolygonCollider2D : Collider2D
 	{
 		Vector2[] m_Points = new Vector2[0];
 		public Vector2[] points { get { return m_Points; } set { m_Points = value ?? new Vector2[0]; } }
-		public int pathCount { get { return 1; } }
-		public Vector2[] GetPath(int index) { return m_Points; }
-		public void SetPath(int index, Vector2[] points) { this.points = points; }
 		public override Bounds bounds
 		{
 			get

@@ -1,4 +1,4 @@
-// Stands in for the engine's geometry types: Rect, Bounds, Ray, Plane and LayerMask.
+// Stands in for the engine's geometry types: Rect, Bounds, Ray and LayerMask.
 using System;
 using System.Collections.Generic;
 
@@ -13,25 +13,6 @@ namespace UnityEngine
 		public float height;
 
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
-		public Rect(Rect source) : this(source.x, source.y, source.width, source.height) { }
-
-		public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) { return new Rect(xmin, ymin, xmax - xmin, ymax - ymin); }
-
-		public Vector2 position { get { return new Vector2(x, y); } set { x = value.x; y = value.y; } }
-		public Vector2 size { get { return new Vector2(width, height); } set { width = value.x; height = value.y; } }
-		public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } set { x = value.x - width / 2f; y = value.y - height / 2f; } }
-		public Vector2 min { get { return new Vector2(xMin, yMin); } }
-		public Vector2 max { get { return new Vector2(xMax, yMax); } }
-		public float xMin { get { return Mathf.Min(x, x + width); } set { float m = xMax; x = value; width = m - x; } }
-		public float yMin { get { return Mathf.Min(y, y + height); } set { float m = yMax; y = value; height = m - y; } }
-		public float xMax { get { return Mathf.Max(x, x + width); } set { width = value - x; } }
-		public float yMax { get { return Mathf.Max(y, y + height); } set { height = value - y; } }
-
-		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
-		public bool Contains(Vector3 p) { return Contains((Vector2)p); }
-		public bool Overlaps(Rect o) { return o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax; }
 
 		public static bool operator ==(Rect a, Rect b) { return a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height; }
 		public static bool operator !=(Rect a, Rect b) { return !(a == b); }
@@ -57,8 +38,6 @@ namespace UnityEngine
 		public void SetMinMax(Vector3 min, Vector3 max) { m_Extents = (max - min) * 0.5f; m_Center = min + m_Extents; }
 		public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
 		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-		public void Expand(float amount) { m_Extents += new Vector3(amount, amount, amount) * 0.5f; }
-		public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
 
 		public bool Contains(Vector3 p)
 		{
@@ -71,31 +50,6 @@ namespace UnityEngine
 			return a.x <= ob.x && b.x >= oa.x && a.y <= ob.y && b.y >= oa.y && a.z <= ob.z && b.z >= oa.z;
 		}
 		public Vector3 ClosestPoint(Vector3 p) { return Vector3.Max(min, Vector3.Min(max, p)); }
-		public float SqrDistance(Vector3 p) { return (ClosestPoint(p) - p).sqrMagnitude; }
-
-		public bool IntersectRay(Ray ray) { float d; return IntersectRay(ray, out d); }
-		// Slab test: the distance along the ray where it enters the box (0 when it starts inside).
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			float tmin = 0f, tmax = float.MaxValue;
-			Vector3 o = ray.origin, d = ray.direction, a = min, b = max;
-			distance = 0f;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Mathf.Abs(d[i]) < 1E-08f)
-				{
-					if (o[i] < a[i] || o[i] > b[i]) { return false; }
-					continue;
-				}
-				float t1 = (a[i] - o[i]) / d[i], t2 = (b[i] - o[i]) / d[i];
-				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-				tmin = Mathf.Max(tmin, t1);
-				tmax = Mathf.Min(tmax, t2);
-				if (tmin > tmax) { return false; }
-			}
-			distance = tmin;
-			return true;
-		}
 
 		public static bool operator ==(Bounds a, Bounds b) { return a.center == b.center && a.extents == b.extents; }
 		public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
@@ -115,28 +69,6 @@ namespace UnityEngine
 		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
 		public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
 		public override string ToString() { return string.Format("Origin: {0}, Dir: {1}", m_Origin, m_Direction); }
-	}
-
-	public struct Plane
-	{
-		Vector3 m_Normal;
-		float m_Distance;
-
-		public Plane(Vector3 inNormal, Vector3 inPoint) { m_Normal = inNormal.normalized; m_Distance = -Vector3.Dot(m_Normal, inPoint); }
-		public Plane(Vector3 inNormal, float d) { m_Normal = inNormal.normalized; m_Distance = d; }
-
-		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-		public float distance { get { return m_Distance; } set { m_Distance = value; } }
-		public float GetDistanceToPoint(Vector3 p) { return Vector3.Dot(m_Normal, p) + m_Distance; }
-		public bool GetSide(Vector3 p) { return GetDistanceToPoint(p) > 0f; }
-		public bool Raycast(Ray ray, out float enter)
-		{
-			float vdot = Vector3.Dot(ray.direction, m_Normal);
-			float ndot = -Vector3.Dot(ray.origin, m_Normal) - m_Distance;
-			if (Mathf.Abs(vdot) < 1E-08f) { enter = 0f; return false; }
-			enter = ndot / vdot;
-			return enter > 0f;
-		}
 	}
 
 	[Serializable]
@@ -172,7 +104,19 @@ namespace UnityEngine
 					if (layers != null) { break; }
 				}
 				if (layers == null) { return d; }
-				foreach (object v in Enum.GetValues(layers)) { d[Enum.GetName(layers, v)] = Convert.ToInt32(v); }
+				// A member's layer name is the string of its [StringValue] attribute when it has one (e.g. "Ignore Raycast").
+				foreach (System.Reflection.FieldInfo f in layers.GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+				{
+					int v = Convert.ToInt32(f.GetValue(null));
+					if (v < 0) { continue; }
+					string n = f.Name;
+					foreach (object a in f.GetCustomAttributes(false))
+					{
+						System.Reflection.PropertyInfo p = a.GetType().Name.StartsWith("StringValue") ? Array.Find(a.GetType().GetProperties(), q => q.PropertyType == typeof(string)) : null;
+						if (p != null) { n = (string)p.GetValue(a, null) ?? n; }
+					}
+					d[n] = v;
+				}
 				names = d;
 				return d;
 			}

@@ -13,18 +13,12 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public Collider collider { get { return m_Collider; } }
 		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
 	}
-
-	public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
 
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = -5;
-		public const int IgnoreRaycastLayer = 4;
 		public const int AllLayers = -1;
-		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
-		public static bool queriesHitTriggers = true;
 
 		// The enabled colliders on active objects whose layer is in the mask.
 		static List<Collider> Live(int layerMask)
@@ -133,7 +127,7 @@ namespace UnityEngine
 			foreach (Collider c in Live(layerMask))
 			{
 				RaycastHit h;
-				if ((queriesHitTriggers || !c.isTrigger) && Sweep(c, origin, dir, maxDistance, half, radius, out h)) { hits.Add(h); }
+				if (Sweep(c, origin, dir, maxDistance, half, radius, out h)) { hits.Add(h); }
 			}
 			hits.Sort((x, y) => x.distance.CompareTo(y.distance));
 			return hits.ToArray();
@@ -146,18 +140,10 @@ namespace UnityEngine
 			return all.Length > 0;
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit h;
-			return CastFirst(origin, direction, maxDistance, Vector3.zero, 0f, layerMask, out h);
-		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return CastFirst(origin, direction, maxDistance, Vector3.zero, 0f, layerMask, out hitInfo);
-		}
 		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
-			return Raycast(ray.origin, ray.direction, maxDistance, layerMask);
+			RaycastHit h;
+			return CastFirst(ray.origin, ray.direction, maxDistance, Vector3.zero, 0f, layerMask, out h);
 		}
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
@@ -167,30 +153,14 @@ namespace UnityEngine
 		{
 			return CastAll(ray.origin, ray.direction, maxDistance, Vector3.zero, 0f, layerMask);
 		}
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return CastAll(origin, direction, maxDistance, Vector3.zero, 0f, layerMask);
-		}
 		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
 			return CastFirst(ray.origin, ray.direction, maxDistance, Vector3.zero, radius, layerMask, out hitInfo);
-		}
-		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return CastFirst(origin, direction, maxDistance, Vector3.zero, radius, layerMask, out hitInfo);
-		}
-		public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return CastAll(ray.origin, ray.direction, maxDistance, Vector3.zero, radius, layerMask);
 		}
 		// The cast box stays axis-aligned: its orientation is not used.
 		public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
 			return CastFirst(center, direction, maxDistance, Abs(halfExtents), 0f, layerMask, out hitInfo);
-		}
-		public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo)
-		{
-			return BoxCast(center, halfExtents, direction, out hitInfo, Quaternion.identity);
 		}
 		public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
@@ -201,10 +171,6 @@ namespace UnityEngine
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
 		{
 			return Overlap(Shape.Segment(position, position, radius), layerMask);
-		}
-		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers)
-		{
-			return OverlapSphere(position, radius, layerMask).Length > 0;
 		}
 		public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = AllLayers)
 		{
@@ -219,7 +185,7 @@ namespace UnityEngine
 			List<Collider> found = new List<Collider>();
 			foreach (Collider c in Live(layerMask))
 			{
-				if ((queriesHitTriggers || !c.isTrigger) && s.Overlaps(c.WorldShape())) { found.Add(c); }
+				if (s.Overlaps(c.WorldShape())) { found.Add(c); }
 			}
 			return found.ToArray();
 		}

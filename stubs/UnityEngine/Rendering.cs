@@ -1,4 +1,4 @@
-// Stands in for the engine's rendering objects (renderers, materials, textures, meshes, lines, lights): they keep values and draw nothing.
+// Stands in for the engine's rendering objects (renderers, materials, textures, meshes, lines, gradients): they keep values and draw nothing.
 using System;
 using System.Collections.Generic;
 
@@ -12,9 +12,7 @@ namespace UnityEngine
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
 		public string sortingLayerName { get; set; }
-		public int sortingLayerID { get; set; }
 		public int sortingOrder { get; set; }
-		public bool receiveShadows { get; set; }
 		public Material sharedMaterial { get { return m_Shared.Length > 0 ? m_Shared[0] : null; } set { m_Shared = new Material[] { value }; m_Instanced = false; } }
 		public Material[] sharedMaterials { get { return (Material[])m_Shared.Clone(); } set { m_Shared = value != null ? (Material[])value.Clone() : new Material[0]; m_Instanced = false; } }
 		// The first read of material(s) gives this renderer its own copies of the shared materials.
@@ -44,52 +42,22 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer { }
 
-	public class SkinnedMeshRenderer : Renderer
-	{
-		public Mesh sharedMesh { get; set; }
-		public Transform rootBone { get; set; }
-		public Transform[] bones { get; set; }
-		public Bounds localBounds { get; set; }
-		public void BakeMesh(Mesh mesh) { if (sharedMesh != null) { mesh.vertices = sharedMesh.vertices; mesh.triangles = sharedMesh.triangles; } }
-		public override Bounds bounds
-		{
-			get { Bounds b = sharedMesh != null ? sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.one); return Collider.WorldBounds(transform, b.center, b.extents); }
-		}
-	}
+	public class SkinnedMeshRenderer : Renderer { }
 
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh { get; set; }
-		public Mesh mesh { get { return sharedMesh ?? (sharedMesh = new Mesh()); } set { sharedMesh = value; } }
 	}
 
 	public class Mesh : Object
 	{
-		Vector3[] m_Vertices = new Vector3[0];
-		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = value ?? new Vector3[0]; RecalculateBounds(); } }
-		public int[] triangles { get; set; }
-		public Vector3[] normals { get; set; }
-		public Vector2[] uv { get; set; }
-		public Color[] colors { get; set; }
-		public int vertexCount { get { return m_Vertices.Length; } }
 		public Bounds bounds { get; set; }
-		public void Clear() { m_Vertices = new Vector3[0]; triangles = new int[0]; normals = null; uv = null; colors = null; bounds = new Bounds(); }
-		public void RecalculateNormals() { normals = new Vector3[m_Vertices.Length]; }
-		public void RecalculateBounds()
-		{
-			if (m_Vertices.Length == 0) { bounds = new Bounds(); return; }
-			Bounds b = new Bounds(m_Vertices[0], Vector3.zero);
-			foreach (Vector3 v in m_Vertices) { b.Encapsulate(v); }
-			bounds = b;
-		}
 	}
 
 	public class Shader : Object
 	{
 		public static Shader Find(string name) { Shader s = new Shader(); s.name = name; return s; }
 		public int renderQueue { get { return 2000; } }
-		public bool isSupported { get { return true; } }
-		public static int PropertyToID(string name) { return Animator.StringToHash(name); }
 	}
 
 	public class Material : Object
@@ -109,62 +77,29 @@ namespace UnityEngine
 		public int renderQueue { get { return m_RenderQueue >= 0 ? m_RenderQueue : (shader != null ? shader.renderQueue : 2000); } set { m_RenderQueue = value; } }
 
 		T Get<T>(string key, T fallback) { object v; return values.TryGetValue(key, out v) && v is T ? (T)v : fallback; }
-		public bool HasProperty(string name) { return values.ContainsKey(name); }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
+		public Vector2 mainTextureOffset { get { return Get("_MainTex_ST.offset", Vector2.zero); } set { values["_MainTex_ST.offset"] = value; } }
 		public void SetColor(string name, Color value) { values[name] = value; }
 		public Color GetColor(string name) { return Get(name, Color.white); }
 		public void SetFloat(string name, float value) { values[name] = value; }
-		public float GetFloat(string name) { return Get(name, 0f); }
-		public void SetInt(string name, int value) { values[name] = (float)value; }
-		public int GetInt(string name) { return (int)Get(name, 0f); }
-		public void SetVector(string name, Vector4 value) { values[name] = value; }
-		public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
 		public void SetTexture(string name, Texture value) { values[name] = value; }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
-		public void SetTextureOffset(string name, Vector2 value) { values[name + "_ST.offset"] = value; }
-		public Vector2 GetTextureOffset(string name) { return Get(name + "_ST.offset", Vector2.zero); }
 		public void SetTextureScale(string name, Vector2 value) { values[name + "_ST.scale"] = value; }
-		public Vector2 GetTextureScale(string name) { return Get(name + "_ST.scale", Vector2.one); }
 	}
-
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
 
 	public class Texture : Object
 	{
 		protected int m_Width, m_Height;
 		public virtual int width { get { return m_Width; } set { m_Width = value; } }
 		public virtual int height { get { return m_Height; } set { m_Height = value; } }
-		public TextureWrapMode wrapMode { get; set; }
-		public FilterMode filterMode { get; set; }
-		public int anisoLevel { get; set; }
 	}
 
 	public class Texture2D : Texture
 	{
-		Color[] pixels;
-		public TextureFormat format { get; private set; }
-
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
-		{
-			this.format = format;
-			Resize(width, height);
-		}
-		public bool Resize(int width, int height) { m_Width = width; m_Height = height; pixels = new Color[Math.Max(0, width * height)]; return true; }
-		public Color GetPixel(int x, int y) { return pixels.Length == 0 ? Color.clear : pixels[Mathf.Clamp(y, 0, m_Height - 1) * m_Width + Mathf.Clamp(x, 0, m_Width - 1)]; }
-		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) { pixels[y * m_Width + x] = color; } }
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-		public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
-		public Color32[] GetPixels32() { return Array.ConvertAll(pixels, c => (Color32)c); }
-		public void SetPixels32(Color32[] colors) { SetPixels(Array.ConvertAll(colors, c => (Color)c)); }
+		public Texture2D(int width, int height) { Resize(width, height); }
+		public bool Resize(int width, int height) { m_Width = width; m_Height = height; return true; }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 		// Reads the size from PNG or JPEG data; the pixels themselves are not decoded.
 		public bool LoadImage(byte[] data)
 		{
@@ -187,29 +122,24 @@ namespace UnityEngine
 			}
 			return false;
 		}
-		public bool LoadImage(byte[] data, bool markNonReadable) { return LoadImage(data); }
 	}
 
 	public class LineRenderer : Renderer
 	{
 		List<Vector3> points = new List<Vector3>();
 		float m_StartWidth = 1f, m_EndWidth = 1f;
-		public bool useWorldSpace { get; set; }
 		public float startWidth { get { return m_StartWidth; } set { m_StartWidth = value; } }
 		public float endWidth { get { return m_EndWidth; } set { m_EndWidth = value; } }
 		public Color startColor { get; set; }
 		public Color endColor { get; set; }
 		public int positionCount { get { return points.Count; } set { SetVertexCount(value); } }
-		public int numPositions { get { return points.Count; } set { SetVertexCount(value); } }
 		public void SetVertexCount(int count)
 		{
 			while (points.Count > count) { points.RemoveAt(points.Count - 1); }
 			while (points.Count < count) { points.Add(Vector3.zero); }
 		}
 		public void SetPosition(int index, Vector3 position) { points[index] = position; }
-		public Vector3 GetPosition(int index) { return points[index]; }
 		public void SetPositions(Vector3[] positions) { for (int i = 0; i < positions.Length && i < points.Count; i++) { points[i] = positions[i]; } }
-		public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, points.Count); points.CopyTo(0, positions, 0, n); return n; }
 		public void SetWidth(float start, float end) { m_StartWidth = start; m_EndWidth = end; }
 		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 	}
@@ -220,20 +150,6 @@ namespace UnityEngine
 		public float time { get { return m_Time; } set { m_Time = value; } }
 		public float startWidth { get { return m_StartWidth; } set { m_StartWidth = value; } }
 		public float endWidth { get { return m_EndWidth; } set { m_EndWidth = value; } }
-		public bool autodestruct { get; set; }
-		public void Clear() { }
-	}
-
-	public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
-
-	public class Light : Behaviour
-	{
-		Color m_Color = Color.white;
-		float m_Intensity = 1f, m_Range = 10f;
-		public LightType type { get; set; }
-		public Color color { get { return m_Color; } set { m_Color = value; } }
-		public float intensity { get { return m_Intensity; } set { m_Intensity = value; } }
-		public float range { get { return m_Range; } set { m_Range = value; } }
 	}
 
 	[Serializable]
@@ -257,9 +173,7 @@ namespace UnityEngine
 	{
 		GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
 		GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-		public GradientColorKey[] colorKeys { get { return m_ColorKeys; } set { m_ColorKeys = Sorted(value, k => k.time); } }
-		public GradientAlphaKey[] alphaKeys { get { return m_AlphaKeys; } set { m_AlphaKeys = Sorted(value, k => k.time); } }
-		public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
+		public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { m_ColorKeys = Sorted(colorKeys, k => k.time); m_AlphaKeys = Sorted(alphaKeys, k => k.time); }
 
 		static T[] Sorted<T>(T[] keys, Func<T, float> time)
 		{
@@ -270,7 +184,7 @@ namespace UnityEngine
 		// Linear between the keys on both sides of t; the first and last key hold beyond the ends.
 		static Vector4 Sample<T>(T[] keys, Func<T, float> time, Func<T, Vector4> value, float t)
 		{
-			if (keys.Length == 0) { return Vector4.one; }
+			if (keys.Length == 0) { return new Vector4(1f, 1f, 1f, 1f); }
 			if (t <= time(keys[0])) { return value(keys[0]); }
 			for (int i = 1; i < keys.Length; i++)
 			{

@@ -20,7 +20,6 @@ namespace UnityEngine.UI
 		public void ClearOptions() { m_Options.Clear(); m_Value = 0; }
 		public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); }
 		public void AddOptions(List<string> options) { foreach (string s in options) { m_Options.Add(new OptionData(s)); } }
-		public void RefreshShownValue() { }
 	}
 
 	public class InputField : MonoBehaviour
@@ -32,7 +31,5 @@ namespace UnityEngine.UI
 	public class Text : MonoBehaviour
 	{
 		public string text { get; set; }
-		public Color color { get; set; }
-		public int fontSize { get; set; }
 	}
 }

@@ -56,6 +56,13 @@ namespace UnityEngine
 		void Send(byte[] postData, Dictionary<string, string> headers)
 		{
 			HttpWebResponse response = null;
+			if (url.StartsWith("file://"))
+			{
+				string file = Uri.UnescapeDataString(url.Substring(7));
+				if (File.Exists(file)) data = File.ReadAllBytes(file);
+				else error = "Couldn't open file " + file;
+				return;
+			}
 			try
 			{
 				var req = (HttpWebRequest)WebRequest.Create(url);

@@ -83,8 +83,10 @@ namespace Monsum.Tests
 			Player.Tap("TitleScene/UI Root/Container/TitleSceneView/Container");
 			var view = "TitleScene/UI Root/Container/UserInfoUpdateSceneView/Container/Window/";
 			WaitFor(view + "BtnSubmit");
-			GameObject.Find("TitleScene/UI Root/Container/UserInfoUpdateSceneView").GetComponentsInChildren<UIInput>(true).Single().value = name;
+			GameObject.Find(view + "InputField").GetComponent<UIInput>().value = name;
 			Tap(view + "BtnSubmit");
+			WaitFor("DownloadSceneView/Container/DownloadStatusPanel/Container/TapScreen");
+			Player.Tap("DownloadScene/UI Root/Container/DownloadSceneView/Container");
 		}
 	}
 }

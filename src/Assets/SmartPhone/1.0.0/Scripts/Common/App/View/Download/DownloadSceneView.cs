@@ -274,7 +274,7 @@ namespace App.View.Download
 			FindChildGO(Controls.DownloadStatus).SetActive(false);
 
 			// ダウンロードに成功した場合はリソースバージョンを上書き
-			AssetBundleData cache = MonsumCache.AssetBundleData;
+			AssetBundleData cache = MonsumCache.AssetBundleData ?? new AssetBundleData();
 			cache.ResourceVersionCode = LatestAssetBundleData.ResourceVersionCode;
 			MonsumCache.AssetBundleData = cache;
 			MonsumCache.ResourceVersionCode = LatestAssetBundleData.ResourceVersionCode;
