@@ -56,7 +56,7 @@ namespace UnityEngine
 		void Send(byte[] postData, Dictionary<string, string> headers)
 		{
 			HttpWebResponse response = null;
-			if (url.StartsWith("file://"))
+			if (url != null && url.StartsWith("file://"))
 			{
 				string file = Uri.UnescapeDataString(url.Substring(7));
 				if (File.Exists(file)) data = File.ReadAllBytes(file);
