@@ -135,11 +135,13 @@ namespace Monsum.GameServer
         {
             var u = Need(r);
             var banners = this.Seed.gachas.Where(x => x["banner_image_url"] != null).Select(x => Obj("gacha_key", x["gacha_key"], "image_url", x["banner_image_url"]));
+            var loginLogs = new JArray(u.xlogin_logs);
+            u.xlogin_logs.Clear();
             return Obj("header_info", this.Header(u),
                 "mypage", Obj("banner_infos", new JArray(), "guerrilla_quest_time_left", 0, "active_quest_boost_infos", new JArray(), "user_letters", u.letters,
                     "medal_shop_event_infos", new JArray(), "exp_leverage_event_begin_time_left", 0, "exp_leverage_event_end_time_left", 0),
                 "gachapage", Obj("gacha_banner_infos", banners, "gacha_base_infos", this.Gachas()),
-                "xlogin_logs", new JArray(), "waiting_quest_infos", new JArray(), "oshirase_last_update_times", 0, "gift_num", u.letters.Count,
+                "xlogin_logs", loginLogs, "waiting_quest_infos", new JArray(), "oshirase_last_update_times", 0, "gift_num", u.letters.Count,
                 "friend_request_oshirase_num", u.request_from_ids.Count, "friend_approve_oshirase_num", 0, "tutorial_complete_flag", u.tutorial_complete,
                 "first_stage_clear_flag", u.cleared_stages.Count > 0, "continous_login_bonus_url", "",
                 "beginner_boost_info", Obj("active_flag", false, "max_rank", 10, "user_exp_leverage", 1.0));

@@ -48,6 +48,7 @@ namespace Monsum.GameServer
         public List<ItemAmountInfo> items = new List<ItemAmountInfo>();
         public List<UserLetter> letters = new List<UserLetter>();
         public List<UserMissionInfo> missions = new List<UserMissionInfo>();
+        public List<JObject> xlogin_logs = new List<JObject>(); // login bonuses the next home answer shows, once
         public List<int> friend_ids = new List<int>(), favorite_ids = new List<int>(), request_from_ids = new List<int>(), sent_request_ids = new List<int>();
         public List<string> cleared_stages = new List<string>();
         public Dictionary<string, int> gacha_turns = new Dictionary<string, int>();
