@@ -1,0 +1,236 @@
+using System;
+using System.Linq;
+using App.View.Character.Common;
+using UnityEngine;
+using Xunit;
+
+namespace Monsum.Tests
+{
+	public class CharacterTests : GameTest
+	{
+		const string Menu = "MainScene/UI Root/Container/HomeSceneView/Container/Character/Menu/Grid/";
+
+		// From the start to the character menu of the home screen.
+		void OpenCharacterMenu()
+		{
+			Register("Tester");
+			Tap("PopupView/Container/BtnClose", 2400); // the news of the first visit
+			WaitFor("GlobalFooter/BtnCharacter [button]", 2400); // enabled once the home's characters have run in
+			Tap("GlobalMenuController/Container/GlobalFooter/BtnCharacter");
+		}
+
+		// Waits for the object and for the scene's fade to end (the fade holds the touches).
+		static void Settle(string path, int maxFrames = 1200)
+		{
+			WaitFor(path, maxFrames);
+			for (int i = 0; i < maxFrames && Screen.Contains("/UI Root/Fade\n"); i += 5) Engine.RunFrames(5);
+		}
+
+		static new void Tap(string path, int maxFrames = 1200)
+		{
+			Settle(path, maxFrames);
+			Player.Tap(path);
+			Engine.RunFrames(2);
+		}
+
+		// Taps the icon of the box that shows the character `id`, as a finger on that icon.
+		static void TapIcon(int id)
+		{
+			Settle("ViewCacheController/CharacterSelectScrollView/Scroll/Table/CharacterListIconView [");
+			var icon = UnityEngine.Object.FindObjectsOfType<CharacterListIconView>().First(x => x.gameObject.activeInHierarchy && IdOf(x) == id).gameObject;
+			icon.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			icon.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			icon.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			Engine.RunFrames(2);
+		}
+
+		static int IdOf(CharacterListIconView icon)
+		{
+			var info = typeof(CharacterListIconView).GetProperty("UserCharacterInfo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(icon, null);
+			return (int)info.GetType().GetField("id").GetValue(info);
+		}
+
+		const string Sell = "MainScene/UI Root/Container/CharacterSellSelectSceneView/Container/OperationPanel/";
+
+		static int IconCount { get { return Screen.Split('\n').Count(x => x.StartsWith("ViewCacheController/CharacterSelectScrollView/Scroll/Table/CharacterListIconView [")); } }
+
+		[Fact]
+		public void SoldCharacterLeavesTheBoxForMedals()
+		{
+			OpenCharacterMenu();
+			Tap(Menu + "BtnSellChara");
+			TapIcon(4);
+			WaitFor(Sell + "SelectCountBackground/Label [label \"character_select_count  1/10\"]");
+			WaitFor(Sell + "MedalConversionView/Bronze/EndCount [label \"2\"]");
+			Tap(Sell + "BtnSubmit");
+			Tap("PopupView/Container/Button/Grid/BtnPositive");
+			WaitFor("DialogView/Container/Message [label \"character_sell_complete_dialog_message\"]");
+			WaitFor(Sell + "Possession/Value [label \"character_possession    3/  50\"]");
+			Assert.Equal(3, IconCount);
+			Assert.Contains("DELETE /api/v1/fireball/discard_sell.json 200", Server.Requests);
+			Assert.Null(Server.User.Character(4));
+			Assert.Equal(32, Server.User.Amount("medal_bronze"));
+		}
+
+		[Fact]
+		public void DeckMemberCannotBeSelectedForSale()
+		{
+			OpenCharacterMenu();
+			Tap(Menu + "BtnSellChara");
+			TapIcon(1);
+			Engine.RunFrames(30);
+			WaitFor(Sell + "SelectCountBackground/Label [label \"character_select_count  0/10\"]");
+			WaitFor(Sell + "BtnSubmit [button disabled]");
+			Assert.NotNull(Server.User.Character(1));
+		}
+
+		[Fact]
+		public void LockedInTheDetailThenRefusedForSale()
+		{
+			OpenCharacterMenu();
+			Tap(Menu + "BtnCharaBox");
+			TapIcon(4);
+			var detail = "MainScene/UI Root/Container/CharacterDetailSceneView/Container/";
+			WaitFor(detail + "Header/Name [label \"Cinder\"]");
+			Tap(detail + "BtnLock");
+			WaitFor(detail + "BtnLock/Sprite [sprite ico_lock]");
+			Assert.Contains("PUT /api/v1/fireball/acardships/4/lock.json 200", Server.Requests);
+			Assert.True(Server.User.Character(4).lock_flag);
+			Tap("GlobalMenuController/Container/GlobalFooter/BtnBack");
+			WaitFor("CharacterSelectScrollView/Scroll/Table/CharacterListIconView [");
+			Tap("GlobalMenuController/Container/GlobalFooter/BtnBack");
+			Tap(Menu + "BtnSellChara");
+			TapIcon(4);
+			Engine.RunFrames(30);
+			WaitFor(Sell + "SelectCountBackground/Label [label \"character_select_count  0/10\"]");
+			Assert.NotNull(Server.User.Character(4));
+		}
+	
+		[Fact]
+		public void EditedDeckTakesTheChosenCharacter()
+		{
+			OpenCharacterMenu();
+			Tap(Menu + "BtnEditDeck");
+			var deck = "MainScene/UI Root/Container/EditDeckSceneView/";
+			WaitFor(deck + "Header/LabelTotalHp [label \"1400\"]");
+			Tap(deck + "Deck/ScrollView/Container/0/Container/DeckMemberView(Clone)/CharacterIcon"); // the leader
+			TapIcon(4);
+			WaitFor("PopupView/Container/Contents/DeckMemberChangeConfirmView/AfterCharacterStatus/HP [label \"420\"]");
+			Tap("PopupView/Container/Button/Grid/BtnPositive");
+			WaitFor(deck + "Header/LabelTotalHp [label \"1320\"]");
+			Assert.Contains("PUT /api/v1/fireball/deck_member.json 200", Server.Requests);
+			Assert.Equal(new[] { 4, 2, 3 }, Server.User.decks[0].user_character_info_ids);
+		}
+
+		[Fact]
+		public void MemberChosenForAnotherPlaceSwapsPlaces()
+		{
+			OpenCharacterMenu();
+			Tap(Menu + "BtnEditDeck");
+			var deck = "MainScene/UI Root/Container/EditDeckSceneView/";
+			WaitFor(deck + "Header/LabelTotalHp [label \"1400\"]");
+			Tap(deck + "Deck/ScrollView/Container/0/Container/DeckMemberView(Clone)/CharacterIcon");
+			TapIcon(3);
+			Tap("PopupView/Container/Button/Grid/BtnPositive");
+			WaitFor(deck + "Deck/ScrollView/Container/0/Container/DeckMemberView(Clone)/CharacterIcon/CharacterIconView/Job/Label [label \"Clr\"]");
+			Assert.Equal(new[] { 3, 2, 1 }, Server.User.decks[0].user_character_info_ids);
+			WaitFor(deck + "Header/LabelTotalHp [label \"1400\"]");
+		}
+
+		[Fact]
+		public void CombinedMaterialFeedsTheBase()
+		{
+			OpenCharacterMenu();
+			Tap(Menu + "BtnSynthesis");
+			TapIcon(1);
+			var confirm = "MainScene/UI Root/Container/SynthesisConfirmSceneView/Container/";
+			Tap(confirm + "BtnAddMaterial");
+			TapIcon(4);
+			WaitFor("SynthesisSelectSceneView/Container/OperationPanel/PlusLevel/ValueTo [label \"→  [00ff00]2[-]\"]");
+			Tap("MainScene/UI Root/Container/SynthesisSelectSceneView/Container/OperationPanel/BtnOK");
+			Tap(confirm + "BtnSubmit");
+			WaitFor("MainScene/UI Root/Container/SynthesisResultSceneView/Container/BaseCharacterContainer/SynthesisBaseCharacterView/Name [label \"Zephyr\"]");
+			Assert.Contains("PUT /api/v1/fireball/combine.json 200", Server.Requests);
+			Assert.Null(Server.User.Character(4));
+			Assert.Equal(100, Server.User.Character(1).exp);
+			Assert.Equal(2, Server.User.Character(1).level);
+			Tap("GlobalMenuController/Container/GlobalFooter/BtnBack");
+			WaitFor("CharacterBoxSceneView/Container/FooterPanel/Possession/Value [label \"   3/  50\"]");
+			WaitFor("CharacterListIconView/Status [label \"character_status_level2\"]");
+			Assert.Equal(3, IconCount);
+		}
+
+		[Fact]
+		public void CombineOfAGoneBaseRefreshesTheBoxFromTheServer()
+		{
+			OpenCharacterMenu();
+			Tap(Menu + "BtnSynthesis");
+			TapIcon(3);
+			var confirm = "MainScene/UI Root/Container/SynthesisConfirmSceneView/Container/";
+			Tap(confirm + "BtnAddMaterial");
+			TapIcon(4);
+			Tap("MainScene/UI Root/Container/SynthesisSelectSceneView/Container/OperationPanel/BtnOK");
+			Server.User.characters.RemoveAll(x => x.id == 3); // sold on another device
+			Tap(confirm + "BtnSubmit");
+			WaitFor("PopupView/Container/Contents/PopupContentsMessageView/Message [label \"No character 3 in the box.\"]");
+			Tap("PopupView/Container/Button/Grid/BtnPositive"); // cancel
+			WaitFor("CharacterBoxSceneView/Container/FooterPanel/Possession/Value [label \"   3/  50\"]");
+			Assert.Equal(3, IconCount);
+			Assert.Contains("PUT /api/v1/fireball/combine.json 404", Server.Requests);
+			Assert.Contains("GET /api/v1/fireball/user_character_infos.json 200", Server.Requests);
+			Assert.NotNull(Server.User.Character(4));
+		}
+
+		const string JobSelection = "MainScene/UI Root/Container/JobChangeJobSelectSceneView/Container/Scroll/ScrollView/Table/JobSelectionView/";
+
+		[Fact]
+		public void JobChangeSpendsTheMaterialsForTheNextJob()
+		{
+			Server.Seed.user.characters.First(x => x.id == 1).level = 30; // the fighter's last level
+			OpenCharacterMenu();
+			Tap(Menu + "BtnJobChange");
+			TapIcon(1);
+			WaitFor(JobSelection + "JobName [label \"Axe warrior\"]");
+			Assert.DoesNotContain(JobSelection + "DisableMask", Screen);
+			Tap(JobSelection + "BtnSelect");
+			Tap("MainScene/UI Root/Container/JobChangeConfirmSceneView/Container/BtnSubmit");
+			Tap("PopupView/Container/Button/Grid/BtnPositive"); // the skills compared
+			WaitFor("PopupView/Container/Title [label \"job_change_popup_title_final_answer\"]");
+			for (int i = 0; i < 600 && Screen.Split('\n').Count(x => x.StartsWith("PopupView/Container/Title")) > 1; i += 5) Engine.RunFrames(5); // the first popup closes
+			Tap("PopupView/Container/Button/Grid/BtnPositive");
+			Tap("MainScene/UI Root/Container/JobChangeAnimationSceneView/Container"); // skips the animation
+			WaitFor("DialogView/Container/Message [label \"job_change_dialog_result_message\"]");
+			WaitFor("CharacterDetailSceneView/Container/Header/Name [label \"Zephyr Axe\"]");
+			Assert.Contains("PUT /api/v1/fireball/job_change.json 200", Server.Requests);
+			Assert.Equal("z0004_02_v01", Server.User.Character(1).character_key);
+			foreach (var item in new[] { "proof_fighter", "crystal_fire", "jewel_red", "book_fighter" }) Assert.Equal(0, Server.User.Amount(item));
+		}
+
+		[Fact]
+		public void JobChangeWaitsForTheLastLevel()
+		{
+			OpenCharacterMenu();
+			Tap(Menu + "BtnJobChange");
+			TapIcon(1);
+			WaitFor(JobSelection + "JobName [label \"Axe warrior\"]");
+			WaitFor(JobSelection + "DisableMask");
+			Assert.DoesNotContain("job_change.json", string.Join("\n", Server.Requests));
+		}
+
+		[Fact]
+		public void UnlockedInTheDetail()
+		{
+			Server.Seed.user.characters.First(x => x.id == 4).lock_flag = true;
+			OpenCharacterMenu();
+			Tap(Menu + "BtnCharaBox");
+			WaitFor("CharacterListIconView/CharacterIconLockView");
+			TapIcon(4);
+			var detail = "MainScene/UI Root/Container/CharacterDetailSceneView/Container/";
+			WaitFor(detail + "BtnLock/Sprite [sprite ico_lock]");
+			Tap(detail + "BtnLock");
+			WaitFor(detail + "BtnLock/Sprite [sprite ico_unlock]");
+			Assert.Contains("PUT /api/v1/fireball/acardships/4/unlock.json 200", Server.Requests);
+			Assert.False(Server.User.Character(4).lock_flag);
+		}
+	}
+}
