@@ -120,8 +120,14 @@ namespace Monsum.GameServer
 
         JObject Header(UserState u)
         {
-            return Obj("current_stamina", u.current_stamina, "max_stamina", u.max_stamina, "recovery_time_left_stamina", 0, "nickname", u.name,
+            return Obj("current_stamina", u.current_stamina, "max_stamina", u.max_stamina, "recovery_time_left_stamina", this.RecoveryLeft(u), "nickname", u.name,
                 "comment", u.comment, "rank", u.rank, "exp_current", u.exp, "exp_begin", this.RankExp(u.rank), "exp_end", this.RankExp(u.rank + 1));
+        }
+
+        /// <summary>Seconds to the next stamina point: none recovers here, so a whole interval while below the maximum (0 would make the client count one more).</summary>
+        int RecoveryLeft(UserState u)
+        {
+            return u.current_stamina < u.max_stamina ? (int)this.Seed.GameConfig["stamina_recovery_interval"] : 0;
         }
 
         int RankExp(int rank)
@@ -407,7 +413,7 @@ namespace Monsum.GameServer
                 "enemy_dynamic_infos", battle["enemy_dynamic_infos"], "quest_name", quest == null ? "" : quest["name"], "stage_name", stage["name"],
                 "submissions", stage["submissions"], "normal_bgm", battle["normal_bgm"], "boss_normal_bgm", battle["boss_normal_bgm"],
                 "boss_last_bgm", battle["boss_last_bgm"], "speed_clear_turn", battle["speed_clear_turn"], "current_stamina", u.current_stamina,
-                "recovery_time_left_stamina", 0);
+                "recovery_time_left_stamina", this.RecoveryLeft(u));
         }
 
         JObject Preparation(Request r)
