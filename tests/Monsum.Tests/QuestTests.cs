@@ -34,6 +34,8 @@ namespace Monsum.Tests
 			WaitFor(Support + "00000/UserName [label \"Aria\"]");
 			Tap(Support + "00000");
 			WaitFor(Prep + "Panel/BtnPreparation/LabelStamina [label \"use_stamina      [ffffff]5[-]\"]");
+			Engine.RunFrames(120);
+			Assert.DoesNotContain("quest_login_bonus_error_end", Screen);
 		}
 
 		[Fact]
