@@ -23,7 +23,8 @@ namespace Monsum.GameServer
             this.Map("POST", "/api/v2/quest/stages/preparation_multi_play.json", this.PreparationMultiPlay);
             this.Map("POST", "/api/v1/quest/stages/continue.json", this.Continue);
             this.Map("POST", "/api/v1/quest/stages/result.json", this.Result);
-            this.Map("GET", "/api/v1/gacha.json", r => Obj("gacha_base_infos", this.Gachas()));
+            // The gacha screen lists the gachas played with stones; the friend gacha is played from the home's gacha page.
+            this.Map("GET", "/api/v1/gacha.json", r => Obj("gacha_base_infos", this.Gachas().Where(x => (string)x["gacha_type"] != "friend_gacha")));
             this.Map("POST", "/api/v1/gacha/play.json", this.GachaPlay);
             this.Map("POST", "/api/v1/gacha/play/friend_point.json", this.GachaPlayFriendPoint);
             this.Map("GET", "/api/v1/missions/user_mission_infos.json", r => Obj("user_mission_infos", Need(r).missions));

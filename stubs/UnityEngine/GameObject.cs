@@ -114,7 +114,7 @@ namespace UnityEngine
 			{
 				return type == trans.GetType() ? null : ReplaceTransform(type);
 			}
-			if (type.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(type) != null) return null;
+			if (type.IsDefined(typeof(DisallowMultipleComponent), true) && Own(type) != null) return null;
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
 				foreach (Type t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })

@@ -31,7 +31,8 @@ namespace UnityEngine
 			}
 		}
 		public Dictionary<string, string> responseHeaders { get { return headersIn; } }
-		public AssetBundle assetBundle { get { return null; } }
+		// No asset bundle is in the repository: the one a WWW names is blank and its assets are placeholders.
+		public AssetBundle assetBundle { get { return new AssetBundle { name = url.Substring(url.LastIndexOf('/') + 1) }; } }
 		public Texture2D texture { get { return tex ?? (tex = new Texture2D(2, 2)); } }
 		public Texture2D textureNonReadable { get { return texture; } }
 		public ThreadPriority threadPriority { get; set; }
