@@ -528,6 +528,11 @@ namespace Monsum.GameServer
             baseCharacter.level = this.Seed.static_data["character_level_infos"].Where(x => (int)x["exp"] <= baseCharacter.exp)
                 .Select(x => (int)x["level"]).DefaultIfEmpty(1).Max();
             baseCharacter.level = Math.Min(baseCharacter.level, (int)rarity["level_max"]);
+            // A material of the base's family opens one more potential of its role (the client marks it so), up to their count.
+            var master = this.Seed.Master("character_infos", baseCharacter.character_key);
+            var role = (string)this.Seed.Master("job_infos", (string)master["job_key"])["role_key"];
+            baseCharacter.potential_level = Math.Min(this.Seed.static_data["potential_infos"].Count(x => (string)x["role_key"] == role), baseCharacter.potential_level +
+                materials.Count(x => (string)this.Seed.Master("character_infos", x.character_key)["family_key"] == (string)master["family_key"]));
             baseCharacter.updated_times = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             this.RemoveCharacters(u, materials.Select(x => x.id));
             return Obj("combine_result_type", "great", "magnification", 1.0, "exp_end", baseCharacter.exp, "potential_level_end", baseCharacter.potential_level,

@@ -267,14 +267,14 @@ namespace UnityEngine
 			string path = name.TrimStart('/');
 			int cut = path.IndexOf('/');
 			string first = cut < 0 ? path : path.Substring(0, cut);
-			// An object that exists at the path under any root of that name wins over a placeholder child made under the first.
+			// An active object that exists at the path under any root of that name wins over a placeholder child made under the first.
 			foreach (GameObject go in Engine.Objects())
 			{
 				if (go.transform.parentField != null || go.name != first || !go.activeInHierarchy || cut < 0) continue;
 				Transform t = go.transform;
 				foreach (string part in path.Substring(cut + 1).Split('/'))
 				{
-					if (t != null && part.Length > 0) t = t.children.Find(c => c.go.name == part && !c.go.destroyed);
+					if (t != null && part.Length > 0) t = t.children.Find(c => c.go.name == part && !c.go.destroyed && c.go.activeSelf);
 				}
 				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 			}

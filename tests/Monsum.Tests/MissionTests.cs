@@ -32,7 +32,7 @@ namespace Monsum.Tests
 			Tap(Popup + "Button/Grid/BtnPositive");
 			WaitFor(Row + "0/Description [label \"Clear a stage\"]");
 			Assert.Contains("GlobalHeader/FreeStone/Label [label \"55\"]", Screen);
-			Assert.True(Mission("mission_tutorial").collected_flag);
+			Assert.True(Mission("mi_tutorial_complete").collected_flag);
 			Assert.Equal(55, Server.User.Amount("free_stone"));
 			Assert.Contains("GET /api/v1/missions/user_mission_infos.json 200", Server.Requests);
 		}
@@ -47,7 +47,7 @@ namespace Monsum.Tests
 			Tap(Popup + "Button/Grid/BtnPositive");
 			WaitFor(Row + "0/Description [label \"Clear a stage\"]");
 			Assert.DoesNotContain(View + "Control/BtnRecieveAll", Screen);
-			Assert.True(Mission("mission_tutorial").collected_flag);
+			Assert.True(Mission("mi_tutorial_complete").collected_flag);
 			Assert.False(Mission("mission_first_clear").collected_flag);
 			Assert.False(Mission("mission_daily_login").collected_flag);
 			Assert.Equal(600, Server.User.Amount("friend_point"));
@@ -72,7 +72,7 @@ namespace Monsum.Tests
 		public void RewardAlreadyReceivedElsewhereShowsTheServersErrorAndGrantsNothing()
 		{
 			OpenMissions();
-			Mission("mission_tutorial").collected_flag = true;
+			Mission("mi_tutorial_complete").collected_flag = true;
 			Tap(Row + "0/BtnRecieve");
 			WaitFor(Popup + "Contents/PopupContentsMessageView/Message [label \"This mission's reward cannot be received.\"]");
 			Assert.Contains("PUT /api/v1/missions/reward_one.json 400", Server.Requests);

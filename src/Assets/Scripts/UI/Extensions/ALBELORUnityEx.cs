@@ -124,26 +124,18 @@ public static class ALBELORUnityEx
     /// </summary>
     public static Transform GetChildTransformRecursive(this GameObject go, string name, bool perfectMatch = true)
     {
-        if (perfectMatch && go.name == name)
-        {
-            return go.transform;
-        }
-        if (!perfectMatch && go.name.Contains(name))
-        {
-            return go.transform;
-        }
-        Transform tr = null;
-        for (int i = 0; tr == null && i < go.transform.childCount; ++i)
-        {
-            tr = go.transform.GetChild(i).gameObject.GetChildTransformRecursive(name, perfectMatch);
-        }
-        return tr;
+        return go.transform.GetChildTransformRecursive(name, perfectMatch);
     }
 
     /// <summary>
-    /// 子のTransformを再帰的に検索してTransformを返す
+    /// 子のTransformを再帰的に検索してTransformを返す（見つからなければ直下の子を Find で探す）
     /// </summary>
     public static Transform GetChildTransformRecursive(this Transform transform, string name, bool perfectMatch = true)
+    {
+        return SearchChildTransform(transform, name, perfectMatch) ?? (perfectMatch ? transform.Find(name) : null);
+    }
+
+    static Transform SearchChildTransform(Transform transform, string name, bool perfectMatch)
     {
         if (perfectMatch && transform.name == name)
         {
@@ -156,7 +148,7 @@ public static class ALBELORUnityEx
         Transform tr = null;
         for (int i = 0; tr == null && i < transform.childCount; ++i)
         {
-            tr = transform.GetChild(i).GetChildTransformRecursive(name, perfectMatch);
+            tr = SearchChildTransform(transform.GetChild(i), name, perfectMatch);
         }
         return tr;
     }

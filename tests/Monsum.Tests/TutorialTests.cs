@@ -1,0 +1,303 @@
+using System.IO;
+using System.Linq;
+using App.Data.Cache;
+using App.View.Tutorial;
+using UnityEngine;
+using Xunit;
+
+namespace Monsum.Tests
+{
+	// The home tutorial of a new player (the tutorial battle already done): the finger points at a copy of the button
+	// to tap, step by step through the missions, the friend gacha, the synthesis and the job change; the step is kept.
+	public class TutorialTests : GameTest
+	{
+		const string Root = "MainScene/UI Root/Container/";
+		const string Tutorial = Root + "UITutorialView/";
+		const string Target = Tutorial + "Panel/Container/";
+		const string Finger = Tutorial + "PanelFinger/Finger";
+		const string Ok = "PopupView/Container/Button/Grid/BtnPositive";
+		const string HeaderNews = "GlobalMenuController/Container/GlobalHeader/BtnPanel/BtnNews";
+
+		static TutorialSteps Step { get { return MonsumCache.TutorialCurrentStep; } }
+
+		// A new player whose tutorial is not complete reaches the home: its first explanation opens.
+		void StartTutorial()
+		{
+			Server.Seed.user.tutorial_complete = false;
+			Register("Tester");
+			// The characters' pictures that the download step keeps (asset bundles are not served here).
+			var dir = Path.Combine(Application.persistentDataPath, "downloaded/character");
+			Directory.CreateDirectory(dir);
+			foreach (var family in new[] { "z0004", "c0135", "m0001" }) File.WriteAllBytes(Path.Combine(dir, family), new byte[1]);
+			Explanation("msg_intro_04");
+		}
+
+		// An explanation popup of the tutorial, closed with its OK button.
+		static void Explanation(string title)
+		{
+			WaitFor("PopupView/Container/Title [label \"" + title + "\"]");
+			Tap(Ok);
+		}
+
+		// Taps the button that the finger points at.
+		static void TapFinger(string target)
+		{
+			WaitFor(Target + target + " ");
+			Assert.Contains(Finger + "\n", Screen);
+			Tap(Target + target);
+		}
+
+		// Restarts the game: the title, the download step and the home again.
+		internal static void Restart()
+		{
+			Engine.Reset();
+			Player.Start("TitleScene");
+			Tap("TitleScene/UI Root/Container/PurcharseNoticeSceneView/TouchScreen");
+			WaitFor("TitleSceneView/Container/TapToStart");
+			Player.Tap("TitleScene/UI Root/Container/TitleSceneView/Container");
+			WaitFor("DownloadSceneView/Container/DownloadStatusPanel/Container/TapScreen");
+			Player.Tap("DownloadScene/UI Root/Container/DownloadSceneView/Container");
+			WaitFor(Root + "HomeSceneView/Container/MyPage/Menu/BtnQuest [button]");
+		}
+
+		// The news button, the popup's mission button, the tutorial mission's reward, then back home.
+		static void Missions()
+		{
+			TapFinger("BtnHeaderNews");
+			TapFinger("BtnMission");
+			WaitFor(Target + "MissionRowView/Description [label \"Finish the tutorial\"]");
+			TapFinger("MissionRowView/BtnRecieve");
+			WaitFor("GiftshipReceivePopupView/Container/Scroll/Table/0/Description [label \"Magic stone x5\"]");
+			Tap(Ok);
+			TapFinger("BtnBack");
+		}
+
+		// The footer's gacha page, the friend gacha and its draw of three, through the animation to the result.
+		static void FriendGacha()
+		{
+			Explanation("msg_intro_06");
+			TapFinger("BtnFooterGacha");
+			TapFinger("BtnFriendGacha");
+			WaitFor("FriendGachaPopupView/FriendPoint/Label [label \"possession : 600friend_point_unit\"]");
+			TapFinger("BtnExecuteFriendGachaOnce");
+			var result = Root + "GachaResultSceneView/BtnOK [button]";
+			for (int i = 0; i < 1200 && !Screen.Contains(result); i += 10)
+			{
+				if (Screen.Contains(Root + "GachaAnimationSceneView/Panel/TapToScreen\n")) Player.Tap(Root + "GachaAnimationSceneView");
+				Engine.RunFrames(10);
+			}
+			Tap(Root + "GachaResultSceneView/BtnOK");
+		}
+
+		// The character page's synthesis: the base, its three materials one by one, the synthesis and its opened skill.
+		static void Synthesis()
+		{
+			Explanation("msg_intro_08");
+			TapFinger("BtnFooterCharacter");
+			TapFinger("BtnHomeSynthesis");
+			TapFinger("CharacterListIconView");
+			TapFinger("BtnAddSynthesisMaterial");
+			foreach (var job in new[] { "Fig", "Mag", "Mag" })
+			{
+				WaitFor(Target + "CharacterListIconView/Job/Label [label \"" + job + "\"]");
+				TapFinger("CharacterListIconView");
+				Engine.RunFrames(10);
+			}
+			TapFinger("BtnSyntesisMaterialSelectOk");
+			Explanation("msg_intro_10");
+			TapFinger("BtnStartSynthesis");
+			WaitFor(Root + "SynthesisResultSceneView/Container/BtnSkip/Label [label \"btn_ok\"]"); // the level up shown
+			Tap(Root + "SynthesisResultSceneView/Container/BtnSkip"); // then the potential opens
+			WaitFor("PotentialUp/Description [label \"synthesis_hp_up\"]");
+			Explanation("msg_intro_12");
+			TapFinger("BtnSynthesisResultOk");
+		}
+
+		// The character page's job change of the base to the axe warrior, then the tutorial's last popups.
+		static void JobChange()
+		{
+			Explanation("msg_intro_14");
+			TapFinger("BtnFooterCharacter");
+			TapFinger("BtnHomeJobChange");
+			TapFinger("CharacterListIconView");
+			WaitFor("JobSelectionView/JobName [label \"Axe warrior\"]");
+			TapFinger("BtnJobSelect");
+			TapFinger("BtnJobChangeExecute");
+			WaitFor("JobChangeAnimationView/jobname1/Label [label \"Fighter\"]");
+			Player.Tap(Root + "JobChangeAnimationSceneView/Container"); // skips the animation
+			WaitFor("DialogView/Container/Message [label \"job_change_dialog_result_message\"]");
+			Tap("DialogView/Container/Button/Grid/BtnPositive");
+			Explanation("msg_intro_16");
+			WaitFor("TutorialSpritePopupView/Sprite [sprite tutorial_last_popup_gem_get]");
+			Tap(Ok);
+			WaitFor("TutorialSpritePopupView/Sprite [sprite tutorial_last_popup_gacha_play]");
+			Tap(Ok);
+		}
+
+		[Fact]
+		public void NewPlayerFollowsTheFingerThroughTheWholeTutorial()
+		{
+			StartTutorial();
+			Assert.Contains(HeaderNews + " [button] [button disabled]\n", Screen); // the news only through the finger
+			Missions();
+			Assert.True(Server.User.missions.Single(x => x.mission_key == "mi_tutorial_complete").collected_flag);
+			FriendGacha();
+			Assert.Equal(0, Server.User.Amount("friend_point"));
+			Synthesis();
+			Assert.Equal(1, Server.User.Character(1).potential_level);
+			JobChange();
+
+			// The tutorial ends with the news, then the finger of the first quest on the home.
+			WaitFor("PopupView/Container/Title [label \"news\"]");
+			Assert.DoesNotContain(Tutorial, Screen);
+			Assert.Equal(TutorialSteps.ShowEndPopup, Step);
+			Assert.True(MonsumCache.IsTutorialCompleted);
+			Tap("PopupView/Container/BtnClose");
+			WaitFor(Root + "QuestTutorialView/PanelFinger/Fairy");
+			Assert.Contains(HeaderNews + " [button] [button]\n", Screen);
+			Assert.Equal(new[] { "z0004_02_v01", "c0135_02_v01", "m0001_01_v01", "c0135_02_v01" }, Server.User.characters.Select(x => x.character_key));
+			Assert.Equal(55, Server.User.Amount("free_stone"));
+			Assert.Equal(new[] { "PUT /api/v1/missions/reward_one.json 200", "POST /api/v1/gacha/play/friend_point.json 200",
+				"PUT /api/v1/fireball/combine.json 200", "PUT /api/v1/fireball/job_change.json 200" },
+				Server.Requests.Where(x => x.StartsWith("P")).Skip(2));
+
+			// The step kept on the device: after a restart the home opens without the tutorial.
+			Restart();
+			Engine.RunFrames(120);
+			Assert.DoesNotContain(Tutorial, Screen);
+			Assert.DoesNotContain("msg_intro", Screen);
+		}
+
+		[Fact]
+		public void TapOutsideTheFingersTargetDoesNotAdvance()
+		{
+			StartTutorial();
+			WaitFor(Target + "BtnHeaderNews [button]");
+			Player.Tap(Tutorial + "Panel/TouchBlocker"); // the screen around the target
+			Engine.RunFrames(60);
+			Assert.Equal(TutorialSteps.ShowMissionDescPopup, Step);
+			Assert.DoesNotContain("NewsPopupView", Screen);
+			Assert.Contains(Finger + "\n", Screen);
+
+			TapFinger("BtnHeaderNews");
+			WaitFor(Target + "BtnMission [button]");
+			Assert.Contains("NewsPopupView/Container/Grid/BtnMission [button]", Screen);
+			Assert.Equal(TutorialSteps.TapHeaderNews, Step);
+			Assert.DoesNotContain(Target + "BtnHeaderNews", Screen);
+		}
+
+		[Fact]
+		public void RestartResumesAtTheSectionOfTheKeptStep()
+		{
+			StartTutorial();
+			Missions();
+			WaitFor("PopupView/Container/Title [label \"msg_intro_06\"]");
+			Assert.Equal(TutorialSteps.BackFromMission, Step);
+
+			Restart();
+			Explanation("msg_intro_06");
+			TapFinger("BtnFooterGacha");
+			WaitFor(Target + "BtnFriendGacha [button]");
+			Assert.Equal(TutorialSteps.TapFooterGacha, Step);
+			Assert.DoesNotContain("msg_intro_04", Screen);
+			Assert.Single(Server.Requests, x => x.Contains("missions/reward_one"));
+		}
+
+		[Fact]
+		public void FriendGachaRefusedByTheServerKeepsTheStep()
+		{
+			Server.Seed.user.items.Single(x => x.item_key == "friend_point").amount = 300;
+			StartTutorial();
+			Missions();
+			Explanation("msg_intro_06");
+			TapFinger("BtnFooterGacha");
+			TapFinger("BtnFriendGacha");
+			TapFinger("BtnExecuteFriendGachaOnce");
+			WaitFor("PopupContentsMessageView/Message [label \"Not enough Friend point.\"]");
+			Assert.Contains("POST /api/v1/gacha/play/friend_point.json 400", Server.Requests);
+			Assert.Equal(TutorialSteps.TapFriendGacha, Step);
+			Assert.Equal(4, Server.User.characters.Count);
+			Assert.Equal(300, Server.User.Amount("friend_point"));
+		}
+	}
+
+	// The settings menu of the home's footer: the sound and notification settings kept on the device, and the links.
+	public class SettingsTests : GameTest
+	{
+		const string Menu = "MainScene/UI Root/Container/HomeSceneView/Container/Setting/Menu/Grid/";
+		const string Settings = "MainScene/UI Root/Container/GameSettingSceneView/Container/";
+		const string Terms = "MainScene/UI Root/Container/ImportantTermSceneView/Container/Scroll/ScrollView/Table/";
+
+		// The home (its news closed), then the footer's setting page.
+		static void OpenSettingMenu()
+		{
+			Tap("PopupView/Container/BtnClose");
+			Tap("GlobalMenuController/Container/GlobalFooter/BtnSetting");
+			WaitFor(Menu + "BtnSetting [button]");
+		}
+
+		// Taps a button `times` times, a little apart (the buttons take one tap in 0.05 s).
+		static void Press(string path, int times = 1)
+		{
+			for (int i = 0; i < times; i++)
+			{
+				Tap(path);
+				Engine.RunFrames(5);
+			}
+		}
+
+		static string Button(string path, bool enabled, bool on) { return Settings + path + " [button] [button" + (enabled ? "" : " disabled") + "] [sprite btn_filter_" + (on ? "on" : "off") + "]"; }
+
+		[Fact]
+		public void SoundAndNotificationSettingsComeBackAfterARestart()
+		{
+			Register("Tester");
+			OpenSettingMenu();
+			Tap(Menu + "BtnSetting");
+			WaitFor(Button("BGM/BtnDown", true, true));
+			Assert.Contains(Button("StaminaFull/BtnOn", false, true), Screen); // on, as a new player
+			Press(Settings + "BGM/BtnDown", 3); // 3 to 0
+			Press(Settings + "SE/BtnUp", 2); // 4 to 5, where it stops
+			Press(Settings + "StaminaFull/BtnOff");
+			WaitFor(Button("StaminaFull/BtnOn", true, false));
+			Assert.Contains(Button("BGM/BtnDown", false, false), Screen);
+			Assert.Contains(Button("SE/BtnUp", false, false), Screen);
+			Assert.Contains(Button("QuestEvent/BtnOff", true, false), Screen);
+			Assert.Equal(0, PlayerPrefs.GetInt("BgmVolumeLevel"));
+			Assert.Equal(5, PlayerPrefs.GetInt("SEVolumeLevel"));
+			Assert.False(MonsumCache.StaminaNotificationFlag);
+			Assert.Equal(0, App.Common.Singleton<App.Manager.SoundManager>.Instance.BGMVolumeLevel);
+
+			TutorialTests.Restart();
+			Assert.Equal(0, App.Common.Singleton<App.Manager.SoundManager>.Instance.BGMVolumeLevel);
+			Assert.Equal(5, App.Common.Singleton<App.Manager.SoundManager>.Instance.SEVolumeLevel);
+			OpenSettingMenu();
+			Tap(Menu + "BtnSetting");
+			WaitFor(Button("StaminaFull/BtnOff", false, true));
+			Assert.Contains(Button("BGM/BtnDown", false, false), Screen);
+			Assert.Contains(Button("BGM/BtnUp", true, true), Screen);
+			Assert.Contains(Button("SE/BtnUp", false, false), Screen);
+			Assert.Contains(Button("QuestEvent/BtnOn", false, true), Screen);
+		}
+
+		[Fact]
+		public void HelpAndTermsOpenTheirPages()
+		{
+			Register("Tester");
+			OpenSettingMenu();
+			Press(Menu + "BtnHelp");
+			Assert.Equal(new[] { "http://game.example/help.html" }, Application.OpenedUrls);
+			Tap(Menu + "BtnImportantMatter");
+			Press(Terms + "BtnContact");
+			Press(Terms + "BtnBackup");
+			Assert.Equal("http://game.example/webview/backup.html?client_code=" + Server.User.client_code + "&webview=no", Application.OpenedUrls.Last());
+			Engine.RunFrames(60); // the buttons take one tap a second
+			Tap(Terms + "BtnTermsOfUse");
+			WaitFor("PopupView/Container/Title [label \"terms_of_use\"]");
+			Assert.StartsWith("http://www.game-portal.example/webview/agreement.html?times=",
+				GameObject.Find("PopupView/Container/WebView/WebViewObject").GetComponent<WebViewObject>().Url);
+			Assert.Equal(3, Application.OpenedUrls.Count);
+			Assert.Contains("http://www.game-portal.example/help.html", Application.OpenedUrls);
+		}
+	}
+}
