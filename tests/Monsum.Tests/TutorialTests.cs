@@ -169,7 +169,7 @@ namespace Monsum.Tests
 		}
 
 		[Fact]
-		public void TapOutsideTheFingersTargetDoesNotAdvance()
+		public void OnlyTheFingersTargetAdvances()
 		{
 			StartTutorial();
 			WaitFor(Target + "BtnHeaderNews [button]");
@@ -184,6 +184,21 @@ namespace Monsum.Tests
 			Assert.Contains("NewsPopupView/Container/Grid/BtnMission [button]", Screen);
 			Assert.Equal(TutorialSteps.TapHeaderNews, Step);
 			Assert.DoesNotContain(Target + "BtnHeaderNews", Screen);
+
+			// On the mission screen the device's back key does nothing: only the finger's back button leads home.
+			TapFinger("BtnMission");
+			TapFinger("MissionRowView/BtnRecieve");
+			Tap(Ok);
+			WaitFor(Target + "BtnBack [button]");
+			Input.SetKey(KeyCode.Escape, true);
+			Engine.RunFrames(2);
+			Input.SetKey(KeyCode.Escape, false);
+			Engine.RunFrames(60);
+			Assert.Contains(Root + "MissionSceneView\n", Screen);
+			Assert.Equal(TutorialSteps.TapReceiveTutorialMissionReward, Step);
+			TapFinger("BtnBack");
+			WaitFor("PopupView/Container/Title [label \"msg_intro_06\"]");
+			Assert.DoesNotContain(Root + "MissionSceneView\n", Screen);
 		}
 
 		[Fact]
