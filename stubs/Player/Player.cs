@@ -36,7 +36,7 @@ public static class Player
 		{
 			case "frames": Engine.RunFrames(int.Parse(words[1])); break;
 			case "tap": Tap(line.Trim().Substring(4).Trim()); break;
-			case "drag": Drag(new Vector2(float.Parse(words[1]), float.Parse(words[2])), new Vector2(float.Parse(words[3]), float.Parse(words[4]))); break;
+			case "drag": Drag(new Vector2(float.Parse(words[1]), float.Parse(words[2])), new Vector2(float.Parse(words[3]), float.Parse(words[4])), words.Length > 5 ? string.Join(" ", words, 5, words.Length - 5) : null); break;
 			case "screen": output.Write(Screen()); break;
 			case "quit": return false;
 			default: output.WriteLine("unknown command: " + words[0]); break;
@@ -57,17 +57,32 @@ public static class Player
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 	}
 
-	// A finger goes down at `from`, moves over ten frames and lifts at `to`.
-	public static void Drag(Vector2 from, Vector2 to)
+	// A finger goes down at `from`, moves over ten frames and lifts at `to`; the object at `path`, if given, gets
+	// NGUI's press, drag start, drag, drag end and release messages as the finger goes.
+	public static void Drag(Vector2 from, Vector2 to, string path = null)
 	{
 		const int steps = 10;
+		var go = path == null ? null : GameObject.Find(path);
+		if (path != null && (go == null || !go.activeInHierarchy)) Debug.Log("drag: nothing to drag at " + path);
 		for (int i = 0; i <= steps + 1; i++)
 		{
 			var position = Vector2.Lerp(from, to, Mathf.Clamp01(i / (float)steps));
 			var phase = i == 0 ? TouchPhase.Began : i > steps ? TouchPhase.Ended : TouchPhase.Moved;
-			Input.SetTouches(new Touch { fingerId = 0, position = position, phase = phase, deltaPosition = i == 0 ? Vector2.zero : (to - from) / steps });
+			var delta = i == 0 || i > steps ? Vector2.zero : (to - from) / steps;
+			Input.SetTouches(new Touch { fingerId = 0, position = position, phase = phase, deltaPosition = delta });
 			Input.mousePosition = position;
 			Input.SetMouseButton(0, phase != TouchPhase.Ended);
+			if (go != null && go.activeInHierarchy)
+			{
+				if (i == 0) go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				if (i == 1) go.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+				if (phase == TouchPhase.Moved) go.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+				if (phase == TouchPhase.Ended)
+				{
+					go.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+					go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+				}
+			}
 			Engine.RunFrame();
 		}
 		Input.SetTouches();

@@ -47,14 +47,9 @@ namespace UnityEngine
 			}
 		}
 		public Scene scene { get { return new Scene(transform.root.gameObject.dontDestroy ? -1 : transform.root.gameObject.sceneHandle); } }
-		internal bool InPlaceholder
-		{
-			get
-			{
-				for (Transform t = trans; t != null; t = t.parentField) if (t.gameObject.placeholder) return true;
-				return false;
-			}
-		}
+		// Made by the placeholder rules (a placeholder, its made children, their copies); what code makes and puts
+		// under a placeholder keeps Unity's rules.
+		internal bool InPlaceholder { get { return placeholder; } }
 		internal bool IsAsset { get { return trans.root.gameObject.asset; } }
 
 		public void SetActive(bool value)
@@ -189,7 +184,8 @@ namespace UnityEngine
 		{
 			List<Component> l = Collect(type, true, includeInactive);
 			if (l.Count > 0) return l[0];
-			if (InPlaceholder && !destroyed && CanMake(type = Concrete(type))) return AddComponent(type);
+			// On a placeholder the missing component lives on a child of its own, named after its class.
+			if (InPlaceholder && !destroyed && CanMake(type = Concrete(type))) return Placeholders.Child(this, type.Name).AddComponent(type);
 			return null;
 		}
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
@@ -256,7 +252,19 @@ namespace UnityEngine
 		}
 
 		// ---- finding ----
+		// In a scene that is not in the repository (a placeholder scene) the scene's own objects are made on demand,
+		// under the scene's root, as the placeholder rules make a placeholder's children.
 		public static GameObject Find(string name)
+		{
+			GameObject go = FindReal(name);
+			GameObject root = go == null ? SceneManager.PlaceholderRoot() : null;
+			if (root == null || string.IsNullOrEmpty(name) || !root.activeInHierarchy || name.TrimStart('/') == root.name) return go;
+			string path = name.TrimStart('/');
+			if (path.StartsWith(root.name + "/")) path = path.Substring(root.name.Length + 1);
+			Transform t = root.transform.Find(path);
+			return t == null || !t.gameObject.activeInHierarchy ? null : t.gameObject;
+		}
+		static GameObject FindReal(string name)
 		{
 			if (string.IsNullOrEmpty(name)) return null;
 			if (name.IndexOf('/') < 0)
@@ -291,7 +299,11 @@ namespace UnityEngine
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			foreach (GameObject go in Engine.Objects()) if (go.tagField == tag && go.activeInHierarchy) return go;
-			return null;
+			GameObject root = SceneManager.PlaceholderRoot();
+			if (root == null || string.IsNullOrEmpty(tag) || tag == "Untagged") return null;
+			GameObject made = Placeholders.Child(root, tag);
+			made.tag = tag;
+			return made;
 		}
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{

@@ -30,7 +30,7 @@ namespace UnityEngine.SceneManagement
 
 	public static class SceneManager
 	{
-		class Info { public int handle; public string name; public bool loaded; }
+		class Info { public int handle; public string name; public bool loaded; public GameObject root; }
 		class Pending { public string name; public LoadSceneMode mode; public AsyncOperation op; }
 		static readonly List<Info> scenes = new List<Info>();
 		static readonly List<Pending> pending = new List<Pending>();
@@ -53,6 +53,12 @@ namespace UnityEngine.SceneManagement
 		static Info Get(int handle) { return scenes.Find(s => s.handle == handle); }
 		internal static string NameOf(int handle) { Info i = Get(handle); return i == null ? null : i.name; }
 		internal static bool IsLoaded(int handle) { Info i = Get(handle); return i != null && i.loaded; }
+		/// <summary>The placeholder root of the active scene (a scene not in the repository), or null.</summary>
+		internal static GameObject PlaceholderRoot()
+		{
+			Info i = Get(activeHandle);
+			return i != null && i.loaded && Object.Alive(i.root) ? i.root : null;
+		}
 
 		public static int sceneCount { get { return scenes.FindAll(s => s.loaded).Count; } }
 		public static Scene GetSceneAt(int index) { return new Scene(scenes.FindAll(s => s.loaded)[index].handle); }
@@ -108,7 +114,11 @@ namespace UnityEngine.SceneManagement
 			var root = new GameObject(name, false);
 			root.placeholder = true;
 			root.sceneHandle = info.handle;
+			info.root = root;
 			Engine.Register(root, false);
+			// The objects of a scene that is not in the repository may be written as a prefab: Assets/Scenes/<name>.prefab.
+			GameObject content = Resources.PrefabFile(System.IO.Path.Combine(Application.dataPath, "Scenes/" + name + ".prefab"));
+			if (content != null) foreach (Transform c in content.transform.children.ToArray()) Object.Instantiate(c.gameObject, root.transform).name = c.name;
 			Type t = Engine.FindType(name, typeof(MonoBehaviour));
 			if (t != null) root.AddComponent(t);
 			else Debug.LogWarning("Scene '" + name + "' has no MonoBehaviour class of that name.");

@@ -36,7 +36,7 @@ namespace PathologicalGames
 	public class SpawnPool : MonoBehaviour
 	{
 		public string poolName = string.Empty;
-		public readonly Dictionary<string, Transform> prefabs = new Dictionary<string, Transform>();
+		public readonly PrefabsDict prefabs = new PrefabsDict();
 		public readonly List<PrefabPool> prefabPools = new List<PrefabPool>();
 		private readonly List<Transform> spawned = new List<Transform>();
 
@@ -103,6 +103,25 @@ namespace PathologicalGames
 		}
 
 		private void OnDestroy() { PoolManager.Pools.Remove(this); }
+	}
+
+	// The prefabs of a pool by name. One the pool was never given (its art is not in the repository, so
+	// Resources.LoadAll did not list it) is a blank placeholder.
+	public class PrefabsDict
+	{
+		private readonly Dictionary<string, Transform> prefabs = new Dictionary<string, Transform>();
+
+		public Transform this[string name]
+		{
+			get
+			{
+				Transform prefab;
+				return this.prefabs.TryGetValue(name, out prefab) ? prefab : Resources.Load<GameObject>(name).transform;
+			}
+			internal set { this.prefabs[name] = value; }
+		}
+		public bool ContainsKey(string name) { return this.prefabs.ContainsKey(name); }
+		public int Count { get { return this.prefabs.Count; } }
 	}
 
 	public class PrefabPool

@@ -29,7 +29,7 @@ namespace App.Scene.Battle.Unit
             while (indexMovement < hitMovementList.Count && hitMovementList[indexMovement].distanceInstantHit <= distance &&
                   hitMovementList[indexMovement].other != null && hitMovementList [indexMovement].other.gameObject != null)
             {
-                if (attackType == AttackType.normal || attackType == AttackType.cone_laser)
+                if (attackType == AttackType.straight_laser || attackType == AttackType.cone_laser)
                 {
                     attackTransform.GetComponent<LaserAttackController>().OnTriggerEnterCall(hitMovementList[indexMovement].other);
                 }

@@ -22,6 +22,9 @@ namespace Tools.StageCreator
         /// <summary>最後に組み立てたステージ（保存し直す時にプレハブのパスを引く）.</summary>
         private static StageBattleInfo loadedStage;
 
+        /// <summary>組み立てたステージのルート（シーンと共に消える）.</summary>
+        private static GameObject stageRoot;
+
         public StageBattleInfo stageBattleInfo { get; private set; }
 
         /// <summary>
@@ -51,7 +54,7 @@ namespace Tools.StageCreator
         public static StageBattleInfo Build(string json)
         {
             StageBattleInfo info = JsonUtility.FromJson<StageBattleInfo>(json);
-            GameObject stage = GameObject.Find(BattleConstants.STAGE) ?? new GameObject(BattleConstants.STAGE);
+            GameObject stage = stageRoot != null ? stageRoot : (stageRoot = new GameObject(BattleConstants.STAGE));
             Transform oldMaps = stage.transform.Find(BattleConstants.MAPS);
             if (oldMaps != null)
             {
