@@ -184,8 +184,10 @@ namespace UnityEngine
 		{
 			List<Component> l = Collect(type, true, includeInactive);
 			if (l.Count > 0) return l[0];
-			// On a placeholder the missing component lives on a child of its own, named after its class.
-			if (InPlaceholder && !destroyed && CanMake(type = Concrete(type))) return Placeholders.Child(this, type.Name).AddComponent(type);
+			if (!InPlaceholder || destroyed) return null;
+			// A placeholder holds what is asked of it: one that is there, if inactive, else one made on it.
+			if (!includeInactive && (l = Collect(type, true, true)).Count > 0) return l[0];
+			if (CanMake(type = Concrete(type))) return AddComponent(type);
 			return null;
 		}
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }

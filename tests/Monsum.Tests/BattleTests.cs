@@ -1,5 +1,8 @@
 using System;
+using System.IO;
 using System.Linq;
+using App.Define.Battle;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -7,31 +10,36 @@ namespace Monsum.Tests
 {
 	public class BattleTests : GameTest
 	{
-		const string Pull = "BattleScene/UI Root/Container/BattleSceneView/PullTouchUIController";
+		const string View = "BattleScene/UI Root/Container/BattleSceneView/";
+		const string Pull = View + "pull_touch";
+		const string Result = "BattleResultScene/UI Root/Container/";
+		const string Popup = "PopupView/Container/Contents/";
+
+		JObject Enemy { get { return (JObject)Server.Seed.stages[0]["battle"]["enemy_dynamic_infos"][0]; } }
 
 		// A new player whose tutorial battle is not done goes from the download screen into the tutorial battle.
 		void EnterTutorialBattle()
 		{
 			Server.Seed.user.tutorial_battle_complete = false;
 			Register("Tester");
+			// The characters' pictures that the download step keeps (asset bundles are not served here).
+			var dir = Path.Combine(Application.persistentDataPath, "downloaded/character");
+			Directory.CreateDirectory(dir);
+			foreach (var family in new[] { "z0004", "c0135", "m0001" }) File.WriteAllBytes(Path.Combine(dir, family), new byte[1]);
 			WaitFor(Pull, 3000);
+			WaitForTurn(0);
 		}
 
-		static void Dump(string what)
+		// Runs frames until the battle waits for the player `active` to be pulled.
+		static void WaitForTurn(int active)
 		{
 			var m = MasterController.Instance;
-			var e = m.unitsController.enemies.Select(x => x.name + " hp=" + x.battleUnitInfo.hit_point + " pos=" + x.transform.position);
-			var p = m.unitsController.players.Select(x => x.name + " pos=" + x.transform.position + " fwd=" + x.PlayerForward);
-			Console.WriteLine("== " + what + " t=" + Time.time + " inBattle=" + m.turnsController.isInButtle + " phase=" + m.turnsController.gamePhase + " active=" + m.unitsController.battleIdActivePlayer + " startAction=" + m.turnsController.StartActionPlayer);
-			Console.WriteLine("   enemies: " + string.Join("; ", e.ToArray()));
-			Console.WriteLine("   players: " + string.Join("; ", p.ToArray()));
-			var pull = m.battleUIController.PullTouchUIController;
-			var f = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-			Console.WriteLine("   pull: " + string.Join(" ", new[] { "strenghShot", "distance", "initPos", "currentPos", "toDirection", "pullMaxPixels" }.Select(n => n + "=" + typeof(App.Scene.Battle.UI.PullTouchUIController).GetField(n, f).GetValue(pull)).ToArray()) + " released=" + pull.IsReleaseComplete + " cancel=" + pull.CancelShot);
-			foreach (var u in UnityEngine.Object.FindObjectsOfType<App.Scene.Battle.Unit.UnitPlayer>()) Console.WriteLine("   unitplayer " + u.name + " parent=" + (u.transform.parent == null ? "-" : u.transform.parent.name) + " mc=" + (typeof(App.Scene.Battle.Unit.UnitPlayer).GetField("masterController", f).GetValue(u) != null) + " moving=" + u.movementUnit.isMoving + " ended=" + u.movementUnit.isMovementEnded + " dist=" + u.movementUnit.distance + " curve=" + (u.movementUnit.animationCurve == null ? "null" : u.movementUnit.animationCurve.keys.Length.ToString()) + " path=" + (u.movementUnit.pathMovement != null) + " speed=" + u.movementUnit.speed + " tag=" + u.tag);
+			for (int i = 0; i < 300 && !(m.turnsController.gamePhase == GamePhase.Player && m.unitsController.battleIdActivePlayer == active
+				&& !m.turnsController.StartActionPlayer && m.turnsController.isInButtle); i++) Engine.RunFrames(10);
+			Engine.RunFrames(60);
 		}
 
-		// The active player is pulled back away from the enemy and let go: it flies at the enemy.
+		// The active player is pulled back, away from the enemy, and let go: it flies at the enemy.
 		static void ShootAtEnemy()
 		{
 			var m = MasterController.Instance;
@@ -41,44 +49,45 @@ namespace Monsum.Tests
 			Player.Drag(new Vector2(320, 568), new Vector2(320, 568) - aim, Pull);
 		}
 
-		static void WaitPlayerTurn(int active)
-		{
-			for (int i = 0; i < 100; i++)
-			{
-				var m = MasterController.Instance;
-				if (m.turnsController.gamePhase == App.Define.Battle.GamePhase.Player && m.unitsController.battleIdActivePlayer == active && !m.turnsController.StartActionPlayer) { Engine.RunFrames(60); return; }
-				Engine.RunFrames(30);
-			}
-			Dump("no turn");
-		}
-
 		[Fact]
 		public void TutorialBattleFromStartToResult()
 		{
 			EnterTutorialBattle();
-			WaitPlayerTurn(0);
-			Dump("turn 1");
+			Assert.Contains(View + "PlayerBar/label [label \"2050/2050\"]", Screen);
 			ShootAtEnemy();
-			WaitPlayerTurn(1);
-			Dump("turn 2");
+			WaitFor("UnitsUI/quest_enemy(Clone)/damage_label(Clone)/grid/number [sprite");
+			WaitForTurn(1);
 			ShootAtEnemy();
-			WaitFor("BattleSceneView/BattleUIMenusManager/win_ui", 1800);
-			Player.Tap("BattleScene/UI Root/Container/BattleSceneView/BattleUIMenusManager/win_ui");
-			const string result = "BattleResultScene/UI Root/Container/";
-			WaitFor(result + "BattleResult1SceneView/Container/FirstClearReward/Stage/Box/TreasureBoxView(Clone)/GiftshipIconView(Clone)/Label", 1800);
+			WaitFor(View + "BattleUIMenusManager/win_ui", 1800);
+			Assert.DoesNotContain("POST /api/v1/quest/stages/result.json 200", Server.Requests);
+			Player.Tap(View + "BattleUIMenusManager/win_ui");
+
+			// The result is posted; the first screen opens the mission and first clear boxes.
+			WaitFor(Result + "BattleResult1SceneView/Container/FirstClearReward/Stage/Box/TreasureBoxView(Clone)/GiftshipIconView(Clone)/Label [label \"×5\"]", 1800);
+			Assert.Contains(Result + "BattleResult1SceneView/Container/StageMissionReward/1/Label [label \"Defeat every enemy\"]", Screen);
+			Assert.Contains("POST /api/v1/quest/stages/result.json 200", Server.Requests);
+			Assert.True(Server.User.tutorial_battle_complete);
+			Assert.Equal(new[] { "quest_normal_10001_1" }, Server.User.cleared_stages);
+			Assert.Equal(55, Server.User.Amount("free_stone"));
+			Assert.Equal(32, Server.User.Amount("medal_bronze"));
 			Engine.RunFrames(300);
-			Player.Tap(result + "BattleResult1SceneView");
-			WaitFor(result + "BattleResult2SceneView");
+			Player.Tap(Result + "BattleResult1SceneView");
+
+			// The second: the stage's experience and its drops.
+			WaitFor(Result + "BattleResult2SceneView/Container/RankupInfo/Exp/Label [label \"30\"]");
+			Assert.Contains(Result + "BattleResult2SceneView/Container/StageName/Label [label \"Meadow 1\"]", Screen);
+			Assert.Equal(30, Server.User.exp);
 			Engine.RunFrames(300);
-			Console.WriteLine("== result2"); Console.WriteLine(Screen);
-			Player.Tap(result + "BattleResult2SceneView");
+			WaitFor(Result + "BattleResult2SceneView/Container/Reward/Scroll/Table/000/GiftshipIconView(Clone)/Label [label \"×2\"]");
+			Player.Tap(Result + "BattleResult2SceneView");
 			Engine.RunFrames(300);
-			Player.Tap(result + "BattleResult2SceneView");
-			Engine.RunFrames(300);
-			Tap(result + "SupportUserListSceneView/Container/BtnOk");
+			Player.Tap(Result + "BattleResult2SceneView");
+
+			// The support user, then home.
+			WaitFor(Result + "SupportUserListSceneView/Container/Table/SupportUserRowView/LabelName [label \"Aria\"]");
+			Tap(Result + "SupportUserListSceneView/Container/BtnOk");
 			WaitFor("MainScene/UI Root/Container/HomeSceneView/Container/MyPage/Menu/BtnQuest [button]");
-			Console.WriteLine("== home"); Console.WriteLine(Screen);
-			Console.WriteLine(string.Join("\n", Server.Requests.ToArray()));
+			Assert.DoesNotContain("BattleScene", Screen);
 		}
 	}
 }

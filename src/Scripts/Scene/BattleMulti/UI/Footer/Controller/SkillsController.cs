@@ -33,7 +33,7 @@ namespace App.Scene.Battle.UI.Footer
 		public SpecialSkillButton SpecialSkillButton {
 			get {
 				if (_specialSkillButtons == null) {
-					_specialSkillButtons = this.transform.GetChilds().Where(x => x.GetComponent<SpecialSkillButton>() != null).Select(x => x.GetComponent<SpecialSkillButton>()).FirstOrDefault() ?? GetComponentInChildren<SpecialSkillButton>();
+					_specialSkillButtons = this.transform.GetChilds().Where(x => x.GetComponent<SpecialSkillButton>() != null).First().GetComponent<SpecialSkillButton>();
 				}
 				
 				return _specialSkillButtons;
