@@ -254,16 +254,14 @@ namespace UnityEngine
 		}
 
 		// ---- finding ----
-		// In a scene that is not in the repository (a placeholder scene) the scene's own objects are made on demand,
-		// under the scene's root, as the placeholder rules make a placeholder's children.
+		// In a scene that is not in the repository (a placeholder scene) the scene's own objects, found by name, are made
+		// on demand under the scene's root, as the placeholder rules make a placeholder's children.
 		public static GameObject Find(string name)
 		{
 			GameObject go = FindReal(name);
 			GameObject root = go == null ? SceneManager.PlaceholderRoot() : null;
-			if (root == null || string.IsNullOrEmpty(name) || !root.activeInHierarchy || name.TrimStart('/') == root.name) return go;
-			string path = name.TrimStart('/');
-			if (path.StartsWith(root.name + "/")) path = path.Substring(root.name.Length + 1);
-			Transform t = root.transform.Find(path);
+			if (root == null || string.IsNullOrEmpty(name) || name.IndexOf('/') >= 0 || !root.activeInHierarchy || name == root.name) return go;
+			Transform t = root.transform.Find(name);
 			return t == null || !t.gameObject.activeInHierarchy ? null : t.gameObject;
 		}
 		static GameObject FindReal(string name)

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using App.Define.Battle;
@@ -15,6 +14,9 @@ namespace Monsum.Tests
 		const string Result = "BattleResultScene/UI Root/Container/";
 		const string Popup = "PopupView/Container/Contents/";
 
+		// A program starts with no popup open; a test before this one in the same process may have left one.
+		public BattleTests() { typeof(App.Manager.PopupManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null); }
+
 		JObject Enemy { get { return (JObject)Server.Seed.stages[0]["battle"]["enemy_dynamic_infos"][0]; } }
 
 		// A new player whose tutorial battle is not done goes from the download screen into the tutorial battle.
@@ -22,12 +24,17 @@ namespace Monsum.Tests
 		{
 			Server.Seed.user.tutorial_battle_complete = false;
 			Register("Tester");
-			// The characters' pictures that the download step keeps (asset bundles are not served here).
+			LayCharacterBundles();
+			WaitFor(Pull, 3000);
+			WaitForTurn(0);
+		}
+
+		// The characters' pictures that the download step keeps (asset bundles are not served here).
+		static void LayCharacterBundles()
+		{
 			var dir = Path.Combine(Application.persistentDataPath, "downloaded/character");
 			Directory.CreateDirectory(dir);
 			foreach (var family in new[] { "z0004", "c0135", "m0001" }) File.WriteAllBytes(Path.Combine(dir, family), new byte[1]);
-			WaitFor(Pull, 3000);
-			WaitForTurn(0);
 		}
 
 		// Runs frames until the battle waits for the player `active` to be pulled.
@@ -88,6 +95,97 @@ namespace Monsum.Tests
 			Tap(Result + "SupportUserListSceneView/Container/BtnOk");
 			WaitFor("MainScene/UI Root/Container/HomeSceneView/Container/MyPage/Menu/BtnQuest [button]");
 			Assert.DoesNotContain("BattleScene", Screen);
+		}
+	
+
+		// A player whose tutorial is done starts the first stage from the quest list, alone with the support user Aria.
+		void EnterQuestBattle()
+		{
+			Register("Tester");
+			Tap("PopupView/Container/BtnClose");
+			LayCharacterBundles();
+			Tap("MainScene/UI Root/Container/HomeSceneView/Container/MyPage/Menu/BtnQuest");
+			Tap("MainScene/UI Root/Container/QuestSelectSceneView/Normal/Scroll/Table/1");
+			Tap("MainScene/UI Root/Container/StageSelectSceneView/Container/Scroll/Table/1");
+			Tap("MainScene/UI Root/Container/MultiPlaySelectMenuView/Panel/MultiMenu/Host/BtnSolo");
+			Tap("StagePreparationScene/UI Root/Container/SupportUserSelectSceneView/Container/Scroll/Table/00000");
+			Tap("StagePreparationScene/UI Root/Container/StagePreparationSceneView/Panel/BtnPreparation");
+			WaitFor(Pull, 3000);
+			WaitForTurn(0);
+		}
+
+		// The enemy hits harder than the party can stand: after the first shot the party falls.
+		void FallAfterTheFirstShot(string popupTitle)
+		{
+			ShootAtEnemy();
+			WaitFor("PopupView/Container/Title [label \"" + popupTitle + "\"]", 1800);
+			Assert.Contains(View + "PlayerBar/label [label \"0/2050\"]", Screen);
+		}
+
+		[Fact]
+		public void ShotThatHitsTheEnemyTakesTheDamageRulesHitPoints()
+		{
+			EnterTutorialBattle();
+			var enemy = MasterController.Instance.unitsController.enemies[0].battleUnitInfo;
+			ShootAtEnemy();
+			WaitFor("UnitsUI/quest_enemy(Clone)/damage_label(Clone)/grid/number [sprite");
+			Engine.RunFrames(60);
+			int damage = 300 - enemy.hit_point;
+			// The rule: attack 100 against defense 20 gives attack + sqrt(3 attack) - sqrt(3 defense) = 109.58, and the
+			// swing adds 95 to 104; no critical or back hit from this angle.
+			Assert.InRange(damage, 205, 214);
+			var digits = Screen.Split('\n').Where(x => x.Contains("quest_enemy(Clone)/damage_label(Clone)/grid/number")).Select(x => x.Substring(x.Length - 2, 1));
+			Assert.Equal(damage.ToString(), string.Concat(digits.ToArray()));
+			Assert.DoesNotContain(Server.Requests, x => x.Contains("result") || x.Contains("continue"));
+		}
+
+		[Fact]
+		public void FallenPartyInTheTutorialContinuesFree()
+		{
+			Enemy["physical_attack"] = 5000;
+			EnterTutorialBattle();
+			FallAfterTheFirstShot("ui_battle_tutorial_continue");
+			Tap("PopupView/Container/Button/Grid/BtnClose");
+			WaitFor(View + "PlayerBar/label [label \"2050/2050\"]");
+			WaitForTurn(1);
+			Assert.Equal(GamePhase.Player, MasterController.Instance.turnsController.gamePhase);
+			Assert.DoesNotContain(Server.Requests, x => x.Contains("continue"));
+			Assert.Equal(50, Server.User.Amount("free_stone"));
+		}
+
+		[Fact]
+		public void FallenPartyInAQuestPaysStonesToContinue()
+		{
+			Enemy["physical_attack"] = 5000;
+			EnterQuestBattle();
+			FallAfterTheFirstShot("ui_battle_description_continue");
+			Tap("PopupView/Container/Button/Grid/BtnPositive");
+			WaitFor(Popup + "ContinuePopupView/FreeStone [label \"possession: 50default_item_unit\"]");
+			Tap(Popup + "ContinuePopupView/BtnFreeStone");
+			WaitFor(Popup + "PopupContentsMessageView/Message [label \"popup_battle_continue_confirm\"]");
+			Assert.DoesNotContain("POST /api/v1/quest/stages/continue.json 200", Server.Requests);
+			Tap("PopupView/Container/Button/Grid/BtnPositive");
+			WaitFor(View + "PlayerBar/label [label \"2050/2050\"]");
+			Assert.Contains("POST /api/v1/quest/stages/continue.json 200", Server.Requests);
+			Assert.Equal(45, Server.User.Amount("free_stone"));
+			WaitForTurn(1);
+			Assert.Equal(GamePhase.Player, MasterController.Instance.turnsController.gamePhase);
+		}
+
+		[Fact]
+		public void ContinueWithoutEnoughStonesLeadsToTheShop()
+		{
+			Enemy["physical_attack"] = 5000;
+			Server.Seed.user.items.First(x => x.item_key == "free_stone").amount = 3;
+			EnterQuestBattle();
+			FallAfterTheFirstShot("ui_battle_description_continue");
+			Tap("PopupView/Container/Button/Grid/BtnPositive");
+			WaitFor(Popup + "ContinuePopupView/BtnFreeStone [button] [button disabled]");
+			Tap(Popup + "ContinuePopupView/BtnChargeStone");
+			WaitFor("PopupView/Container/Title [label \"shop_popup_title_shop\"]");
+			Tap("PopupView/Container/Button/Grid/BtnClose");
+			Assert.DoesNotContain(Server.Requests, x => x.Contains("continue"));
+			Assert.Equal(3, Server.User.Amount("free_stone"));
 		}
 	}
 }

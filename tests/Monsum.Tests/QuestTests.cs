@@ -43,7 +43,7 @@ namespace Monsum.Tests
 		{
 			OpenPreparation();
 			Tap(Prep + "Panel/BtnPreparation");
-			WaitFor("\nBattleScene/MasterController");
+			WaitFor("\nBattleScene/UI Root/Container/BattleSceneView");
 			Assert.DoesNotContain("StagePreparationScene", Screen);
 			Assert.Contains("\nBattleScene/UI Root", Screen);
 			Assert.Equal(new[] { "GET /api/v1/quest/states.json 200", "GET /api/v1/quest/support_users.json 200", "POST /api/v2/quest/stages/preparation.json 200" },
