@@ -29,14 +29,6 @@ namespace Monsum.Tests
 			WaitForTurn(0);
 		}
 
-		// The characters' pictures that the download step keeps (asset bundles are not served here).
-		static void LayCharacterBundles()
-		{
-			var dir = Path.Combine(Application.persistentDataPath, "downloaded/character");
-			Directory.CreateDirectory(dir);
-			foreach (var family in new[] { "z0004", "c0135", "m0001" }) File.WriteAllBytes(Path.Combine(dir, family), new byte[1]);
-		}
-
 		// Runs frames until the battle waits for the player `active` to be pulled.
 		static void WaitForTurn(int active)
 		{

@@ -28,10 +28,7 @@ namespace Monsum.Tests
 			Tap(Popup + "BtnClose");
 			Press(Footer + "BtnGacha");
 			WaitFor(GachaMenu + "BtnPremium [button]");
-			// The characters' pictures that the download step keeps (asset bundles are not served here).
-			var dir = Path.Combine(Application.persistentDataPath, "downloaded/character");
-			Directory.CreateDirectory(dir);
-			foreach (var family in new[] { "z0004", "c0135", "m0001" }) File.WriteAllBytes(Path.Combine(dir, family), new byte[1]);
+			LayCharacterBundles();
 		}
 
 		// The premium gacha's screen and the stone choice of its one-draw button.

@@ -67,6 +67,15 @@ namespace Monsum.Tests
 			Engine.RunFrames(2);
 		}
 
+		// The characters' pictures that the download step keeps: asset bundles are not served here, so a test lays
+		// blank ones for the seed's character families.
+		protected static void LayCharacterBundles()
+		{
+			var dir = Path.Combine(Application.persistentDataPath, "downloaded/character");
+			Directory.CreateDirectory(dir);
+			foreach (var family in new[] { "z0004", "c0135", "m0001" }) File.WriteAllBytes(Path.Combine(dir, family), new byte[1]);
+		}
+
 		// From the start of the game to the title screen.
 		protected static void OpenTitle()
 		{

@@ -25,10 +25,7 @@ namespace Monsum.Tests
 		{
 			Server.Seed.user.tutorial_complete = false;
 			Register("Tester");
-			// The characters' pictures that the download step keeps (asset bundles are not served here).
-			var dir = Path.Combine(Application.persistentDataPath, "downloaded/character");
-			Directory.CreateDirectory(dir);
-			foreach (var family in new[] { "z0004", "c0135", "m0001" }) File.WriteAllBytes(Path.Combine(dir, family), new byte[1]);
+			LayCharacterBundles();
 			Explanation("msg_intro_04");
 		}
 
