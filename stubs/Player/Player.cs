@@ -47,7 +47,8 @@ public static class Player
 	public static void Tap(string path)
 	{
 		var go = GameObject.Find(path);
-		if (go == null || !go.activeInHierarchy || Array.Exists(go.GetComponents<Collider>(), c => !c.enabled))
+		if (go == null || !go.activeInHierarchy || Array.Exists(go.GetComponents<Collider>(), c => !c.enabled)
+			|| Array.Exists(go.GetComponents<UIButton>(), b => !b.isEnabled))
 		{
 			Debug.Log("tap: nothing to tap at " + path);
 			return;
