@@ -39,14 +39,14 @@ namespace Monsum.Tests
 			Player.Drag(new Vector2(320, 568), new Vector2(320, 568) - aim, Pull);
 		}
 
-		// From the home, the first stage alone with the support user Aria, shot at until the enemy falls.
-		void WinFirstStage()
+		// From the home, the first stage with the support user of row `support`, shot at until the enemy falls, then the win.
+		void WinFirstStage(string support)
 		{
 			Tap(Main + "HomeSceneView/Container/MyPage/Menu/BtnQuest");
 			Tap(Main + "QuestSelectSceneView/Normal/Scroll/Table/1");
 			Tap(Main + "StageSelectSceneView/Container/Scroll/Table/1");
 			Tap(Main + "MultiPlaySelectMenuView/Panel/MultiMenu/Host/BtnSolo");
-			Tap("StagePreparationScene/UI Root/Container/SupportUserSelectSceneView/Container/Scroll/Table/00000");
+			Tap("StagePreparationScene/UI Root/Container/SupportUserSelectSceneView/Container/Scroll/Table/" + support);
 			Tap("StagePreparationScene/UI Root/Container/StagePreparationSceneView/Panel/BtnPreparation");
 			WaitFor(Pull, 3000);
 			var units = MasterController.Instance.unitsController;
@@ -57,6 +57,7 @@ namespace Monsum.Tests
 			}
 			WaitFor(View + "BattleUIMenusManager/win_ui", 1800);
 			Player.Tap(View + "BattleUIMenusManager/win_ui");
+			WaitFor(Result + "BattleResult1SceneView/Container/StageMissionReward/1/Label", 1800);
 		}
 
 		[Fact]
@@ -65,25 +66,58 @@ namespace Monsum.Tests
 			Register();
 			Tap("PopupView/Container/BtnClose");
 			LayCharacterBundles();
-			WinFirstStage();
-			WaitFor(Result + "BattleResult1SceneView/Container/FirstClearReward/Stage/Box/TreasureBoxView(Clone)/GiftshipIconView(Clone)/Label [label \"×5\"]", 1800);
+			WinFirstStage("00002");
+
+			// The first clear box, then the stage's experience and its drops.
+			WaitFor(Result + "BattleResult1SceneView/Container/FirstClearReward/Stage/Box/TreasureBoxView(Clone)/GiftshipIconView(Clone)/Label [label \"×5\"]");
+			Assert.Contains("POST /api/v1/quest/stages/result.json 200", Server.Requests);
+			Assert.Equal(new[] { "quest_normal_10001_1" }, Server.User.cleared_stages);
+			Assert.Equal(55, Server.User.Amount("free_stone"));
+			Assert.Equal(32, Server.User.Amount("medal_bronze"));
 			Engine.RunFrames(300);
 			Player.Tap(Result + "BattleResult1SceneView");
 			WaitFor(Result + "BattleResult2SceneView/Container/RankupInfo/Exp/Label [label \"30\"]");
+			Assert.Equal(30, Server.User.exp);
 			Engine.RunFrames(300);
 			WaitFor(Result + "BattleResult2SceneView/Container/Reward/Scroll/Table/000/GiftshipIconView(Clone)/Label [label \"×2\"]");
 			Player.Tap(Result + "BattleResult2SceneView");
 			Engine.RunFrames(300);
 			Player.Tap(Result + "BattleResult2SceneView");
-			WaitFor(Result + "SupportUserListSceneView/Container/Table/SupportUserRowView/LabelName [label \"Aria\"]");
-			System.Console.WriteLine("=====SUPPORT\n" + Screen);
+
+			// The support user is no friend yet: a friend request goes to her.
+			var row = Result + "SupportUserListSceneView/Container/Table/SupportUserRowView/";
+			WaitFor(row + "LabelName [label \"Cleo\"]");
+			Tap(row + "BtnRequest");
+			WaitFor("PopupView/Container/Title [label \"friend_request\"]");
+			Tap("PopupView/Container/Button/Grid/BtnPositive");
+			Tap("PopupView/Container/Button/Grid/BtnClose");
+			WaitFor(row + "BtnRequest/Label [label \"friend_requested\"]");
+			Assert.Equal(new[] { 103 }, Server.User.sent_request_ids);
+
+			// Home, the quest's stages: the stage shows as cleared.
 			Tap(Result + "SupportUserListSceneView/Container/BtnOk");
-			WaitFor(Main + "HomeSceneView/Container/MyPage/Menu/BtnQuest [button]");
 			Tap(Main + "HomeSceneView/Container/MyPage/Menu/BtnQuest");
 			Tap(Main + "QuestSelectSceneView/Normal/Scroll/Table/1");
-			WaitFor("StageSelectSceneView/Container/Scroll/Table/1/Stage/LabelStamina");
-			Engine.RunFrames(60);
-			System.Console.WriteLine("=====STAGES\n" + Screen);
+			WaitFor(Main + "StageSelectSceneView/Container/Scroll/Table/1/Stage/Status [sprite status_clear]");
+			Assert.Equal(2, Server.Requests.Count(x => x == "GET /api/v1/quest/states.json 200"));
+		}
+
+		[Fact]
+		public void SecondClearGivesNoFirstClearReward()
+		{
+			Server.Seed.user.cleared_stages.Add("quest_normal_10001_1");
+			Register();
+			Tap("PopupView/Container/BtnClose");
+			LayCharacterBundles();
+			WinFirstStage("00000");
+			// The first clear box stands open and empty, marked achieved.
+			WaitFor(Result + "BattleResult1SceneView/Container/FirstClearReward/Stage/Box/TreasureBoxView(Clone)/Open [sprite box_open_gold]");
+			Assert.Contains("FirstClearReward/Stage/Box/TreasureBoxView(Clone)/Achieved", Screen);
+			Assert.DoesNotContain("FirstClearReward/Stage/Box/TreasureBoxView(Clone)/GiftshipIconView", Screen);
+			Assert.Contains("POST /api/v1/quest/stages/result.json 200", Server.Requests);
+			Assert.Equal(new[] { "quest_normal_10001_1" }, Server.User.cleared_stages);
+			Assert.Equal(50, Server.User.Amount("free_stone"));
+			Assert.Equal(30, Server.User.exp);
 		}
 	}
 }
