@@ -1,0 +1,105 @@
+using System.IO;
+using System.Linq;
+using App.Data.Cache;
+using App.Define.Battle;
+using UnityEngine;
+using Xunit;
+
+namespace Monsum.Tests
+{
+	public class ResumeTests : GameTest
+	{
+		const string View = "BattleScene/UI Root/Container/BattleSceneView/";
+		const string Pull = View + "pull_touch";
+		const string Home = "MainScene/UI Root/Container/HomeSceneView/Container/";
+
+		// A program starts with no popup open and no support users cached; a test before this one may have left them.
+		public ResumeTests()
+		{
+			typeof(App.Manager.PopupManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+			MonsumCache.CacheSupportUsers = null;
+		}
+
+		static MasterController Master { get { return MasterController.Instance; } }
+		static float BossBar { get { return GameObject.Find(View + "BossBar/slider").GetComponent<UISlider>().value; } }
+		static string PlayerBar { get { return Screen.Split('\n').First(x => x.Contains(View + "PlayerBar/label")); } }
+
+		static void WaitForTurn(int active)
+		{
+			for (int i = 0; i < 300 && !(Master.turnsController.gamePhase == GamePhase.Player && Master.unitsController.battleIdActivePlayer == active
+				&& !Master.turnsController.StartActionPlayer && Master.turnsController.isInButtle); i++) Engine.RunFrames(10);
+			Engine.RunFrames(60);
+		}
+
+		// A quest battle from the home; the first player shoots at the boss, the second player's turn begins (the game
+		// saves the battle then), and the app stops.
+		void PlayAShotAndStop()
+		{
+			Register("Tester");
+			Tap("PopupView/Container/BtnClose");
+			LayCharacterBundles();
+			Tap(Home + "MyPage/Menu/BtnQuest");
+			Tap("MainScene/UI Root/Container/QuestSelectSceneView/Normal/Scroll/Table/1");
+			Tap("MainScene/UI Root/Container/StageSelectSceneView/Container/Scroll/Table/1");
+			Tap("MainScene/UI Root/Container/MultiPlaySelectMenuView/Panel/MultiMenu/Host/BtnSolo");
+			Tap("StagePreparationScene/UI Root/Container/SupportUserSelectSceneView/Container/Scroll/Table/00000");
+			Tap("StagePreparationScene/UI Root/Container/StagePreparationSceneView/Panel/BtnPreparation");
+			WaitFor(Pull, 3000);
+			WaitForTurn(0);
+			var from = Master.unitsController.GetActivePlayer().transform.position;
+			var to = Master.unitsController.enemies[0].transform.position;
+			Player.Drag(new Vector2(320, 568), new Vector2(320, 568) - new Vector2(to.x - from.x, to.z - from.z).normalized * 90f, Pull);
+			WaitForTurn(1);
+		}
+
+		// The app starts again: the notice, the title, the download screen, whose tap asks whether to go back to the battle.
+		void Restart()
+		{
+			Engine.Reset();
+			Player.Start("TitleScene");
+			Tap("TitleScene/UI Root/Container/PurcharseNoticeSceneView/TouchScreen");
+			WaitFor("TitleSceneView/Container/TapToStart");
+			Player.Tap("TitleScene/UI Root/Container/TitleSceneView/Container");
+			WaitFor("DownloadSceneView/Container/DownloadStatusPanel/Container/TapScreen");
+			Player.Tap("DownloadScene/UI Root/Container/DownloadSceneView/Container");
+			WaitFor("PopupView/Container/Contents/PopupContentsMessageView/Message [label \"msgBox_confirm_battle_resume_content\"]");
+		}
+
+		[Fact]
+		public void StoppedBattleResumesWithTheSavedHitPointsAndTurn()
+		{
+			PlayAShotAndStop();
+			int hp = Master.unitsController.enemies[0].battleUnitInfo.hit_point;
+			float bar = BossBar;
+			string party = PlayerBar;
+			Assert.InRange(hp, 1, 299);
+			Assert.Equal(hp / 300f, bar, 3);
+			Restart();
+			Tap("PopupView/Container/Button/Grid/BtnPositive");
+			WaitFor(Pull, 3000);
+			WaitForTurn(1);
+			Assert.Equal(bar, BossBar);
+			Assert.Equal(party, PlayerBar);
+			Assert.Equal(hp, Master.unitsController.enemies[0].battleUnitInfo.hit_point);
+			Assert.Equal(GamePhase.Player, Master.turnsController.gamePhase);
+			// The battle goes on from the save: no second preparation, no second stamina cost.
+			Assert.Single(Server.Requests, x => x.Contains("/quest/stages/preparation"));
+			Assert.Equal(25, Server.User.current_stamina);
+		}
+
+		[Fact]
+		public void DecliningToResumeDropsTheSaveAndGoesHome()
+		{
+			PlayAShotAndStop();
+			Restart();
+			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "StageInfoRunTimeData")));
+			Tap("PopupView/Container/Button/Grid/BtnNegative");
+			WaitFor(Home + "MyPage/Menu/BtnQuest [button]");
+			Assert.DoesNotContain("BattleScene", Screen);
+			Assert.False(MonsumCache.ReturnBattleFlag);
+			Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "StageInfoRunTimeData")));
+			Assert.DoesNotContain(Server.Requests, x => x.Contains("result") || x.Contains("retire"));
+			Assert.Equal(25, Server.User.current_stamina);
+		}
+	}
+}
