@@ -33,7 +33,7 @@ namespace Monsum.Tests
 
 		// A quest battle from the home; the first player shoots at the boss, the second player's turn begins (the game
 		// saves the battle then), and the app stops.
-		void PlayAShotAndStop()
+		void PlayAShotAndStop(bool midShot = false)
 		{
 			Register("Tester");
 			Tap("PopupView/Container/BtnClose");
@@ -49,7 +49,7 @@ namespace Monsum.Tests
 			var from = Master.unitsController.GetActivePlayer().transform.position;
 			var to = Master.unitsController.enemies[0].transform.position;
 			Player.Drag(new Vector2(320, 568), new Vector2(320, 568) - new Vector2(to.x - from.x, to.z - from.z).normalized * 90f, Pull);
-			WaitForTurn(1);
+			if (!midShot) WaitForTurn(1);
 		}
 
 		// The app starts again: the notice, the title, the download screen, whose tap asks whether to go back to the battle.
@@ -85,6 +85,21 @@ namespace Monsum.Tests
 			// The battle goes on from the save: no second preparation, no second stamina cost.
 			Assert.Single(Server.Requests, x => x.Contains("/quest/stages/preparation"));
 			Assert.Equal(25, Server.User.current_stamina);
+		}
+
+		[Fact]
+		public void AppStoppedWhileAShotFliesReplaysTheShotOnResume()
+		{
+			PlayAShotAndStop(midShot: true);
+			Engine.RunFrames(2);
+			Assert.Equal(300, Master.unitsController.enemies[0].battleUnitInfo.hit_point);
+			Restart();
+			Tap("PopupView/Container/Button/Grid/BtnPositive");
+			WaitFor(Pull, 3000);
+			WaitForTurn(1);
+			Assert.InRange(Master.unitsController.enemies[0].battleUnitInfo.hit_point, 1, 299);
+			Assert.InRange(BossBar, 0.01f, 0.99f);
+			Assert.Equal(GamePhase.Player, Master.turnsController.gamePhase);
 		}
 
 		[Fact]
