@@ -1,0 +1,60 @@
+using System;
+using System.Linq;
+using App.Define.Battle;
+using UnityEngine;
+using Xunit;
+
+namespace Monsum.Tests
+{
+	public class SkillTests : GameTest
+	{
+		const string View = "BattleScene/UI Root/Container/BattleSceneView/";
+		const string Pull = View + "pull_touch";
+
+		public SkillTests() { typeof(App.Manager.PopupManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null); }
+
+		static void WaitForTurn(int active)
+		{
+			var m = MasterController.Instance;
+			for (int i = 0; i < 300 && !(m.turnsController.gamePhase == GamePhase.Player && m.unitsController.battleIdActivePlayer == active
+				&& !m.turnsController.StartActionPlayer && m.turnsController.isInButtle); i++) Engine.RunFrames(10);
+			Engine.RunFrames(60);
+		}
+
+		static void ShootAtEnemy()
+		{
+			var m = MasterController.Instance;
+			var from = m.unitsController.GetActivePlayer().transform.position;
+			var to = m.unitsController.enemies[0].transform.position;
+			var aim = new Vector2(to.x - from.x, to.z - from.z).normalized * 90f;
+			Player.Drag(new Vector2(320, 568), new Vector2(320, 568) - aim, Pull);
+		}
+
+		void EnterTutorialBattle()
+		{
+			Server.Seed.user.tutorial_battle_complete = false;
+			Register("Tester");
+			LayCharacterBundles();
+			WaitFor(Pull, 3000);
+			WaitForTurn(0);
+		}
+
+		[Fact]
+		public void PowerUpSkillTappedBeforeTheShotRaisesItsDamageAndSpendsAUse()
+		{
+			EnterTutorialBattle();
+			var skill = View + "Footer/Skills/battle_skill_0/";
+			Assert.Contains(skill + "bs_name [label \"Power up\"]", Screen);
+			Assert.Contains(skill + "num_uses_label [label \"2\"]", Screen);
+			var enemy = MasterController.Instance.unitsController.enemies[0].battleUnitInfo;
+			Player.Tap(View + "Footer/Skills/battle_skill_0");
+			WaitFor(skill + "skl_ico_effect001");
+			ShootAtEnemy();
+			WaitFor("UnitsUI/quest_enemy(Clone)/damage_label(Clone)/grid/number [sprite");
+			Engine.RunFrames(60);
+			// Without the skill this shot takes 205 to 214 (BattleTests); the skill adds a fifth of the attack to the whole party.
+			Assert.True(300 - enemy.hit_point > 214, "damage " + (300 - enemy.hit_point));
+			Assert.Contains(skill + "num_uses_label [label \"1\"]", Screen);
+		}
+	}
+}
