@@ -90,14 +90,16 @@ namespace Monsum.Tests
 		[Fact]
 		public void AppStoppedWhileAShotFliesReplaysTheShotOnResume()
 		{
+			// An enemy that stands the shot and the combo bullets of an ally it may hit.
+			((Newtonsoft.Json.Linq.JObject)Server.Seed.stages[0]["battle"]["enemy_dynamic_infos"][0])["hit_point"] = 3000;
 			PlayAShotAndStop(midShot: true);
 			Engine.RunFrames(2);
-			Assert.Equal(300, Master.unitsController.enemies[0].battleUnitInfo.hit_point);
+			Assert.Equal(3000, Master.unitsController.enemies[0].battleUnitInfo.hit_point);
 			Restart();
 			Tap("PopupView/Container/Button/Grid/BtnPositive");
 			WaitFor(Pull, 3000);
 			WaitForTurn(1);
-			Assert.InRange(Master.unitsController.enemies[0].battleUnitInfo.hit_point, 1, 299);
+			Assert.InRange(Master.unitsController.enemies[0].battleUnitInfo.hit_point, 1, 2999);
 			Assert.InRange(BossBar, 0.01f, 0.99f);
 			Assert.Equal(GamePhase.Player, Master.turnsController.gamePhase);
 		}
