@@ -7,46 +7,12 @@ using Xunit;
 
 namespace Monsum.Tests
 {
-	public class BattleTests : GameTest
+	public class BattleTests : BattleTest
 	{
-		const string View = "BattleScene/UI Root/Container/BattleSceneView/";
-		const string Pull = View + "pull_touch";
 		const string Result = "BattleResultScene/UI Root/Container/";
 		const string Popup = "PopupView/Container/Contents/";
 
-		// A program starts with no popup open; a test before this one in the same process may have left one.
-		public BattleTests() { typeof(App.Manager.PopupManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null); }
-
 		JObject Enemy { get { return (JObject)Server.Seed.stages[0]["battle"]["enemy_dynamic_infos"][0]; } }
-
-		// A new player whose tutorial battle is not done goes from the download screen into the tutorial battle.
-		void EnterTutorialBattle()
-		{
-			Server.Seed.user.tutorial_battle_complete = false;
-			Register("Tester");
-			LayCharacterBundles();
-			WaitFor(Pull, 3000);
-			WaitForTurn(0);
-		}
-
-		// Runs frames until the battle waits for the player `active` to be pulled.
-		static void WaitForTurn(int active)
-		{
-			var m = MasterController.Instance;
-			for (int i = 0; i < 300 && !(m.turnsController.gamePhase == GamePhase.Player && m.unitsController.battleIdActivePlayer == active
-				&& !m.turnsController.StartActionPlayer && m.turnsController.isInButtle); i++) Engine.RunFrames(10);
-			Engine.RunFrames(60);
-		}
-
-		// The active player is pulled back, away from the enemy, and let go: it flies at the enemy.
-		static void ShootAtEnemy()
-		{
-			var m = MasterController.Instance;
-			var from = m.unitsController.GetActivePlayer().transform.position;
-			var to = m.unitsController.enemies[0].transform.position;
-			var aim = new Vector2(to.x - from.x, to.z - from.z).normalized * 90f;
-			Player.Drag(new Vector2(320, 568), new Vector2(320, 568) - aim, Pull);
-		}
 
 		[Fact]
 		public void TutorialBattleFromStartToResult()

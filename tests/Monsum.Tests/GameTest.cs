@@ -23,6 +23,9 @@ namespace Monsum.Tests
 			Environment.SetEnvironmentVariable("MONSUM_PERSISTENT", persistent);
 			Engine.Reset();
 			PhotonNetwork.Reset();
+			// A program starts with no popup open and no support users cached; a test before may have left them.
+			typeof(App.Manager.PopupManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+			App.Data.Cache.MonsumCache.CacheSupportUsers = null;
 			if (withServer)
 			{
 				Server = Server.Start(0);

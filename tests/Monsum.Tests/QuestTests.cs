@@ -12,9 +12,6 @@ namespace Monsum.Tests
 		const string Prep = "StagePreparationScene/UI Root/Container/StagePreparationSceneView/";
 		const string Popup = "PopupView/Container/Contents/";
 
-		// A program starts without support users cached; a test before this one in the same process may have left them.
-		public QuestTests() { MonsumCache.CacheSupportUsers = null; }
-
 		// From the home: the quest list, the quest's stages, a tap on the first stage.
 		void OpenFirstStage()
 		{

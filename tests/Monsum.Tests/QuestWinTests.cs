@@ -6,38 +6,10 @@ using Xunit;
 
 namespace Monsum.Tests
 {
-	public class QuestWinTests : GameTest
+	public class QuestWinTests : BattleTest
 	{
 		const string Main = "MainScene/UI Root/Container/";
-		const string View = "BattleScene/UI Root/Container/BattleSceneView/";
-		const string Pull = View + "pull_touch";
 		const string Result = "BattleResultScene/UI Root/Container/";
-
-		// A program starts with no popup open and no support users cached; a test before this one may have left them.
-		public QuestWinTests()
-		{
-			typeof(App.Manager.PopupManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-			MonsumCache.CacheSupportUsers = null;
-		}
-
-		// Runs frames until the battle waits for the player `active` to be pulled.
-		static void WaitForTurn(int active)
-		{
-			var m = MasterController.Instance;
-			for (int i = 0; i < 300 && !(m.turnsController.gamePhase == GamePhase.Player && m.unitsController.battleIdActivePlayer == active
-				&& !m.turnsController.StartActionPlayer && m.turnsController.isInButtle); i++) Engine.RunFrames(10);
-			Engine.RunFrames(60);
-		}
-
-		// The active player is pulled back, away from the enemy, and let go: it flies at the enemy.
-		static void ShootAtEnemy()
-		{
-			var m = MasterController.Instance;
-			var from = m.unitsController.GetActivePlayer().transform.position;
-			var to = m.unitsController.enemies[0].transform.position;
-			var aim = new Vector2(to.x - from.x, to.z - from.z).normalized * 90f;
-			Player.Drag(new Vector2(320, 568), new Vector2(320, 568) - aim, Pull);
-		}
 
 		// From the home, the first stage with the support user of row `support`, shot at until the enemy falls, then the win.
 		void WinFirstStage(string support)

@@ -7,29 +7,12 @@ using Xunit;
 
 namespace Monsum.Tests
 {
-	public class ResumeTests : GameTest
+	public class ResumeTests : BattleTest
 	{
-		const string View = "BattleScene/UI Root/Container/BattleSceneView/";
-		const string Pull = View + "pull_touch";
 		const string Home = "MainScene/UI Root/Container/HomeSceneView/Container/";
 
-		// A program starts with no popup open and no support users cached; a test before this one may have left them.
-		public ResumeTests()
-		{
-			typeof(App.Manager.PopupManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-			MonsumCache.CacheSupportUsers = null;
-		}
-
-		static MasterController Master { get { return MasterController.Instance; } }
 		static float BossBar { get { return GameObject.Find(View + "BossBar/slider").GetComponent<UISlider>().value; } }
 		static string PlayerBar { get { return Screen.Split('\n').First(x => x.Contains(View + "PlayerBar/label")); } }
-
-		static void WaitForTurn(int active)
-		{
-			for (int i = 0; i < 300 && !(Master.turnsController.gamePhase == GamePhase.Player && Master.unitsController.battleIdActivePlayer == active
-				&& !Master.turnsController.StartActionPlayer && Master.turnsController.isInButtle); i++) Engine.RunFrames(10);
-			Engine.RunFrames(60);
-		}
 
 		// A quest battle from the home; the first player shoots at the boss, the second player's turn begins (the game
 		// saves the battle then), and the app stops.
@@ -46,9 +29,7 @@ namespace Monsum.Tests
 			Tap("StagePreparationScene/UI Root/Container/StagePreparationSceneView/Panel/BtnPreparation");
 			WaitFor(Pull, 3000);
 			WaitForTurn(0);
-			var from = Master.unitsController.GetActivePlayer().transform.position;
-			var to = Master.unitsController.enemies[0].transform.position;
-			Player.Drag(new Vector2(320, 568), new Vector2(320, 568) - new Vector2(to.x - from.x, to.z - from.z).normalized * 90f, Pull);
+			ShootAtEnemy();
 			if (!midShot) WaitForTurn(1);
 		}
 

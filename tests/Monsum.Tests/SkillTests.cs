@@ -6,38 +6,8 @@ using Xunit;
 
 namespace Monsum.Tests
 {
-	public class SkillTests : GameTest
+	public class SkillTests : BattleTest
 	{
-		const string View = "BattleScene/UI Root/Container/BattleSceneView/";
-		const string Pull = View + "pull_touch";
-
-		public SkillTests() { typeof(App.Manager.PopupManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null); }
-
-		static void WaitForTurn(int active)
-		{
-			var m = MasterController.Instance;
-			for (int i = 0; i < 300 && !(m.turnsController.gamePhase == GamePhase.Player && m.unitsController.battleIdActivePlayer == active
-				&& !m.turnsController.StartActionPlayer && m.turnsController.isInButtle); i++) Engine.RunFrames(10);
-			Engine.RunFrames(60);
-		}
-
-		static void ShootAtEnemy()
-		{
-			var m = MasterController.Instance;
-			var from = m.unitsController.GetActivePlayer().transform.position;
-			var to = m.unitsController.enemies[0].transform.position;
-			var aim = new Vector2(to.x - from.x, to.z - from.z).normalized * 90f;
-			Player.Drag(new Vector2(320, 568), new Vector2(320, 568) - aim, Pull);
-		}
-
-		void EnterTutorialBattle()
-		{
-			Server.Seed.user.tutorial_battle_complete = false;
-			Register("Tester");
-			LayCharacterBundles();
-			WaitFor(Pull, 3000);
-			WaitForTurn(0);
-		}
 
 		[Fact]
 		public void AllyHitByTheShotFiresItsComboBulletsThatDamageTheEnemy()
