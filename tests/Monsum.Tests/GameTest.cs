@@ -70,6 +70,18 @@ namespace Monsum.Tests
 			Engine.RunFrames(2);
 		}
 
+		// Taps a button once it is shown enabled.
+		protected static void Press(string path)
+		{
+			Func<bool> enabled = () => Screen.Split('\n').Any(x => x.StartsWith(path + " [") && x.Contains("[button]") && !x.Contains("disabled"));
+			for (int i = 0; i < 1200 && !enabled(); i += 10) Engine.RunFrames(10);
+			Assert.True(enabled(), "no enabled button " + path + "\n" + Screen);
+			Player.Tap(path);
+			Engine.RunFrames(2);
+		}
+
+		protected static string Label(string path, string text) { return path + " [label \"" + text + "\"]"; }
+
 		// The characters' pictures that the download step keeps: asset bundles are not served here, so a test lays
 		// blank ones for the seed's character families.
 		protected static void LayCharacterBundles()

@@ -31,18 +31,6 @@ namespace Monsum.Tests
 			WaitFor(ShopMenu + "BtnBuyStone [button]");
 		}
 
-		// Taps a button once it is shown enabled.
-		static void Press(string path)
-		{
-			Func<bool> enabled = () => Screen.Split('\n').Any(x => x.StartsWith(path + " [") && x.Contains("[button]") && !x.Contains("disabled"));
-			for (int i = 0; i < 1200 && !enabled(); i += 10) Engine.RunFrames(10);
-			Assert.True(enabled(), "no enabled button " + path + "\n" + Screen);
-			Player.Tap(path);
-			Engine.RunFrames(2);
-		}
-
-		static string Label(string path, string text) { return path + " [label \"" + text + "\"]"; }
-
 		// The stone shop for an adult: the first product's purchase button.
 		void BuyFirstStoneProduct()
 		{
