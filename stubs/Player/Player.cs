@@ -38,6 +38,7 @@ public static class Player
 			case "tap": Tap(line.Trim().Substring(4).Trim()); break;
 			case "drag": Drag(new Vector2(float.Parse(words[1]), float.Parse(words[2])), new Vector2(float.Parse(words[3]), float.Parse(words[4])), words.Length > 5 ? string.Join(" ", words, 5, words.Length - 5) : null); break;
 			case "screen": output.Write(Screen()); break;
+			case "call": Call(words[1], words.Length > 2 ? string.Join(" ", words, 2, words.Length - 2) : null); break;
 			case "quit": return false;
 			default: output.WriteLine("unknown command: " + words[0]); break;
 		}
@@ -56,6 +57,43 @@ public static class Player
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	}
+
+	// Calls a method as the editor does: a static one (a menu item, -executeMethod), else on the scene's object of that
+	// MonoBehaviour type (an inspector button's UnityEvent, with its one argument), else on a new object of that class.
+	public static void Call(string typeAndMethod, string argument = null)
+	{
+		int dot = typeAndMethod.LastIndexOf('.');
+		string typeName = typeAndMethod.Substring(0, dot), methodName = typeAndMethod.Substring(dot + 1);
+		Type type = null;
+		foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+		{
+			Type[] types;
+			try { types = assembly.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { types = e.Types; }
+			foreach (var t in types) if (t != null && (t.FullName == typeName || t.Name == typeName)) type = type ?? t;
+		}
+		var flags = System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
+		var method = type == null ? null : Array.Find(type.GetMethods(flags), m => m.Name == methodName && m.GetParameters().Length == (argument == null ? 0 : 1));
+		if (method == null)
+		{
+			Debug.Log("call: no method " + typeAndMethod + (argument == null ? "()" : "(" + argument + ")"));
+			return;
+		}
+		object target = null;
+		if (!method.IsStatic) target = typeof(Component).IsAssignableFrom(type) ? UnityEngine.Object.FindObjectOfType(type) : Activator.CreateInstance(type);
+		if (!method.IsStatic && target == null)
+		{
+			Debug.Log("call: no " + typeName + " in the scene");
+			return;
+		}
+		object[] args = null;
+		if (argument != null)
+		{
+			var parameter = method.GetParameters()[0].ParameterType;
+			args = new[] { parameter.IsEnum ? Enum.Parse(parameter, argument) : Convert.ChangeType(argument, parameter, System.Globalization.CultureInfo.InvariantCulture) };
+		}
+		method.Invoke(target, args);
+		Engine.RunFrame();
 	}
 
 	// A finger goes down at `from`, moves over ten frames and lifts at `to`; the object at `path`, if given, gets
