@@ -41,6 +41,7 @@ namespace Monsum.GameServer
         static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
 
         readonly HttpListener listener = new HttpListener();
+        readonly PhotonRelay relay = new PhotonRelay();
         readonly object gate = new object();
         readonly List<KeyValuePair<Regex, Func<Request, JObject>>> routes = new List<KeyValuePair<Regex, Func<Request, JObject>>>();
         readonly Dictionary<int, JObject> preparations = new Dictionary<int, JObject>();
@@ -124,6 +125,11 @@ namespace Monsum.GameServer
                 catch (Exception)
                 {
                     return; // stopped
+                }
+                if (context.Request.Url.AbsolutePath.StartsWith("/photon/"))
+                {
+                    new Thread(() => this.relay.Answer(context)) { IsBackground = true }.Start(); // a poll waits for events
+                    continue;
                 }
                 try
                 {

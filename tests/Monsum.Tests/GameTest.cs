@@ -30,6 +30,7 @@ namespace Monsum.Tests
 			{
 				Server = Server.Start(0);
 				AppDefine.ApiUrlPrefix = AppDefine.AssetBundleUrlPrefix = "http://127.0.0.1:" + Server.Port;
+				PhotonNetwork.PhotonServerSettings.ServerPort = Server.Port;
 			}
 		}
 

@@ -55,19 +55,22 @@ public class RoomOptions
 
 public class RoomInfo
 {
-	internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
-	internal string lobbyName;
-	internal int nextActorId = 1;
+	internal int listedPlayerCount;
+	internal bool isOpen = true;
+	internal bool isVisible = true;
 	public string name { get; internal set; }
 	public int maxPlayers { get; internal set; }
-	public bool open = true;
-	public bool visible = true;
+	public bool open { get { return this.isOpen; } set { this.isOpen = value; PhotonNetwork.SetFlags(this); } }
+	public bool visible { get { return this.isVisible; } set { this.isVisible = value; PhotonNetwork.SetFlags(this); } }
 	public Hashtable customProperties { get; internal set; }
-	public int playerCount { get { return this.players.Count; } }
+	public int playerCount { get { return this is Room ? ((Room)this).players.Count : this.listedPlayerCount; } }
 }
 
 public class Room : RoomInfo
 {
+	internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
+	internal int masterId;
+
 	public void SetCustomProperties(Hashtable propertiesToSet)
 	{
 		PhotonNetwork.SetProperties(this, propertiesToSet);

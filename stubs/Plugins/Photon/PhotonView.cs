@@ -1,4 +1,4 @@
-// Stands in for Photon PUN's PhotonView: RPCs to everyone or the master client run here at once, RPCs to the others go nowhere.
+// Stands in for Photon PUN's PhotonView: RPCs go through the relay to the others or the master client, and run here at once when this player is among their targets.
 using UnityEngine;
 
 public class PhotonView : MonoBehaviour
@@ -21,10 +21,13 @@ public class PhotonView : MonoBehaviour
 			Debug.LogWarning("RPCs can only be sent in rooms. Call of \"" + methodName + "\" is not run.");
 			return;
 		}
-		if (target == PhotonTargets.Others || target == PhotonTargets.OthersBuffered) return;
+		parameters = parameters ?? new object[0];
+		bool here = target == PhotonTargets.MasterClient ? PhotonNetwork.isMasterClient : target != PhotonTargets.Others && target != PhotonTargets.OthersBuffered;
+		if (target != PhotonTargets.MasterClient || !here) PhotonNetwork.SendRpc(this, methodName, target, parameters);
+		if (!here) return;
 		foreach (MonoBehaviour behaviour in this.GetComponents<MonoBehaviour>())
 		{
-			PhotonNetwork.Call(behaviour, methodName, parameters ?? new object[0], true);
+			PhotonNetwork.Call(behaviour, methodName, parameters, true);
 		}
 	}
 }
