@@ -130,16 +130,14 @@ public class PhotonController : Photon.MonoBehaviour
             if (obj != null)
             {
                 var scene = obj.GetComponent<MonsumSceneBase>();
-                if (scene is BattleScene)
+                // ゲストのシーンがホストの準備データを待ち始めてから渡す
+                if (scene is BattleScene && ((BattleScene)scene).completionPrepareAsync != null)
                 {
                     ((BattleScene)scene).ResultStartApiRequestAsync(isSuccess, responseJsonBytes);
                     break;
                 }
             }
-            else
-            {
-                yield return new WaitForSeconds(0.2f);
-            }
+            yield return new WaitForSeconds(0.2f);
         }
 
         yield return null;

@@ -120,6 +120,8 @@ namespace UnityEngine
 			if (!Alive(target)) return;
 			GameObject go = target is GameObject ? (GameObject)target : target is Component ? ((Component)target).gameObject : null;
 			if (go == null) { target.dontDestroy = true; return; }
+			// An object of a scene (a child of the scene's root here, a root in Unity's scene) leaves the scene as a root.
+			if (go.transform.parent != null && UnityEngine.SceneManagement.SceneManager.IsSceneRoot(go.transform.parent.gameObject)) go.transform.SetParent(null);
 			go.transform.root.gameObject.dontDestroy = true;
 		}
 

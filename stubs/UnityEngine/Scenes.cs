@@ -60,6 +60,8 @@ namespace UnityEngine.SceneManagement
 			return i != null && i.loaded && Object.Alive(i.root) ? i.root : null;
 		}
 
+		internal static bool IsSceneRoot(GameObject go) { return scenes.Exists(s => s.loaded && ReferenceEquals(s.root, go)); }
+
 		public static int sceneCount { get { return scenes.FindAll(s => s.loaded).Count; } }
 		public static Scene GetSceneAt(int index) { return new Scene(scenes.FindAll(s => s.loaded)[index].handle); }
 		public static Scene GetActiveScene() { return new Scene(activeHandle); }
