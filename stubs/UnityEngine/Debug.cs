@@ -49,6 +49,8 @@ namespace UnityEngine
 		public static event Action<string, LogType> Logged;
 		internal static void Raise(string text, LogType type) { Action<string, LogType> h = Logged; if (h != null) h(text, type); }
 
+		// A program starts with the log on.
+		internal static void Reset() { log.logEnabled = true; log.filterLogType = LogType.Log; }
 		public static ILogger logger { get { return log; } }
 		public static ILogger unityLogger { get { return log; } }
 		public static bool isDebugBuild { get { return true; } }

@@ -185,6 +185,7 @@ namespace UnityEngine
 			SceneManager.Reset();
 			PlayerPrefs.Reload();
 			Application.Reset();
+			Debug.Reset();
 			QuitRequested = false;
 		}
 

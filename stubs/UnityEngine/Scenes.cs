@@ -120,8 +120,9 @@ namespace UnityEngine.SceneManagement
 			GameObject content = Resources.PrefabFile(System.IO.Path.Combine(Application.dataPath, "Scenes/" + name + ".prefab"));
 			if (content != null) foreach (Transform c in content.transform.children.ToArray()) Object.Instantiate(c.gameObject, root.transform).name = c.name;
 			Type t = Engine.FindType(name, typeof(MonoBehaviour));
-			if (t != null) root.AddComponent(t);
-			else Debug.LogWarning("Scene '" + name + "' has no MonoBehaviour class of that name.");
+			// A scene file that puts the scene's MonoBehaviour on one of its objects leaves the root without one.
+			if (t != null && (content == null || content.Collect(t, true, true).Count == 0)) root.AddComponent(t);
+			else if (t == null) Debug.LogWarning("Scene '" + name + "' has no MonoBehaviour class of that name.");
 			return new Scene(info.handle);
 		}
 

@@ -5,14 +5,16 @@ namespace UnityEngine.UI
 {
 	public class Dropdown : MonoBehaviour
 	{
+		[System.Serializable]
 		public class OptionData
 		{
-			public string text { get; set; }
+			[SerializeField] string m_Text;
+			public string text { get { return m_Text; } set { m_Text = value; } }
 			public OptionData() { }
 			public OptionData(string text) { this.text = text; }
 		}
 
-		List<OptionData> m_Options = new List<OptionData>();
+		[SerializeField] List<OptionData> m_Options = new List<OptionData>();
 		int m_Value;
 		public List<OptionData> options { get { return m_Options; } set { m_Options = value ?? new List<OptionData>(); this.value = m_Value; } }
 		// Kept within the options, as the control keeps it.
