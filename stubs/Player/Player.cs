@@ -10,6 +10,13 @@ public static class Player
 {
 	public static int Main(string[] args)
 	{
+		// MONSUM_SERVER_PORT: the game server's stand-in (API, bundles, Photon relay) on another port of this machine.
+		string port = Environment.GetEnvironmentVariable("MONSUM_SERVER_PORT");
+		if (!string.IsNullOrEmpty(port))
+		{
+			App.Define.AppDefine.ApiUrlPrefix = App.Define.AppDefine.AssetBundleUrlPrefix = "http://localhost:" + int.Parse(port);
+			PhotonNetwork.PhotonServerSettings.ServerPort = int.Parse(port);
+		}
 		Start(args.Length > 0 ? args[0] : "TitleScene");
 		string line;
 		while ((line = Console.ReadLine()) != null && !Engine.QuitRequested)
