@@ -24,7 +24,7 @@ namespace Monsum.GameServer
             this.Map("POST", "/api/v1/quest/stages/continue.json", this.Continue);
             this.Map("POST", "/api/v1/quest/stages/result.json", this.Result);
             // The gacha screen lists the gachas played with stones; the friend gacha is played from the home's gacha page.
-            this.Map("GET", "/api/v1/gacha.json", r => Obj("gacha_base_infos", this.Gachas().Where(x => (string)x["gacha_type"] != "friend_gacha")));
+            this.Map("GET", "/api/v1/gacha.json", r => Obj("gacha_base_infos", this.Gachas(Need(r)).Where(x => (string)x["gacha_type"] != "friend_gacha")));
             this.Map("POST", "/api/v1/gacha/play.json", this.GachaPlay);
             this.Map("POST", "/api/v1/gacha/play/friend_point.json", this.GachaPlayFriendPoint);
             this.Map("GET", "/api/v1/missions/user_mission_infos.json", r => Obj("user_mission_infos", Need(r).missions));
@@ -50,18 +50,47 @@ namespace Monsum.GameServer
             this.Map("GET", "/api/v1/shop/purchase_info.json", r => Obj("shop_end_flag", false, "shop_enable_flag", true, "current_month_purchase_price", 0, "skus", this.Seed.skus));
             this.Map("POST", "/api/v1/payment.json", r => { throw new ApiException(400, "unpaid", "The payment was not completed: no stones were granted."); });
             this.Map("GET", "/api/v1/friendships.json", this.Friendships);
-            this.Map("DELETE", "/api/v1/friendships.json", r => this.Friendship(r, u => { u.friend_ids.Remove(this.FriendId(r)); u.favorite_ids.Remove(this.FriendId(r)); }));
+            this.Map("DELETE", "/api/v1/friendships.json", r => this.Friendship(r, u =>
+            {
+                int id = this.FriendId(r);
+                u.friend_ids.Remove(id);
+                u.favorite_ids.Remove(id);
+                var other = this.Registered(id);
+                if (other != null)
+                {
+                    other.friend_ids.Remove(u.user_id);
+                    other.favorite_ids.Remove(u.user_id);
+                }
+            }));
             this.Map("PUT", "/api/v1/friendships/add_favorite.json", r => this.Friendship(r, u => { if (!u.favorite_ids.Contains(this.FriendId(r))) { u.favorite_ids.Add(this.FriendId(r)); } }));
             this.Map("PUT", "/api/v1/friendships/remove_favorite.json", r => this.Friendship(r, u => u.favorite_ids.Remove(this.FriendId(r))));
             this.Map("GET", "/api/v1/friend_requests.json", r => Obj("friend_candidate_infos", Need(r).request_from_ids.Select(x => Candidate(this.Other(x)))));
             this.Map("POST", "/api/v1/friend_requests.json", this.FriendRequestPost);
-            this.Map("DELETE", "/api/v1/friend_requests.json", r => { Need(r).request_from_ids.Remove((int)this.Other((int?)r.Body["from_user_id"] ?? 0)["user_id"]); return new JObject(); });
+            this.Map("DELETE", "/api/v1/friend_requests.json", r => { this.Reject(Need(r), (int)this.Other((int?)r.Body["from_user_id"] ?? 0)["user_id"]); return new JObject(); });
             this.Map("PUT", "/api/v1/friend_requests/apply.json", this.FriendRequestApply);
-            this.Map("DELETE", "/api/v1/friend_requests/bulk.json", r => { Need(r).request_from_ids.Clear(); return new JObject(); });
+            this.Map("DELETE", "/api/v1/friend_requests/bulk.json", r => { var u = Need(r); u.request_from_ids.ToList().ForEach(x => this.Reject(u, x)); return new JObject(); });
             this.Map("GET", "/api/v1/user_search/{number}.json", this.UserSearch);
             this.Map("POST", "/api/v1/action_log.json", r => new JObject());
-            // Asset bundles are not served: the download step gets an empty list.
-            this.Map("GET", "/AssetBundleData.json", r => Obj("ResourceVersionCode", "1", "keys", new JArray(), "values", new JArray()));
+            // The asset bundles the client loads, by type (AssetBundleTypes: character, item, other), each "name:version"; served blank.
+            this.Map("GET", "/AssetBundleData.json", r => Obj("ResourceVersionCode", "1", "keys", new[] { 0, 1, 2 },
+                "values", this.Bundles().Select(x => string.Join(",", x.Select(y => y + ":1").ToArray()))));
+        }
+
+        /// <summary>The bundle names by type: the characters' and enemies' families, the items' categories, and the other bundles of the seed.</summary>
+        IEnumerable<IEnumerable<string>> Bundles()
+        {
+            var data = this.Seed.static_data;
+            yield return data["character_infos"].Select(x => (string)x["family_key"]).Concat(data["character_graphic_infos"].Select(x => ((string)x["key"]).Split('_')[0])).Distinct();
+            yield return data["item_infos"].Select(x => (string)x["category_key"]).Distinct();
+            yield return this.Seed.other_bundles;
+        }
+
+        /// <summary>Whether <paramref name="path"/> is the URL of a listed bundle: /Android/{type}/{name}.</summary>
+        bool IsBundle(string path)
+        {
+            var parts = path.Split('/');
+            var types = new[] { "character", "item", "other" };
+            return parts.Length == 4 && parts[1] == "Android" && Array.IndexOf(types, parts[2]) >= 0 && this.Bundles().ElementAt(Array.IndexOf(types, parts[2])).Contains(parts[3]);
         }
 
         static UserState Need(Request r)
@@ -85,6 +114,7 @@ namespace Monsum.GameServer
                 user.client_code = clientCode ?? "";
                 user.name = string.IsNullOrEmpty(name) ? user.name : name;
                 user.search_number = 200000001 + this.Users.Count;
+                user.user_id = this.Users.Select(x => x.user_id).DefaultIfEmpty(1000).Max() + 1;
                 this.Users.RemoveAll(x => x.client_code == user.client_code && user.client_code != "");
                 this.Users.Add(user);
                 this.User = user;
@@ -142,16 +172,41 @@ namespace Monsum.GameServer
         {
             var u = Need(r);
             var banners = this.Seed.gachas.Where(x => x["banner_image_url"] != null).Select(x => Obj("gacha_key", x["gacha_key"], "image_url", x["banner_image_url"]));
+            this.LoginBonus(u);
             var loginLogs = new JArray(u.xlogin_logs);
             u.xlogin_logs.Clear();
             return Obj("header_info", this.Header(u),
-                "mypage", Obj("banner_infos", new JArray(), "guerrilla_quest_time_left", 0, "active_quest_boost_infos", new JArray(), "user_letters", u.letters,
-                    "medal_shop_event_infos", new JArray(), "exp_leverage_event_begin_time_left", 0, "exp_leverage_event_end_time_left", 0),
-                "gachapage", Obj("gacha_banner_infos", banners, "gacha_base_infos", this.Gachas()),
-                "xlogin_logs", loginLogs, "waiting_quest_infos", new JArray(), "oshirase_last_update_times", 0, "gift_num", u.letters.Count,
+                "mypage", Obj("banner_infos", this.Seed.banners, "guerrilla_quest_time_left", 0, "active_quest_boost_infos", new JArray(), "user_letters", u.letters,
+                    "medal_shop_event_infos", this.MedalShopEvents(u), "exp_leverage_event_begin_time_left", 0, "exp_leverage_event_end_time_left", 0),
+                "gachapage", Obj("gacha_banner_infos", banners, "gacha_base_infos", this.Gachas(u)),
+                "xlogin_logs", loginLogs, "waiting_quest_infos", this.Seed.waiting_quests.Select(x => Obj("name",
+                    this.Seed.quests.First(y => (string)y["key"] == (string)x["quest_key"])["name"], "begin_time", DateTimeOffset.UtcNow.ToUnixTimeSeconds() + (long)x["begin_in"])), "oshirase_last_update_times", 0, "gift_num", u.letters.Count,
                 "friend_request_oshirase_num", u.request_from_ids.Count, "friend_approve_oshirase_num", 0, "tutorial_complete_flag", u.tutorial_complete,
                 "first_stage_clear_flag", u.cleared_stages.Count > 0, "continous_login_bonus_url", "",
                 "beginner_boost_info", Obj("active_flag", false, "max_rank", 10, "user_exp_leverage", 1.0));
+        }
+
+        /// <summary>The first home of a day: the seed's bonus of the user's next day, its gift sent to the gift box.</summary>
+        void LoginBonus(UserState u)
+        {
+            var today = DateTime.UtcNow.ToString("yyyy-MM-dd");
+            var days = this.Seed.login_bonus["giftship_infos"] as JArray;
+            if (days == null || days.Count == 0 || u.login_bonus_day == today)
+            {
+                return;
+            }
+            int day = u.login_bonus_count % days.Count;
+            var log = (JObject)this.Seed.login_bonus.DeepClone();
+            log["continuation_counter"] = u.login_bonus_count + 1;
+            log["stamp_index_begin"] = day;
+            log["stamp_index_end"] = day + 1;
+            u.login_bonus_day = today;
+            u.login_bonus_count++;
+            u.xlogin_logs.Add(log);
+            u.letters.Add(new UserLetter
+            {
+                id = u.letters.Select(y => y.id).DefaultIfEmpty(0).Max() + 1, title = (string)log["name"], giftship_info = days[day].ToObject<GiftshipInfo>(), end_time = FarFuture,
+            });
         }
 
         // ---- items, characters and gifts ----
@@ -291,9 +346,18 @@ namespace Monsum.GameServer
 
         // ---- gacha ----
 
-        IEnumerable<JObject> Gachas()
+        /// <summary>The gachas as <paramref name="u"/> sees them: its discounted draws counted, a played once-only gacha no longer offered.</summary>
+        IEnumerable<JObject> Gachas(UserState u)
         {
-            return this.Seed.gachas.Select(x => Without(x, "pool", "banner_image_url"));
+            return this.Seed.gachas.Select(x =>
+            {
+                var g = Without(x, "pool", "banner_image_url");
+                var once = g["gacha_info"]["once_gacha_cost_info"];
+                int played;
+                u.gacha_discounts.TryGetValue((string)x["gacha_key"], out played);
+                once["discount_play_count"] = played;
+                return g;
+            }).Where(x => !(bool)x["gacha_info"]["only_once_flag"] || (int)x["gacha_info"]["once_gacha_cost_info"]["discount_play_count"] == 0).ToList();
         }
 
         JObject Gacha(Func<JObject, bool> which, string name)
@@ -329,13 +393,24 @@ namespace Monsum.GameServer
         {
             var u = Need(r);
             var gacha = this.Gacha(x => (string)x["gacha_key"] == (string)r.Body["gacha_key"], (string)r.Body["gacha_key"]);
+            var offered = this.Gachas(u).FirstOrDefault(x => (string)x["gacha_key"] == (string)gacha["gacha_key"]);
+            if (offered == null)
+            {
+                throw BadRequest("This gacha is no longer offered.");
+            }
             int count = Math.Max(1, (int?)r.Body["lottery_count"] ?? 1);
-            var costs = new[] { gacha["gacha_info"]["once_gacha_cost_info"], gacha["gacha_info"]["continuous_gacha_cost_info"] };
+            var costs = new[] { offered["gacha_info"]["once_gacha_cost_info"], offered["gacha_info"]["continuous_gacha_cost_info"] };
             var cost = costs.FirstOrDefault(x => x != null && x.Type == JTokenType.Object && (int)x["lottery_count"] == count) ?? costs[0];
             var itemKey = (string)r.Body["item_key"];
             bool charge = itemKey == this.Seed.Config("charge_stone_item_key");
             int price = (int)cost[charge ? "require_charge_stone_num" : "require_free_stone_num"] * (count == (int)cost["lottery_count"] ? 1 : count);
-            this.Spend(u, charge ? itemKey : this.Seed.Config("free_stone_item_key"), price);
+            // A discounted draw, while the user has played fewer than its count: paid stones at the discounted price.
+            bool discount = charge && count == (int)cost["lottery_count"] && (int)cost["discount_play_count"] < (int)cost["discount_max_count"];
+            this.Spend(u, charge ? itemKey : this.Seed.Config("free_stone_item_key"), discount ? (int)cost["discount_charge_stone_num"] : price);
+            if (discount)
+            {
+                u.gacha_discounts[(string)gacha["gacha_key"]] = (int)cost["discount_play_count"] + 1;
+            }
             return this.Draw(u, gacha, count);
         }
 
@@ -559,6 +634,8 @@ namespace Monsum.GameServer
                 return Obj("user_character_infos", u.characters, "item_amount_infos", u.items);
             }
             this.Spend(u, cost);
+            // The tutorial's last request: its job change, after the tutorial mission's reward.
+            u.tutorial_complete = u.tutorial_complete || u.missions.Any(x => x.mission_key == this.Seed.Config("tutorial_mission_key") && x.collected_flag);
             c.character_key = (string)next["key"];
             c.updated_times = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             return Obj("user_character_infos", u.characters, "item_amount_infos", u.items);
@@ -588,9 +665,27 @@ namespace Monsum.GameServer
 
         // ---- medal shop ----
 
-        IEnumerable<JObject> Schedules(UserState u)
+        /// <summary>The event medal shops, each with its own schedules and the user's exchange counts.</summary>
+        IEnumerable<JObject> MedalShopEvents(UserState u)
         {
-            return this.Seed.medal_shop.Select(x =>
+            return this.Seed.medal_shop_events.Select(x =>
+            {
+                var e = (JObject)x.DeepClone();
+                e["medal_shop_schedules"] = J(this.Schedules(u, (string)x["key"]));
+                return e;
+            }).ToList();
+        }
+
+        /// <summary>The schedules of the medal shop, or of the event medal shop <paramref name="eventKey"/>, with the user's exchange counts.</summary>
+        IEnumerable<JObject> Schedules(UserState u, string eventKey = null)
+        {
+            var shop = string.IsNullOrEmpty(eventKey) ? this.Seed.medal_shop : this.Seed.medal_shop_events.Where(x => (string)x["key"] == eventKey)
+                .SelectMany(x => x["medal_shop_schedules"].OfType<JObject>()).ToList();
+            if (!string.IsNullOrEmpty(eventKey) && shop.Count == 0)
+            {
+                throw NotFound("No event medal shop " + eventKey + ".");
+            }
+            return shop.Select(x =>
             {
                 var s = (JObject)x.DeepClone();
                 int count;
@@ -603,9 +698,10 @@ namespace Monsum.GameServer
         JObject MedalExchange(Request r)
         {
             var u = Need(r);
+            var eventKey = (string)r.Body["event_key"];
             var exchanges = (r.Body["exchange_params"] as JArray ?? new JArray()).Select(x =>
             {
-                var schedule = this.Schedules(u).FirstOrDefault(y => (int)y["id"] == (int)x["id"]);
+                var schedule = this.Schedules(u, eventKey).FirstOrDefault(y => (int)y["id"] == (int)x["id"]);
                 if (schedule == null)
                 {
                     throw NotFound("No medal shop product " + x["id"] + ".");
@@ -632,7 +728,7 @@ namespace Monsum.GameServer
                     id = u.letters.Select(y => y.id).DefaultIfEmpty(0).Max() + 1, title = "Medal exchange", giftship_info = gift, end_time = FarFuture,
                 });
             }
-            return Obj("item_amount_infos", u.items, "user_letters", u.letters, "medal_shop_schedules", this.Schedules(u), "event_flag", false);
+            return Obj("item_amount_infos", u.items, "user_letters", u.letters, "medal_shop_schedules", this.Schedules(u, eventKey), "event_flag", !string.IsNullOrEmpty(eventKey));
         }
 
         // ---- profile ----
@@ -679,14 +775,30 @@ namespace Monsum.GameServer
 
         // ---- friends ----
 
+        /// <summary>The user <paramref name="userId"/>: one of the seed's other users or a registered one.</summary>
         JObject Other(int userId)
         {
-            var other = this.Seed.others.FirstOrDefault(x => (int)x["user_id"] == userId);
+            var other = this.Seed.others.Concat(this.Users.Select(AsOther)).FirstOrDefault(x => (int)x["user_id"] == userId);
             if (other == null)
             {
                 throw NotFound("No user " + userId + ".");
             }
             return other;
+        }
+
+        /// <summary>A registered user as the others' rows show it, its first deck's leader as its support character.</summary>
+        static JObject AsOther(UserState v)
+        {
+            var leader = v.Character(v.decks.Select(x => x.user_character_info_ids.FirstOrDefault()).FirstOrDefault()) ?? v.characters.FirstOrDefault();
+            return Obj("user_id", v.user_id, "search_number", v.search_number, "name", v.name, "rank", v.rank, "last_accessed_at", DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+                "comment", v.comment, "equipment_key", "", "support_code", "U" + v.user_id, "friend_point", 10,
+                "support_character", leader == null ? null : Without(JObject.FromObject(leader), "id", "lock_flag", "obtain_exp", "created_times", "updated_times"));
+        }
+
+        /// <summary>The registered user <paramref name="userId"/>, or null for one of the seed's others.</summary>
+        UserState Registered(int userId)
+        {
+            return this.Users.FirstOrDefault(x => x.user_id == userId);
         }
 
         int FriendId(Request r)
@@ -750,7 +862,22 @@ namespace Monsum.GameServer
             {
                 u.sent_request_ids.Add(id);
             }
+            var other = this.Registered(id);
+            if (other != null && !other.request_from_ids.Contains(u.user_id))
+            {
+                other.request_from_ids.Add(u.user_id);
+            }
             return new JObject();
+        }
+
+        void Reject(UserState u, int fromId)
+        {
+            u.request_from_ids.Remove(fromId);
+            var other = this.Registered(fromId);
+            if (other != null)
+            {
+                other.sent_request_ids.Remove(u.user_id);
+            }
         }
 
         JObject FriendRequestApply(Request r)
@@ -766,13 +893,22 @@ namespace Monsum.GameServer
             {
                 u.friend_ids.Add(id);
             }
+            var registered = this.Registered(id);
+            if (registered != null)
+            {
+                registered.sent_request_ids.Remove(u.user_id);
+                if (!registered.friend_ids.Contains(u.user_id))
+                {
+                    registered.friend_ids.Add(u.user_id);
+                }
+            }
             return Obj("friendship_info", FriendShip(u, other));
         }
 
         JObject UserSearch(Request r)
         {
             Need(r);
-            var other = this.Seed.others.FirstOrDefault(x => x["search_number"].ToString() == r.Match.Groups["number"].Value);
+            var other = this.Seed.others.Concat(this.Users.Select(AsOther)).FirstOrDefault(x => x["search_number"].ToString() == r.Match.Groups["number"].Value);
             if (other == null)
             {
                 throw NotFound("No user has the number " + r.Match.Groups["number"].Value + ".");

@@ -157,6 +157,11 @@ namespace Monsum.GameServer
                     response.ContentType = "image/png";
                     bytes = Png;
                 }
+                else if (method == "GET" && this.IsBundle(path))
+                {
+                    response.ContentType = "application/octet-stream";
+                    bytes = new byte[0]; // a blank bundle
+                }
                 else
                 {
                     JObject body;

@@ -18,6 +18,11 @@ namespace Monsum.GameServer
         public List<JObject> stages = new List<JObject>();
         public List<JObject> gachas = new List<JObject>();
         public List<JObject> medal_shop = new List<JObject>();
+        public JObject login_bonus = new JObject();          // the daily bonus: its giftship_infos one a day, in order
+        public List<JObject> banners = new List<JObject>();
+        public List<JObject> waiting_quests = new List<JObject>(); // quest_key, begin_in: seconds from now
+        public List<JObject> medal_shop_events = new List<JObject>();
+        public string[] other_bundles = new string[0];      // the "other" asset bundles the client loads by name
         public string[] skus = new string[0];
 
         public static Seed Load(string path)
@@ -41,8 +46,10 @@ namespace Monsum.GameServer
     public sealed class UserState
     {
         public string uid = "", client_code = "", name = "", comment = "";
-        public int search_number, rank = 1, exp, current_stamina, max_stamina, max_character, max_friend, max_expand_friend_box;
+        public int user_id, search_number, rank = 1, exp, current_stamina, max_stamina, max_character, max_friend, max_expand_friend_box;
         public bool tutorial_battle_complete, tutorial_complete;
+        public string login_bonus_day = ""; // the day (yyyy-MM-dd) of the last login bonus given
+        public int login_bonus_count;       // login bonuses given so far
         public List<UserCharacterInfo> characters = new List<UserCharacterInfo>();
         public List<DeckInfo> decks = new List<DeckInfo>();
         public List<ItemAmountInfo> items = new List<ItemAmountInfo>();
@@ -52,6 +59,7 @@ namespace Monsum.GameServer
         public List<int> friend_ids = new List<int>(), favorite_ids = new List<int>(), request_from_ids = new List<int>(), sent_request_ids = new List<int>();
         public List<string> cleared_stages = new List<string>();
         public Dictionary<string, int> gacha_turns = new Dictionary<string, int>();
+        public Dictionary<string, int> gacha_discounts = new Dictionary<string, int>(); // discounted draws played, by gacha
         public Dictionary<int, int> medal_exchanges = new Dictionary<int, int>();
 
         public int Amount(string itemKey)

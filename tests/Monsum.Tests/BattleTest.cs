@@ -14,9 +14,7 @@ namespace Monsum.Tests
 		// A new player whose tutorial battle is not done goes from the download screen into the tutorial battle.
 		protected void EnterTutorialBattle()
 		{
-			Server.Seed.user.tutorial_battle_complete = false;
-			Register("Tester");
-			LayCharacterBundles();
+			Register("Tester", newUser: true);
 			WaitFor(Pull, 3000);
 			WaitForTurn(0);
 		}

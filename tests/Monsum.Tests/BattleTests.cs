@@ -61,7 +61,6 @@ namespace Monsum.Tests
 		{
 			Register("Tester");
 			Tap("PopupView/Container/BtnClose");
-			LayCharacterBundles();
 			Tap("MainScene/UI Root/Container/HomeSceneView/Container/MyPage/Menu/BtnQuest");
 			Tap("MainScene/UI Root/Container/QuestSelectSceneView/Normal/Scroll/Table/1");
 			Tap("MainScene/UI Root/Container/StageSelectSceneView/Container/Scroll/Table/1");

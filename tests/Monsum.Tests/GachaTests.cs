@@ -28,7 +28,6 @@ namespace Monsum.Tests
 			Tap(Popup + "BtnClose");
 			Press(Footer + "BtnGacha");
 			WaitFor(GachaMenu + "BtnPremium [button]");
-			LayCharacterBundles();
 		}
 
 		// The premium gacha's screen and the stone choice of its one-draw button.

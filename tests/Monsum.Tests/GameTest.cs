@@ -82,15 +82,6 @@ namespace Monsum.Tests
 
 		protected static string Label(string path, string text) { return path + " [label \"" + text + "\"]"; }
 
-		// The characters' pictures that the download step keeps: asset bundles are not served here, so a test lays
-		// blank ones for the seed's character families.
-		protected static void LayCharacterBundles()
-		{
-			var dir = Path.Combine(Application.persistentDataPath, "downloaded/character");
-			Directory.CreateDirectory(dir);
-			foreach (var family in new[] { "z0004", "c0135", "m0001" }) File.WriteAllBytes(Path.Combine(dir, family), new byte[1]);
-		}
-
 		// From the start of the game to the title screen.
 		protected static void OpenTitle()
 		{
@@ -100,9 +91,15 @@ namespace Monsum.Tests
 			WaitFor("TitleScene/UI Root/Container/TitleSceneView/Container/TapToStart");
 		}
 
-		// A new player: the title screen, a nickname, registration, then the home screen.
-		protected void Register(string name = "Tester")
+		// A new player: the title screen, a nickname, registration, then the home screen. Unless `newUser`, the server's user
+		// is one whose tutorial is done and who had today's login bonus, so that the download step leads to the plain home.
+		protected void Register(string name = "Tester", bool newUser = false)
 		{
+			if (!newUser)
+			{
+				Server.Seed.user.tutorial_battle_complete = Server.Seed.user.tutorial_complete = true;
+				Server.Seed.user.login_bonus_day = DateTime.UtcNow.ToString("yyyy-MM-dd");
+			}
 			OpenTitle();
 			Player.Tap("TitleScene/UI Root/Container/TitleSceneView/Container");
 			var view = "TitleScene/UI Root/Container/UserInfoUpdateSceneView/Container/Window/";

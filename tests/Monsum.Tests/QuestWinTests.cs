@@ -37,7 +37,6 @@ namespace Monsum.Tests
 		{
 			Register();
 			Tap("PopupView/Container/BtnClose");
-			LayCharacterBundles();
 			WinFirstStage("00002");
 
 			// The first clear box, then the stage's experience and its drops.
@@ -80,7 +79,6 @@ namespace Monsum.Tests
 			Server.Seed.user.cleared_stages.Add("quest_normal_10001_1");
 			Register();
 			Tap("PopupView/Container/BtnClose");
-			LayCharacterBundles();
 			WinFirstStage("00000");
 			// The first clear box stands open and empty, marked achieved.
 			WaitFor(Result + "BattleResult1SceneView/Container/FirstClearReward/Stage/Box/TreasureBoxView(Clone)/Open [sprite box_open_gold]");

@@ -25,7 +25,6 @@ namespace Monsum.Tests
 		{
 			Server.Seed.user.tutorial_complete = false;
 			Register("Tester");
-			LayCharacterBundles();
 			Explanation("msg_intro_04");
 		}
 
