@@ -192,7 +192,8 @@ public class UISprite : UIWidget
 {
 	public string spriteName;
 	UIAtlas mAtlas;
-	public UIAtlas atlas { get { return mAtlas; } set { mAtlas = value; } }
+	// The atlas is art that is not in the repo: a sprite that no code gave one has a blank atlas (no sprites).
+	public UIAtlas atlas { get { return mAtlas ?? (mAtlas = Resources.Load<UIAtlas>("UIAtlas")); } set { mAtlas = value; } }
 }
 
 public class UITexture : UIWidget
