@@ -28,12 +28,12 @@ namespace Monsum.Tests
 		}
 
 		// The active player is pulled back, away from the enemy, and let go: it flies at the enemy.
-		protected static void ShootAtEnemy()
+		protected static void ShootAtEnemy(string pull = Pull)
 		{
 			var from = Master.unitsController.GetActivePlayer().transform.position;
 			var to = Master.unitsController.enemies[0].transform.position;
 			var aim = new Vector2(to.x - from.x, to.z - from.z).normalized * 90f;
-			Player.Drag(new Vector2(320, 568), new Vector2(320, 568) - aim, Pull);
+			Player.Drag(new Vector2(320, 568), new Vector2(320, 568) - aim, pull);
 		}
 	}
 }

@@ -48,9 +48,11 @@ namespace Monsum.Tests
 			Engine.RunFrames(300);
 			Player.Tap(Result + "BattleResult2SceneView");
 
-			// The support user, then home.
+			// The support user, then the first home's login bonus and the home.
 			WaitFor(Result + "SupportUserListSceneView/Container/Table/SupportUserRowView/LabelName [label \"Aria\"]");
 			Tap(Result + "SupportUserListSceneView/Container/BtnOk");
+			WaitFor("LoginBonusSceneView/TapScreen");
+			Player.Tap("MainScene/UI Root/Container/LoginBonusSceneView/Container");
 			WaitFor("MainScene/UI Root/Container/HomeSceneView/Container/MyPage/Menu/BtnQuest [button]");
 			Assert.DoesNotContain("BattleScene", Screen);
 		}

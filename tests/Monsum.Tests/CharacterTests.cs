@@ -91,7 +91,7 @@ namespace Monsum.Tests
 			Tap(Menu + "BtnCharaBox");
 			TapIcon(4);
 			var detail = "MainScene/UI Root/Container/CharacterDetailSceneView/Container/";
-			WaitFor(detail + "Header/Name [label \"Cinder\"]");
+			WaitFor(detail + "Header/Name [label \"Zephyr\"]");
 			Tap(detail + "BtnLock");
 			WaitFor(detail + "BtnLock/Sprite [sprite ico_lock]");
 			Assert.Contains("PUT /api/v1/fireball/acardships/4/lock.json 200", Server.Requests);
@@ -115,9 +115,9 @@ namespace Monsum.Tests
 			WaitFor(deck + "Header/LabelTotalHp [label \"1400\"]");
 			Tap(deck + "Deck/ScrollView/Container/0/Container/DeckMemberView(Clone)/CharacterIcon"); // the leader
 			TapIcon(4);
-			WaitFor("PopupView/Container/Contents/DeckMemberChangeConfirmView/AfterCharacterStatus/HP [label \"420\"]");
+			WaitFor("PopupView/Container/Contents/DeckMemberChangeConfirmView/AfterCharacterStatus/HP [label \"1500\"]");
 			Tap("PopupView/Container/Button/Grid/BtnPositive");
-			WaitFor(deck + "Header/LabelTotalHp [label \"1320\"]");
+			WaitFor(deck + "Header/LabelTotalHp [label \"2400\"]");
 			Assert.Contains("PUT /api/v1/fireball/deck_member.json 200", Server.Requests);
 			Assert.Equal(new[] { 4, 2, 3 }, Server.User.decks[0].user_character_info_ids);
 		}
@@ -186,10 +186,9 @@ namespace Monsum.Tests
 		[Fact]
 		public void JobChangeSpendsTheMaterialsForTheNextJob()
 		{
-			Server.Seed.user.characters.First(x => x.id == 1).level = 30; // the fighter's last level
 			OpenCharacterMenu();
 			Tap(Menu + "BtnJobChange");
-			TapIcon(1);
+			TapIcon(4); // the seed's fighter at its last level
 			WaitFor(JobSelection + "JobName [label \"Axe warrior\"]");
 			Assert.DoesNotContain(JobSelection + "DisableMask", Screen);
 			Tap(JobSelection + "BtnSelect");
@@ -202,8 +201,8 @@ namespace Monsum.Tests
 			WaitFor("DialogView/Container/Message [label \"job_change_dialog_result_message\"]");
 			WaitFor("CharacterDetailSceneView/Container/Header/Name [label \"Zephyr Axe\"]");
 			Assert.Contains("PUT /api/v1/fireball/job_change.json 200", Server.Requests);
-			Assert.Equal("z0004_02_v01", Server.User.Character(1).character_key);
-			foreach (var item in new[] { "proof_fighter", "crystal_fire", "jewel_red", "book_fighter" }) Assert.Equal(0, Server.User.Amount(item));
+			Assert.Equal("z0004_02_v01", Server.User.Character(4).character_key);
+			foreach (var item in new[] { "proof_fighter", "crystal_fire", "jewel_red", "book_fighter" }) Assert.Equal(1, Server.User.Amount(item));
 		}
 
 		[Fact]

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -189,6 +191,79 @@ namespace Monsum.Tests
 			WaitFor(ResultRow + "UserName [label \"Aria\"]");
 			Assert.Contains(ResultRow + "BtnAction/Background [sprite btn_friend_delete]", Screen);
 			Assert.Contains(ResultRow + "BtnFavorite/Icon [sprite fav_ico_a]", Screen);
+		}
+
+		// The friend screen from the home: the news closed, the header's news button, its friend button.
+		static void FriendsAfterStart()
+		{
+			Tap(Popup + "BtnClose");
+			Engine.RunFrames(60);
+			Tap("GlobalMenuController/Container/GlobalHeader/BtnPanel/BtnNews");
+			Tap("NewsPopupView/Container/Grid/BtnFriend");
+			WaitFor(Menu + "BtnFriendList [button]");
+		}
+
+		// The other device runs its own program: the game's static caches and popup manager start empty.
+		static void NewProgram()
+		{
+			const System.Reflection.BindingFlags Static = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+			foreach (var f in typeof(App.Data.Cache.MonsumCache).GetFields(Static).Where(x => !x.IsLiteral && !x.IsInitOnly && !x.FieldType.IsValueType)) f.SetValue(null, null);
+			typeof(App.Manager.PopupManager).GetField("_instance", Static).SetValue(null, null);
+		}
+
+		[Fact]
+		public void RegisteredPlayersFindAndBefriendEachOther()
+		{
+			// Player A registers on one device; player B on another finds A by A's number and sends a request.
+			Register("Alice");
+			WaitFor("MainScene/UI Root/Container/HomeSceneView/Container/MyPage/Menu/BtnQuest [button]");
+			Tap(Popup + "BtnClose");
+			Engine.RunFrames(60);
+			var alice = Server.User;
+			var deviceA = Environment.GetEnvironmentVariable("MONSUM_PERSISTENT");
+			Engine.Reset();
+			Environment.SetEnvironmentVariable("MONSUM_PERSISTENT", deviceA + "-b");
+			try
+			{
+				NewProgram();
+				Register("Bob");
+				var bob = Server.User;
+				FriendsAfterStart();
+				SearchFor(alice.search_number.ToString());
+				WaitFor(ResultRow + "UserName [label \"Alice\"]");
+				Tap(ResultRow + "BtnAction");
+				Tap(Popup + "Button/Grid/BtnPositive");
+				WaitFor(Popup + "Title [label \"dialog_friend_request_complete_header\"]");
+				Assert.Equal(new[] { 103, bob.user_id }, alice.request_from_ids);
+				Tap(Popup + "Button/Grid/BtnClose");
+				WaitFor(Search + "BtnSearch [button]");
+
+				// A starts again on its device: B's request is listed, and A approves it.
+				Engine.Reset();
+				Environment.SetEnvironmentVariable("MONSUM_PERSISTENT", deviceA);
+				TutorialTests.Restart();
+				FriendsAfterStart();
+				Tap(Menu + "BtnFriendRequestList");
+				WaitFor(RequestRow + "UserName [label \"Bob\"]");
+				Assert.Equal(new[] { "Cleo", "Bob" }, Names("FriendRequestListSceneView"));
+				var bobRow = UnityEngine.Object.FindObjectsOfType<UILabel>().First(x => x.text == "Bob" && x.name == "UserName").transform.parent.Find("BtnAction").gameObject;
+				bobRow.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				Engine.RunFrames(2);
+				Tap(Popup + "Button/Grid/BtnPositive");
+				WaitFor(Popup + "Title [label \"friend_approve_complete\"]");
+				Tap(Popup + "Button/Grid/BtnPositive");
+				Tap(Back);
+				Tap(Menu + "BtnFriendList");
+				WaitFor(Scene + "FriendListSceneView/LabelFriendNum [label \"3/20\"]");
+				Assert.Equal(new[] { "Aria", "Bram", "Bob" }, Names("FriendListSceneView"));
+				Assert.Contains(alice.user_id, bob.friend_ids);
+				Assert.Contains(bob.user_id, alice.friend_ids);
+				Assert.Empty(bob.sent_request_ids);
+			}
+			finally
+			{
+				try { Directory.Delete(deviceA + "-b", true); } catch (IOException) { }
+			}
 		}
 
 		[Fact]

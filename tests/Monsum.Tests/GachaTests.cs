@@ -73,6 +73,39 @@ namespace Monsum.Tests
 			Assert.Contains("POST /api/v1/gacha/play.json 200", Server.Requests);
 		}
 
+		// The play button of the gacha row titled `title`, tapped as a finger on it.
+		static void PlayOnce(string title)
+		{
+			WaitFor(Label(Row + "Title/Label", title));
+			var row = UnityEngine.Object.FindObjectsOfType<App.View.Gacha.GachaRowView>()
+				.First(x => x.transform.Find("Title/Label").GetComponent<UILabel>().text == title).transform.Find("Grid/GachaPlayButtonView").gameObject;
+			row.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			row.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			row.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			Engine.RunFrames(2);
+		}
+
+		[Fact]
+		public void OnceOnlyDiscountGachaIsBoughtOnceAtItsPrice()
+		{
+			OpenGachaPage();
+			Press(GachaMenu + "BtnPremium");
+			PlayOnce("First-time gacha");
+			WaitFor(Label(Popup + "Contents/GachaDiscountOnlyOnceConfirmPopupView/CurrentChargeStoneAmount/Label", "possession: 3default_item_unit"));
+			Tap(Popup + "Button/Grid/BtnNegative"); // its OK
+			WatchToResult();
+			Assert.Contains(Label(Result + "Container/Panel/Table/CharacterIconView/Job/Label", "Clr"), Screen);
+			Assert.Equal(0, Server.User.Amount("charge_stone"));
+			Assert.Equal(50, Server.User.Amount("free_stone"));
+			Assert.Equal("m0001_01_v01", Server.User.characters.Last().character_key);
+
+			// No longer offered: back on the gacha screen, the premium gacha stands alone.
+			Tap(Result + "BtnOK");
+			WaitFor(Label(Row + "Title/Label", "Premium gacha"));
+			Assert.DoesNotContain("First-time gacha", Screen);
+			Assert.Single(Server.Requests, x => x == "POST /api/v1/gacha/play.json 200");
+		}
+
 		[Fact]
 		public void FriendGachaDrawsAsOftenAsTheFriendPointsAllow()
 		{

@@ -179,17 +179,27 @@ namespace Monsum.Tests
 		}
 
 		[Fact]
-		public void LoginBonusShowsBeforeTheHome()
+		public void FirstHomeOfTheDayGivesTheDaysLoginBonusToTheGiftBox()
 		{
-			Server.Seed.user.xlogin_logs.Add(Newtonsoft.Json.Linq.JObject.Parse(@"{""category_key"": ""NORMAL"", ""key"": ""login_1"", ""name"": ""Daily"",
-				""message"": ""Welcome back!"", ""stamp_index_begin"": 0, ""stamp_index_end"": 1, ""giftship_infos"": [{""name"": ""Magic stone"",
-				""object_type"": ""item"", ""object_key"": ""free_stone"", ""amount"": 1}, {""name"": ""Magic stone"", ""object_type"": ""item"",
-				""object_key"": ""free_stone"", ""amount"": 2}]}"));
-			Register("Tester");
+			Server.Seed.user.tutorial_battle_complete = Server.Seed.user.tutorial_complete = true; // not yet had today's bonus
+			Register("Tester", newUser: true);
 			WaitFor("LoginBonusSceneView/Container/Message/Label [label \"Welcome back!\"]");
 			WaitFor("LoginBonusSceneView/TapScreen");
+			Assert.Contains("LoginBonusStampView/Table/LoginBonusRowView/Label [label \"x1\"]", Screen); // the first day's, of seven
+			Assert.Equal(7, Screen.Split('\n').Count(x => x.Contains("LoginBonusStampView/Table/LoginBonusRowView") && x.Contains("/Label [label")));
 			Player.Tap("MainScene/UI Root/Container/LoginBonusSceneView/Container");
 			WaitFor(Home + "MyPage/Menu/BtnQuest [button]");
+			Tap("PopupView/Container/BtnClose");
+			OpenGiftBox();
+			Assert.Contains(Screen.Split('\n'), x => x.StartsWith(Row.TrimEnd('/')) && x.EndsWith("/Name [label \"Magic stone x1\"]"));
+			Assert.Equal("Daily login bonus", Server.User.letters.Last().title);
+
+			// A second start that day: straight to the home, no second bonus.
+			TutorialTests.Restart();
+			Engine.RunFrames(60);
+			Assert.DoesNotContain("LoginBonusSceneView", Screen);
+			Assert.Equal(3, Server.User.letters.Count);
+			Assert.Equal(2, Server.Requests.Count(x => x.StartsWith("GET /api/v4/home.json 200")));
 		}
 
 		[Fact]

@@ -147,10 +147,10 @@ namespace Monsum.Tests
 			BuyFirstStoneProduct();
 			WaitFor(Label(Dialog + "Message", "shop_dialog_message_purchase_failed"));
 			Assert.DoesNotContain(Server.Requests, x => x.Contains("/payment.json"));
-			Assert.Equal(0, Server.User.Amount("charge_stone"));
+			Assert.Equal(3, Server.User.Amount("charge_stone"));
 			Press(Dialog + "Button/Grid/BtnPositive");
 			WaitFor(ShopMenu + "BtnBuyStone [button]");
-			Assert.Contains(Label(Header + "ChargeStone/Label", "0"), Screen);
+			Assert.Contains(Label(Header + "ChargeStone/Label", "3"), Screen);
 		}
 
 		[Fact]
@@ -167,7 +167,7 @@ namespace Monsum.Tests
 				StandardPurchasingModule.TestPurchaseSucceeds = false;
 			}
 			Assert.Contains("POST /api/v1/payment.json 400", Server.Requests);
-			Assert.Equal(0, Server.User.Amount("charge_stone"));
+			Assert.Equal(3, Server.User.Amount("charge_stone"));
 		}
 	}
 }

@@ -7,9 +7,9 @@ using Xunit;
 
 namespace Monsum.Tests
 {
-	// The home tutorial of a new player (the tutorial battle already done): the finger points at a copy of the button
+	// The tutorials of a new player: the battle's steps, then the home's, where the finger points at a copy of the button
 	// to tap, step by step through the missions, the friend gacha, the synthesis and the job change; the step is kept.
-	public class TutorialTests : GameTest
+	public class TutorialTests : BattleTest
 	{
 		const string Root = "MainScene/UI Root/Container/";
 		const string Tutorial = Root + "UITutorialView/";
@@ -20,11 +20,76 @@ namespace Monsum.Tests
 
 		static TutorialSteps Step { get { return MonsumCache.TutorialCurrentStep; } }
 
-		// A new player whose tutorial is not complete reaches the home: its first explanation opens.
+		// A new player whose tutorial battle is done reaches the home, through the day's login bonus: its first explanation opens.
 		void StartTutorial()
 		{
-			Server.Seed.user.tutorial_complete = false;
-			Register("Tester");
+			Server.Seed.user.tutorial_battle_complete = true;
+			Register("Tester", newUser: true);
+			LoginBonus();
+			Explanation("msg_intro_04");
+		}
+
+		static void LoginBonus()
+		{
+			WaitFor("LoginBonusSceneView/TapScreen", 1800);
+			Player.Tap(Root + "LoginBonusSceneView/Container");
+		}
+
+		// The battle tutorial's step `n`, its title and message shown.
+		static void BattleStep(string n)
+		{
+			WaitFor(BattleTutorial + "title [label \"tutorial_battle_title_" + n + "\"]", 1800);
+			Assert.Contains(BattleTutorial + "message [label \"tutorial_battle_message_" + n, Screen);
+		}
+
+		const string BattleTutorial = View + "tutorial/tutorial/";
+
+		// A new player's first battle, step by step as the tutorial asks: a touch, a pull, a turn, the battle skill, a second
+		// pull, the special skill and a last touch; then shots until the win, the results and the day's login bonus.
+		void TutorialBattle()
+		{
+			Register("Tester", newUser: true);
+			WaitFor(Pull, 3000);
+			WaitForTurn(0);
+			BattleStep("00");
+			Player.Tap(BattleTutorial + "tutorialView/dialog/screen_touch");
+			BattleStep("01");
+			Assert.Contains(BattleTutorial + "tutorialColliderController/playerPull\n", Screen);
+			ShootAtEnemy(BattleTutorial + "tutorialColliderController/playerPull");
+			BattleStep("02");
+			WaitForTurn(1);
+			BattleStep("03");
+			Assert.DoesNotContain(BattleTutorial + "tutorialColliderController/playerPull\n", Screen);
+			Player.Tap(BattleTutorial + "tutorialColliderController/battleSkill/battle_skill");
+			BattleStep("04");
+			ShootAtEnemy(BattleTutorial + "tutorialColliderController/playerPull");
+			BattleStep("05");
+			Player.Tap(BattleTutorial + "tutorialColliderController/specialSkill/special_skill");
+			WaitFor(BattleTutorial + "title [label \"tutorial_battle_finish_title\"]");
+			Assert.Contains(BattleTutorial + "message [label \"tutorial_battle_finish_message\"]", Screen);
+			Player.Tap(BattleTutorial + "tutorialView/dialog/screen_touch");
+			Engine.RunFrames(10);
+			Assert.DoesNotContain(BattleTutorial, Screen); // the tutorial's end: the battle goes on as any
+			var units = Master.unitsController;
+			for (int turn = 0; turn < 8 && units.enemies.Count > 0; turn++)
+			{
+				WaitForTurn(units.battleIdActivePlayer);
+				if (units.enemies.Count > 0) ShootAtEnemy();
+			}
+			WaitFor(View + "BattleUIMenusManager/win_ui", 1800);
+			Player.Tap(View + "BattleUIMenusManager/win_ui");
+			const string Result = "BattleResultScene/UI Root/Container/";
+			WaitFor(Result + "BattleResult1SceneView/Container/FirstClearReward", 1800);
+			Engine.RunFrames(300);
+			Player.Tap(Result + "BattleResult1SceneView");
+			WaitFor(Result + "BattleResult2SceneView/Container/RankupInfo");
+			Engine.RunFrames(300);
+			Player.Tap(Result + "BattleResult2SceneView");
+			Engine.RunFrames(300);
+			Player.Tap(Result + "BattleResult2SceneView");
+			Tap(Result + "SupportUserListSceneView/Container/BtnOk");
+			Assert.True(Server.User.tutorial_battle_complete);
+			LoginBonus();
 			Explanation("msg_intro_04");
 		}
 
@@ -131,9 +196,9 @@ namespace Monsum.Tests
 		}
 
 		[Fact]
-		public void NewPlayerFollowsTheFingerThroughTheWholeTutorial()
+		public void NewPlayerGoesThroughTheBattleAndTheHomeTutorial()
 		{
-			StartTutorial();
+			TutorialBattle();
 			Assert.Contains(HeaderNews + " [button] [button disabled]\n", Screen); // the news only through the finger
 			Missions();
 			Assert.True(Server.User.missions.Single(x => x.mission_key == "mi_tutorial_complete").collected_flag);
@@ -149,15 +214,15 @@ namespace Monsum.Tests
 			Assert.Equal(TutorialSteps.ShowEndPopup, Step);
 			Assert.True(MonsumCache.IsTutorialCompleted);
 			Tap("PopupView/Container/BtnClose");
-			WaitFor(Root + "QuestTutorialView/PanelFinger/Fairy");
-			Assert.Contains(HeaderNews + " [button] [button]\n", Screen);
-			Assert.Equal(new[] { "z0004_02_v01", "c0135_02_v01", "m0001_01_v01", "c0135_02_v01" }, Server.User.characters.Select(x => x.character_key));
-			Assert.Equal(55, Server.User.Amount("free_stone"));
+			WaitFor(HeaderNews + " [button] [button]\n");
+			Assert.Equal(new[] { "z0004_02_v01", "c0135_02_v01", "m0001_01_v01", "z0004_01_v01" }, Server.User.characters.Select(x => x.character_key));
+			Assert.Equal(60, Server.User.Amount("free_stone")); // the stage's first clear and the tutorial mission
 			Assert.Equal(new[] { "PUT /api/v1/missions/reward_one.json 200", "POST /api/v1/gacha/play/friend_point.json 200",
 				"PUT /api/v1/fireball/combine.json 200", "PUT /api/v1/fireball/job_change.json 200" },
-				Server.Requests.Where(x => x.StartsWith("P")).Skip(2));
+				Server.Requests.Where(x => x.StartsWith("P")).SkipWhile(x => !x.Contains("reward_one")));
+			Assert.True(Server.User.tutorial_complete);
 
-			// The step kept on the device: after a restart the home opens without the tutorial.
+			// The step kept on the device and the server's flag: after a restart the home opens without the tutorial.
 			Restart();
 			Engine.RunFrames(120);
 			Assert.DoesNotContain(Tutorial, Screen);
