@@ -14,7 +14,6 @@ namespace Monsum.Tests
 	// The editor's menus and inspector buttons, called from the player as the editor calls them.
 	public class EditorTests : GameTest
 	{
-		public EditorTests() : base(false) { }
 
 		static void Call(string line) { Player.Run("call " + line, Console.Out); }
 
@@ -137,7 +136,9 @@ namespace Monsum.Tests
 		public void CharacterModelViewerShowsTheChosenCharacterAndPlaysItsMotion()
 		{
 			const string Viewer = "CharacterModelViewer/Viewer/";
-			LayCharacterBundles();
+			Register(); // the game's download step keeps the characters' bundles that the viewer loads
+			WaitFor("MainScene/UI Root/Container/HomeSceneView/Container/MyPage/Menu/BtnQuest [button]");
+			Engine.Reset();
 			Player.Start("CharacterModelViewer");
 			Assert.Contains(Viewer + "Canvas/enemyPanel/enemyDropDown", Screen);
 			Assert.Equal(new[] { "", "z0004_01_v01", "z0004_02_v01", "c0135_02_v01", "m0001_01_v01" },
