@@ -25,6 +25,7 @@ public static class Player
 		System.Reflection.Assembly.Load("Assembly-CSharp");
 		SceneManager.LoadScene(scene);
 		Engine.RunFrame();
+		Engine.Focus(true);
 	}
 
 	// Runs one command; false on `quit`.
@@ -36,6 +37,9 @@ public static class Player
 		{
 			case "frames": Engine.RunFrames(int.Parse(words[1])); break;
 			case "tap": Tap(line.Trim().Substring(4).Trim()); break;
+			case "type": Type(line.Trim().Substring(5)); break;
+			case "pause": Engine.Pause(true); break;
+			case "resume": Engine.Pause(false); break;
 			case "drag": Drag(new Vector2(float.Parse(words[1]), float.Parse(words[2])), new Vector2(float.Parse(words[3]), float.Parse(words[4])), words.Length > 5 ? string.Join(" ", words, 5, words.Length - 5) : null); break;
 			case "screen": output.Write(Screen()); break;
 			case "call": Call(words[1], words.Length > 2 ? string.Join(" ", words, 2, words.Length - 2) : null); break;
@@ -47,7 +51,7 @@ public static class Player
 
 	public static void Tap(string path)
 	{
-		var go = GameObject.Find(path);
+		var go = Find(path);
 		if (go == null || !go.activeInHierarchy || Array.Exists(go.GetComponents<Collider>(), c => !c.enabled)
 			|| Array.Exists(go.GetComponents<UIButton>(), b => !b.isEnabled))
 		{
@@ -57,6 +61,55 @@ public static class Player
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	}
+
+	// `<path> <text>`: the text (the last word, or all between double quotes) typed into the UIInput at the path, as
+	// NGUI's input takes a device keyboard's text: its value changes and its onChange fires.
+	public static void Type(string pathAndText)
+	{
+		pathAndText = pathAndText.Trim();
+		bool quoted = pathAndText.EndsWith("\"") && pathAndText.IndexOf('"') < pathAndText.Length - 1;
+		int cut = quoted ? pathAndText.IndexOf('"') : pathAndText.LastIndexOf(' ');
+		string path = cut < 0 ? pathAndText : pathAndText.Substring(0, cut).Trim();
+		string text = cut < 0 ? "" : pathAndText.Substring(cut + 1, pathAndText.Length - cut - (quoted ? 2 : 1));
+		var go = Find(path);
+		var input = go == null || !go.activeInHierarchy ? null : go.GetComponent<UIInput>();
+		if (input == null) Debug.Log("type: no input at " + path);
+		else input.value = text;
+	}
+
+	// The object at `path` as `screen` names it: `Name#n` is the n-th active one of that name among its siblings (the
+	// first is plain `Name`, which `Name#1` also names); a path without `#n` is found as GameObject.Find finds it.
+	public static GameObject Find(string path)
+	{
+		if (path.IndexOf('#') < 0) return GameObject.Find(path);
+		Transform t = null;
+		foreach (var part in path.Trim('/').Split('/'))
+		{
+			int hash = part.LastIndexOf('#'), n;
+			if (hash < 0 || !int.TryParse(part.Substring(hash + 1), out n)) { hash = part.Length; n = 1; }
+			var name = part.Substring(0, hash);
+			var same = Shown(t).FindAll(x => x.name == name);
+			t = n >= 1 && n <= same.Count ? same[n - 1] : n == 1 && t != null ? t.Find(name) : null;
+			if (t == null) return null;
+		}
+		return t.gameObject;
+	}
+
+	// The active children of `parent`, or the roots.
+	static List<Transform> Shown(Transform parent)
+	{
+		var list = new List<Transform>();
+		if (parent == null) list.AddRange(Array.FindAll(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.parent == null));
+		else for (int i = 0; i < parent.childCount; i++) if (parent.GetChild(i).gameObject.activeSelf) list.Add(parent.GetChild(i));
+		return list;
+	}
+
+	// The name as `screen` writes it: the n-th of same-named siblings (after the first) as `Name#n`.
+	static string Numbered(Transform t, List<Transform> siblings)
+	{
+		int n = siblings.FindAll(x => x.name == t.name).IndexOf(t) + 1;
+		return n > 1 ? t.name + "#" + n : t.name;
 	}
 
 	// Calls a method as the editor does: a static one (a menu item, -executeMethod), else on the scene's object of that
@@ -101,7 +154,7 @@ public static class Player
 	public static void Drag(Vector2 from, Vector2 to, string path = null)
 	{
 		const int steps = 10;
-		var go = path == null ? null : GameObject.Find(path);
+		var go = path == null ? null : Find(path);
 		if (path != null && (go == null || !go.activeInHierarchy)) Debug.Log("drag: nothing to drag at " + path);
 		for (int i = 0; i <= steps + 1; i++)
 		{
@@ -128,16 +181,12 @@ public static class Player
 		Input.SetMouseButton(0, false);
 	}
 
-	// The active objects under each root, by path, with label texts, sprite names and button states.
+	// The active objects under each root, by path (the n-th of same-named siblings as `Name#n`), with label texts, sprite names and button states.
 	public static string Screen()
 	{
 		var text = new StringBuilder();
-		var roots = new List<Transform>();
-		foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>())
-		{
-			if (t.parent == null) roots.Add(t);
-		}
-		foreach (var root in roots) Write(root, root.name, text);
+		var roots = Shown(null);
+		foreach (var root in roots) Write(root, Numbered(root, roots), text);
 		return text.ToString();
 	}
 
@@ -152,10 +201,7 @@ public static class Player
 			else if (c is UIButton) text.Append(((UIButton)c).isEnabled ? " [button]" : " [button disabled]");
 		}
 		text.AppendLine();
-		for (int i = 0; i < t.childCount; i++)
-		{
-			var child = t.GetChild(i);
-			Write(child, path + "/" + child.name, text);
-		}
+		var children = Shown(t);
+		foreach (var child in children) Write(child, path + "/" + Numbered(child, children), text);
 	}
 }

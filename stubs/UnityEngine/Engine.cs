@@ -157,10 +157,16 @@ namespace UnityEngine
 		}
 		public static void RunFrames(int n) { for (int i = 0; i < n; i++) RunFrame(); }
 
-		/// <summary>Sends OnApplicationPause to every live behaviour.</summary>
+		/// <summary>The app to the background (true) or back: OnApplicationPause, then OnApplicationFocus, to every live behaviour.</summary>
 		public static void Pause(bool paused)
 		{
 			foreach (MonoBehaviour mb in Behaviours()) Messages.Send(mb, "OnApplicationPause", paused);
+			Focus(!paused);
+		}
+		/// <summary>Sends OnApplicationFocus to every live behaviour.</summary>
+		public static void Focus(bool focused)
+		{
+			foreach (MonoBehaviour mb in Behaviours()) Messages.Send(mb, "OnApplicationFocus", focused);
 		}
 		/// <summary>Sends OnApplicationQuit to every live behaviour and saves PlayerPrefs.</summary>
 		public static void Quit()

@@ -76,13 +76,22 @@ namespace UnityEngine
 		public static void Vibrate() { }
 	}
 
+	// A Java class of the phone: each call is recorded in Calls and printed on a line (`android: Class.method(args)`).
 	public class AndroidJavaObject : IDisposable
 	{
-		public AndroidJavaObject(string className, params object[] args) { }
-		public void Call(string methodName, params object[] args) { }
-		public T Call<T>(string methodName, params object[] args) { return default(T); }
-		public void CallStatic(string methodName, params object[] args) { }
-		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
+		public static readonly System.Collections.Generic.List<string> Calls = new System.Collections.Generic.List<string>();
+		readonly string className;
+		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+		void Record(string methodName, object[] args)
+		{
+			string call = className + "." + methodName + "(" + string.Join(", ", Array.ConvertAll(args, a => Convert.ToString(a))) + ")";
+			Calls.Add(call);
+			lock (Console.Out) Console.Out.WriteLine("android: " + call);
+		}
+		public void Call(string methodName, params object[] args) { Record(methodName, args); }
+		public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return default(T); }
+		public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
+		public T CallStatic<T>(string methodName, params object[] args) { Record(methodName, args); return default(T); }
 		public T Get<T>(string fieldName) { return default(T); }
 		public T GetStatic<T>(string fieldName) { return default(T); }
 		public void Dispose() { }
