@@ -10,7 +10,7 @@ public static class Player
 {
 	public static int Main(string[] args)
 	{
-		Start(args.Length > 0 ? args[0] : "TitleScene");
+		Start(args.Length > 0 ? args[0] : "TitleScene", args.Length > 1 ? args[1] : null);
 		string line;
 		while ((line = Console.ReadLine()) != null && !Engine.QuitRequested)
 		{
@@ -20,8 +20,10 @@ public static class Player
 		return 0;
 	}
 
-	public static void Start(string scene)
+	// Loads the scene as the app starts, opened by `url` if given (the data of Android's launch intent).
+	public static void Start(string scene, string url = null)
 	{
+		AndroidJavaObject.IntentData = url;
 		System.Reflection.Assembly.Load("Assembly-CSharp");
 		SceneManager.LoadScene(scene);
 		Engine.RunFrame();
@@ -37,9 +39,9 @@ public static class Player
 		{
 			case "frames": Engine.RunFrames(int.Parse(words[1])); break;
 			case "tap": Tap(line.Trim().Substring(4).Trim()); break;
-			case "type": Type(line.Trim().Substring(5)); break;
+			case "type": Type(line.Trim().Substring(5).Trim()); break;
 			case "pause": Engine.Pause(true); break;
-			case "resume": Engine.Pause(false); break;
+			case "resume": if (words.Length > 1) AndroidJavaObject.IntentData = words[1]; Engine.Pause(false); break;
 			case "drag": Drag(new Vector2(float.Parse(words[1]), float.Parse(words[2])), new Vector2(float.Parse(words[3]), float.Parse(words[4])), words.Length > 5 ? string.Join(" ", words, 5, words.Length - 5) : null); break;
 			case "screen": output.Write(Screen()); break;
 			case "call": Call(words[1], words.Length > 2 ? string.Join(" ", words, 2, words.Length - 2) : null); break;
@@ -63,37 +65,49 @@ public static class Player
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 	}
 
-	// `<path> <text>`: the text (the last word, or all between double quotes) typed into the UIInput at the path, as
-	// NGUI's input takes a device keyboard's text: its value changes and its onChange fires.
-	public static void Type(string pathAndText)
+	// The text typed into the UIInput at `path`, as NGUI's input takes a device keyboard's text: its value changes and
+	// its onChange fires.
+	public static void Type(string path, string text)
 	{
-		pathAndText = pathAndText.Trim();
-		bool quoted = pathAndText.EndsWith("\"") && pathAndText.IndexOf('"') < pathAndText.Length - 1;
-		int cut = quoted ? pathAndText.IndexOf('"') : pathAndText.LastIndexOf(' ');
-		string path = cut < 0 ? pathAndText : pathAndText.Substring(0, cut).Trim();
-		string text = cut < 0 ? "" : pathAndText.Substring(cut + 1, pathAndText.Length - cut - (quoted ? 2 : 1));
 		var go = Find(path);
 		var input = go == null || !go.activeInHierarchy ? null : go.GetComponent<UIInput>();
 		if (input == null) Debug.Log("type: no input at " + path);
 		else input.value = text;
 	}
 
-	// The object at `path` as `screen` names it: `Name#n` is the n-th active one of that name among its siblings (the
-	// first is plain `Name`, which `Name#1` also names); a path without `#n` is found as GameObject.Find finds it.
+	// `type <path> <text>`: the text is the last word, or all between double quotes (spaces, or nothing: "").
+	static void Type(string pathAndText)
+	{
+		bool quoted = pathAndText.EndsWith("\"") && pathAndText.IndexOf('"') < pathAndText.Length - 1;
+		int cut = quoted ? pathAndText.IndexOf('"') : pathAndText.LastIndexOf(' ');
+		if (cut < 0) Type(pathAndText, "");
+		else Type(pathAndText.Substring(0, cut).Trim(), pathAndText.Substring(cut + 1, pathAndText.Length - cut - (quoted ? 2 : 1)));
+	}
+
+	// The object at `path` as `screen` names it: `Name#n` is the n-th active child of that name (the first is plain
+	// `Name`, which `Name#1` also names). As GameObject.Find takes a path, the root is any of that name that holds the
+	// rest, and only then may a placeholder make a missing plain child.
 	public static GameObject Find(string path)
 	{
 		if (path.IndexOf('#') < 0) return GameObject.Find(path);
-		Transform t = null;
-		foreach (var part in path.Trim('/').Split('/'))
+		var parts = path.Trim('/').Split('/');
+		for (int pass = 0; pass < 2; pass++)
 		{
-			int hash = part.LastIndexOf('#'), n;
-			if (hash < 0 || !int.TryParse(part.Substring(hash + 1), out n)) { hash = part.Length; n = 1; }
-			var name = part.Substring(0, hash);
-			var same = Shown(t).FindAll(x => x.name == name);
-			t = n >= 1 && n <= same.Count ? same[n - 1] : n == 1 && t != null ? t.Find(name) : null;
-			if (t == null) return null;
+			foreach (var root in Shown(null).FindAll(x => x.name == parts[0]))
+			{
+				var t = root;
+				for (int i = 1; i < parts.Length && t != null; i++)
+				{
+					int hash = parts[i].LastIndexOf('#'), n;
+					if (hash < 0 || !int.TryParse(parts[i].Substring(hash + 1), out n)) { hash = parts[i].Length; n = 1; }
+					var name = parts[i].Substring(0, hash);
+					var same = Shown(t).FindAll(x => x.name == name);
+					t = n >= 1 && n <= same.Count ? same[n - 1] : n == 1 && pass == 1 ? t.Find(name) : null;
+				}
+				if (t != null) return t.gameObject;
+			}
 		}
-		return t.gameObject;
+		return null;
 	}
 
 	// The active children of `parent`, or the roots.
@@ -105,7 +119,7 @@ public static class Player
 		return list;
 	}
 
-	// The name as `screen` writes it: the n-th of same-named siblings (after the first) as `Name#n`.
+	// The name as `screen` writes it: the n-th of same-named children (after the first) as `Name#n`.
 	static string Numbered(Transform t, List<Transform> siblings)
 	{
 		int n = siblings.FindAll(x => x.name == t.name).IndexOf(t) + 1;
@@ -181,12 +195,11 @@ public static class Player
 		Input.SetMouseButton(0, false);
 	}
 
-	// The active objects under each root, by path (the n-th of same-named siblings as `Name#n`), with label texts, sprite names and button states.
+	// The active objects under each root, by path (the n-th of same-named children as `Name#n`), with label texts, sprite names and button states.
 	public static string Screen()
 	{
 		var text = new StringBuilder();
-		var roots = Shown(null);
-		foreach (var root in roots) Write(root, Numbered(root, roots), text);
+		foreach (var root in Shown(null)) Write(root, root.name, text);
 		return text.ToString();
 	}
 

@@ -76,24 +76,36 @@ namespace UnityEngine
 		public static void Vibrate() { }
 	}
 
-	// A Java class of the phone: each call is recorded in Calls and printed on a line (`android: Class.method(args)`).
+	// A Java object of the phone. The activity (UnityPlayer.currentActivity) gives its intent, whose data is the URL that
+	// opened the app (IntentData, as the host gives it); every other call is recorded in Calls and printed on a line.
 	public class AndroidJavaObject : IDisposable
 	{
 		public static readonly System.Collections.Generic.List<string> Calls = new System.Collections.Generic.List<string>();
+		/// <summary>The data of the activity's intent: the URL the app was opened with.</summary>
+		public static string IntentData { get; set; }
 		readonly string className;
+		string data;
 		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
-		void Record(string methodName, object[] args)
+		object Answer(string methodName, object[] args)
 		{
+			switch (methodName)
+			{
+				case "getIntent": return new AndroidJavaObject("android.content.Intent") { data = IntentData };
+				case "getDataString": return data;
+				case "setIntent": IntentData = ((AndroidJavaObject)args[0]).data; return null;
+			}
 			string call = className + "." + methodName + "(" + string.Join(", ", Array.ConvertAll(args, a => Convert.ToString(a))) + ")";
 			Calls.Add(call);
 			lock (Console.Out) Console.Out.WriteLine("android: " + call);
+			return null;
 		}
-		public void Call(string methodName, params object[] args) { Record(methodName, args); }
-		public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return default(T); }
-		public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
-		public T CallStatic<T>(string methodName, params object[] args) { Record(methodName, args); return default(T); }
+		static T As<T>(object value) { return value is T ? (T)value : default(T); }
+		public void Call(string methodName, params object[] args) { Answer(methodName, args); }
+		public T Call<T>(string methodName, params object[] args) { return As<T>(Answer(methodName, args)); }
+		public void CallStatic(string methodName, params object[] args) { Answer(methodName, args); }
+		public T CallStatic<T>(string methodName, params object[] args) { return As<T>(Answer(methodName, args)); }
 		public T Get<T>(string fieldName) { return default(T); }
-		public T GetStatic<T>(string fieldName) { return default(T); }
+		public T GetStatic<T>(string fieldName) { return As<T>(fieldName == "currentActivity" ? new AndroidJavaObject("com.unity3d.player.UnityPlayerActivity") : null); }
 		public void Dispose() { }
 	}
 	public class AndroidJavaClass : AndroidJavaObject

@@ -33,15 +33,16 @@ namespace Monsum.Tests
 			Engine.RunFrames(2);
 		}
 
-		// Taps the icon of the box that shows the character `id`, as a finger on that icon.
+		const string Icon = "ViewCacheController/CharacterSelectScrollView/Scroll/Table/CharacterListIconView";
+
+		// Taps the icon of the box that shows the character `id`: the n-th icon of the list.
 		static void TapIcon(int id)
 		{
-			Settle("ViewCacheController/CharacterSelectScrollView/Scroll/Table/CharacterListIconView [");
-			var icon = UnityEngine.Object.FindObjectsOfType<CharacterListIconView>().First(x => x.gameObject.activeInHierarchy && IdOf(x) == id).gameObject;
-			icon.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			icon.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			icon.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-			Engine.RunFrames(2);
+			Settle(Icon + " [");
+			var table = GameObject.Find(Icon).transform.parent;
+			var icons = Enumerable.Range(0, table.childCount).Select(i => table.GetChild(i).gameObject).Where(x => x.activeSelf && x.name == "CharacterListIconView").ToList();
+			int n = icons.FindIndex(x => IdOf(x.GetComponent<CharacterListIconView>()) == id) + 1;
+			Tap(n == 1 ? Icon : Icon + "#" + n);
 		}
 
 		static int IdOf(CharacterListIconView icon)
@@ -52,7 +53,7 @@ namespace Monsum.Tests
 
 		const string Sell = "MainScene/UI Root/Container/CharacterSellSelectSceneView/Container/OperationPanel/";
 
-		static int IconCount { get { return Screen.Split('\n').Count(x => x.StartsWith("ViewCacheController/CharacterSelectScrollView/Scroll/Table/CharacterListIconView [")); } }
+		static int IconCount { get { return Rows.Count(x => x.StartsWith(Icon + " [")); } }
 
 		[Fact]
 		public void SoldCharacterLeavesTheBoxForMedals()
@@ -70,6 +71,26 @@ namespace Monsum.Tests
 			Assert.Contains("DELETE /api/v1/fireball/discard_sell.json 200", Server.Requests);
 			Assert.Null(Server.User.Character(4));
 			Assert.Equal(32, Server.User.Amount("medal_bronze"));
+		}
+
+		[Fact]
+		public void TwoCharactersChosenByPlaceAreSoldTogether()
+		{
+			var second = Newtonsoft.Json.Linq.JObject.FromObject(Server.Seed.user.characters.First(x => x.id == 4));
+			second["id"] = 5; // a second Cinder outside the decks
+			Server.Seed.user.characters.Add(second.ToObject<Monsum.GameServer.UserCharacterInfo>());
+			OpenCharacterMenu();
+			Tap(Menu + "BtnSellChara");
+			Tap(Icon + "#3"); // the two Cinders outside the decks, after the fighter and the deck's Cinder
+			Tap(Icon + "#4");
+			WaitFor(Sell + "SelectCountBackground/Label [label \"character_select_count  2/10\"]");
+			Tap(Sell + "BtnSubmit");
+			Tap("PopupView/Container/Button/Grid/BtnPositive");
+			WaitFor("DialogView/Container/Message [label \"character_sell_complete_dialog_message\"]");
+			Assert.Equal(3, IconCount);
+			Assert.Null(Server.User.Character(4));
+			Assert.Null(Server.User.Character(5));
+			Assert.Equal(34, Server.User.Amount("medal_bronze"));
 		}
 
 		[Fact]
@@ -223,7 +244,7 @@ namespace Monsum.Tests
 			Server.Seed.user.characters.First(x => x.id == 4).lock_flag = true;
 			OpenCharacterMenu();
 			Tap(Menu + "BtnCharaBox");
-			WaitFor("CharacterListIconView/CharacterIconLockView");
+			WaitFor("CharacterListIconView#3/CharacterIconLockView");
 			TapIcon(4);
 			var detail = "MainScene/UI Root/Container/CharacterDetailSceneView/Container/";
 			WaitFor(detail + "BtnLock/Sprite [sprite ico_lock]");

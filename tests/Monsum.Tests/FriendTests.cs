@@ -28,14 +28,14 @@ namespace Monsum.Tests
 		// The user names of the rows under `view`, top to bottom.
 		static string[] Names(string view)
 		{
-			return Screen.Split('\n').Where(l => l.StartsWith(Scene + view) && l.Contains("FriendListRowView/UserName [label"))
+			return Rows.Where(l => l.StartsWith(Scene + view) && l.Contains("FriendListRowView/UserName [label"))
 				.Select(l => l.Split('"')[1]).ToArray();
 		}
 
 		// The favourite icons of the friend list's rows, top to bottom.
 		static string[] Favourites()
 		{
-			return Screen.Split('\n').Where(l => l.StartsWith(ListRow + "BtnFavorite/Icon [sprite "))
+			return Rows.Where(l => l.StartsWith(ListRow + "BtnFavorite/Icon [sprite "))
 				.Select(l => l.Substring(l.LastIndexOf(' ') + 1).TrimEnd(']', '\r')).ToArray();
 		}
 
@@ -43,7 +43,7 @@ namespace Monsum.Tests
 		{
 			Tap(Menu + "BtnFriendSearch");
 			WaitFor(Search + "BtnSearch [button]");
-			GameObject.Find(Search + "Input/Label").GetComponent<UIInput>().value = number;
+			Player.Type(Search + "Input/Label", number);
 			Tap(Search + "BtnSearch");
 			Engine.RunFrames(60);
 		}
@@ -136,7 +136,7 @@ namespace Monsum.Tests
 			OpenFriends();
 			Server.User.request_from_ids.Add(104);
 			Tap(Menu + "BtnFriendRequestList");
-			WaitFor(RequestRow + "UserName [label \"Dax\"]");
+			WaitFor(RequestRow.Replace("RowView/", "RowView#2/") + "UserName [label \"Dax\"]");
 			Assert.Equal(new[] { "Cleo", "Dax" }, Names("FriendRequestListSceneView"));
 			Tap(Scene + "FriendRequestListSceneView/BtnAllReject");
 			Tap(Popup + "Button/Grid/BtnPositive");

@@ -83,7 +83,7 @@ namespace Monsum.Tests
 			WaitFor(Label(FriendPopup + "FriendPoint/Label", "possession : 600friend_point_unit"));
 			Tap(FriendPopup + "BtnContinuous");
 			WatchToResult();
-			Assert.Equal(3, Screen.Split('\n').Count(x => x.EndsWith("Table/CharacterIconView")));
+			Assert.Equal(3, Rows.Count(x => x.EndsWith("Table/CharacterIconView")));
 			Assert.Equal(0, Server.User.Amount("friend_point"));
 			Assert.Equal(new[] { "z0004_01_v01", "c0135_02_v01", "c0135_02_v01" }, Server.User.characters.Skip(4).Select(x => x.character_key));
 

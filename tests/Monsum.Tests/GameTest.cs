@@ -80,6 +80,9 @@ namespace Monsum.Tests
 			Engine.RunFrames(2);
 		}
 
+		// The screen's lines with the n-th of same-named objects written as the first: a list's rows read together.
+		protected static string[] Rows { get { return System.Text.RegularExpressions.Regex.Replace(Screen, "#[0-9]+", "").Split('\n'); } }
+
 		protected static string Label(string path, string text) { return path + " [label \"" + text + "\"]"; }
 
 		// The characters' pictures that the download step keeps: asset bundles are not served here, so a test lays
@@ -107,7 +110,7 @@ namespace Monsum.Tests
 			Player.Tap("TitleScene/UI Root/Container/TitleSceneView/Container");
 			var view = "TitleScene/UI Root/Container/UserInfoUpdateSceneView/Container/Window/";
 			WaitFor(view + "BtnSubmit");
-			GameObject.Find(view + "InputField").GetComponent<UIInput>().value = name;
+			Player.Type(view + "InputField", name);
 			Tap(view + "BtnSubmit");
 			WaitFor("DownloadSceneView/Container/DownloadStatusPanel/Container/TapScreen");
 			Player.Tap("DownloadScene/UI Root/Container/DownloadSceneView/Container");

@@ -45,7 +45,7 @@ namespace Monsum.Tests
 		static void SubmitName(string name)
 		{
 			WaitFor(Update + "BtnSubmit");
-			GameObject.Find(Update + "InputField").GetComponent<UIInput>().value = name;
+			Player.Type(Update + "InputField", name);
 			Engine.RunFrames(60); // the submit button takes one tap a second
 			Tap(Update + "BtnSubmit");
 			Engine.RunFrames(60);

@@ -11,11 +11,6 @@ namespace App.Util
     public static class AndroidUtil
     {
         /// <summary>
-        /// 起動時に渡されたカスタムスキーム(まだ処理していないもの)
-        /// </summary>
-        private static string customScheme = Environment.GetCommandLineArgs().FirstOrDefault(x => x.Contains("://"));
-
-        /// <summary>
         /// データ保存先(persistentDataPath)のストレージの空き容量
         /// </summary>
         public static long AvailableDataStorageBytes
@@ -37,12 +32,17 @@ namespace App.Util
         /// <param name="clear">取得後に消すか(二重処理しないため)</param>
         public static string GetCustomScheme(bool clear)
         {
-            var scheme = customScheme;
-            if (clear)
+            using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (var activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+            using (var intent = activity.Call<AndroidJavaObject>("getIntent"))
             {
-                customScheme = null;
+                var scheme = intent.Call<string>("getDataString");
+                if (clear)
+                {
+                    activity.Call("setIntent", new AndroidJavaObject("android.content.Intent"));
+                }
+                return scheme;
             }
-            return scheme;
         }
     }
 }
