@@ -17,7 +17,7 @@ public static class Player
 			App.Define.AppDefine.ApiUrlPrefix = App.Define.AppDefine.AssetBundleUrlPrefix = "http://localhost:" + int.Parse(port);
 			PhotonNetwork.PhotonServerSettings.ServerPort = int.Parse(port);
 		}
-		Start(args.Length > 0 ? args[0] : "TitleScene");
+		Start(args.Length > 0 ? args[0] : "TitleScene", args.Length > 1 ? args[1] : null);
 		string line;
 		while ((line = Console.ReadLine()) != null && !Engine.QuitRequested)
 		{
@@ -27,11 +27,14 @@ public static class Player
 		return 0;
 	}
 
-	public static void Start(string scene)
+	// Loads the scene as the app starts, opened by `url` if given (the data of Android's launch intent).
+	public static void Start(string scene, string url = null)
 	{
+		AndroidJavaObject.IntentData = url;
 		System.Reflection.Assembly.Load("Assembly-CSharp");
 		SceneManager.LoadScene(scene);
 		Engine.RunFrame();
+		Engine.Focus(true);
 	}
 
 	// Runs one command; false on `quit`.
@@ -43,6 +46,9 @@ public static class Player
 		{
 			case "frames": Engine.RunFrames(int.Parse(words[1])); break;
 			case "tap": Tap(line.Trim().Substring(4).Trim()); break;
+			case "type": Type(line.Trim().Substring(5).Trim()); break;
+			case "pause": Engine.Pause(true); break;
+			case "resume": if (words.Length > 1) AndroidJavaObject.IntentData = words[1]; Engine.Pause(false); break;
 			case "drag": Drag(new Vector2(float.Parse(words[1]), float.Parse(words[2])), new Vector2(float.Parse(words[3]), float.Parse(words[4])), words.Length > 5 ? string.Join(" ", words, 5, words.Length - 5) : null); break;
 			case "screen": output.Write(Screen()); break;
 			case "call": Call(words[1], words.Length > 2 ? string.Join(" ", words, 2, words.Length - 2) : null); break;
@@ -54,7 +60,7 @@ public static class Player
 
 	public static void Tap(string path)
 	{
-		var go = GameObject.Find(path);
+		var go = Find(path);
 		if (go == null || !go.activeInHierarchy || Array.Exists(go.GetComponents<Collider>(), c => !c.enabled)
 			|| Array.Exists(go.GetComponents<UIButton>(), b => !b.isEnabled))
 		{
@@ -64,6 +70,67 @@ public static class Player
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	}
+
+	// The text typed into the UIInput at `path`, as NGUI's input takes a device keyboard's text: its value changes and
+	// its onChange fires.
+	public static void Type(string path, string text)
+	{
+		var go = Find(path);
+		var input = go == null || !go.activeInHierarchy ? null : go.GetComponent<UIInput>();
+		if (input == null) Debug.Log("type: no input at " + path);
+		else input.value = text;
+	}
+
+	// `type <path> <text>`: the text is the last word, or all between double quotes (spaces, or nothing: "").
+	static void Type(string pathAndText)
+	{
+		bool quoted = pathAndText.EndsWith("\"") && pathAndText.IndexOf('"') < pathAndText.Length - 1;
+		int cut = quoted ? pathAndText.IndexOf('"') : pathAndText.LastIndexOf(' ');
+		if (cut < 0) Type(pathAndText, "");
+		else Type(pathAndText.Substring(0, cut).Trim(), pathAndText.Substring(cut + 1, pathAndText.Length - cut - (quoted ? 2 : 1)));
+	}
+
+	// The object at `path` as `screen` names it: `Name#n` is the n-th active child of that name (the first is plain
+	// `Name`, which `Name#1` also names). As GameObject.Find takes a path, the root is any of that name that holds the
+	// rest, and only then may a placeholder make a missing plain child.
+	public static GameObject Find(string path)
+	{
+		if (path.IndexOf('#') < 0) return GameObject.Find(path);
+		var parts = path.Trim('/').Split('/');
+		for (int pass = 0; pass < 2; pass++)
+		{
+			foreach (var root in Shown(null).FindAll(x => x.name == parts[0]))
+			{
+				var t = root;
+				for (int i = 1; i < parts.Length && t != null; i++)
+				{
+					int hash = parts[i].LastIndexOf('#'), n;
+					if (hash < 0 || !int.TryParse(parts[i].Substring(hash + 1), out n)) { hash = parts[i].Length; n = 1; }
+					var name = parts[i].Substring(0, hash);
+					var same = Shown(t).FindAll(x => x.name == name);
+					t = n >= 1 && n <= same.Count ? same[n - 1] : n == 1 && pass == 1 ? t.Find(name) : null;
+				}
+				if (t != null) return t.gameObject;
+			}
+		}
+		return null;
+	}
+
+	// The active children of `parent`, or the roots.
+	static List<Transform> Shown(Transform parent)
+	{
+		var list = new List<Transform>();
+		if (parent == null) list.AddRange(Array.FindAll(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.parent == null));
+		else for (int i = 0; i < parent.childCount; i++) if (parent.GetChild(i).gameObject.activeSelf) list.Add(parent.GetChild(i));
+		return list;
+	}
+
+	// The name as `screen` writes it: the n-th of same-named children (after the first) as `Name#n`.
+	static string Numbered(Transform t, List<Transform> siblings)
+	{
+		int n = siblings.FindAll(x => x.name == t.name).IndexOf(t) + 1;
+		return n > 1 ? t.name + "#" + n : t.name;
 	}
 
 	// Calls a method as the editor does: a static one (a menu item, -executeMethod), else on the scene's object of that
@@ -108,7 +175,7 @@ public static class Player
 	public static void Drag(Vector2 from, Vector2 to, string path = null)
 	{
 		const int steps = 10;
-		var go = path == null ? null : GameObject.Find(path);
+		var go = path == null ? null : Find(path);
 		if (path != null && (go == null || !go.activeInHierarchy)) Debug.Log("drag: nothing to drag at " + path);
 		for (int i = 0; i <= steps + 1; i++)
 		{
@@ -135,16 +202,11 @@ public static class Player
 		Input.SetMouseButton(0, false);
 	}
 
-	// The active objects under each root, by path, with label texts, sprite names and button states.
+	// The active objects under each root, by path (the n-th of same-named children as `Name#n`), with label texts, sprite names and button states.
 	public static string Screen()
 	{
 		var text = new StringBuilder();
-		var roots = new List<Transform>();
-		foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>())
-		{
-			if (t.parent == null) roots.Add(t);
-		}
-		foreach (var root in roots) Write(root, root.name, text);
+		foreach (var root in Shown(null)) Write(root, root.name, text);
 		return text.ToString();
 	}
 
@@ -159,10 +221,7 @@ public static class Player
 			else if (c is UIButton) text.Append(((UIButton)c).isEnabled ? " [button]" : " [button disabled]");
 		}
 		text.AppendLine();
-		for (int i = 0; i < t.childCount; i++)
-		{
-			var child = t.GetChild(i);
-			Write(child, path + "/" + child.name, text);
-		}
+		var children = Shown(t);
+		foreach (var child in children) Write(child, path + "/" + Numbered(child, children), text);
 	}
 }
