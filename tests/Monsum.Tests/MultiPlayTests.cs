@@ -39,9 +39,6 @@ namespace Monsum.Tests
 				this.process.OutputDataReceived += (s, e) => { lock (this.output) this.output.AppendLine(e.Data); };
 				this.process.Start();
 				this.process.BeginOutputReadLine();
-				var dir = Path.Combine(this.persistent, "persistent/downloaded/character"); // TEMP until bundles
-				Directory.CreateDirectory(dir);
-				foreach (var family in new[] { "z0004", "c0135", "m0001" }) File.WriteAllBytes(Path.Combine(dir, family), new byte[1]);
 			}
 
 			// Sends the commands; waits until the program has run them and gives what they printed.
@@ -115,7 +112,7 @@ namespace Monsum.Tests
 			Tap(phone, "TitleScene/UI Root/Container/TitleSceneView/Container");
 			var view = "TitleScene/UI Root/Container/UserInfoUpdateSceneView/Container/Window/";
 			WaitFor(phone, view + "BtnSubmit");
-			phone.Send("call UIInput.set_value " + name, "tap " + view + "BtnSubmit", "frames 300", "call UIInput.set_value " + name); // TEMP until type
+			phone.Send("type " + view + "InputField " + name);
 			Tap(phone, view + "BtnSubmit");
 			WaitFor(phone, "DownloadSceneView/Container/DownloadStatusPanel/Container/TapScreen");
 			Tap(phone, "DownloadScene/UI Root/Container/DownloadSceneView/Container");
@@ -133,6 +130,8 @@ namespace Monsum.Tests
 		[Fact]
 		public void TwoPlayersMeetInARoomAndWinTheMultiplayBattleTogether()
 		{
+			Server.Seed.user.tutorial_battle_complete = Server.Seed.user.tutorial_complete = true;
+			Server.Seed.user.login_bonus_day = DateTime.UtcNow.ToString("yyyy-MM-dd");
 			using (var a = new Phone(Server.Port))
 			using (var b = new Phone(Server.Port))
 			{
@@ -163,7 +162,7 @@ namespace Monsum.Tests
 				{
 					var rows = phone.Screen;
 					Assert.Contains(Room + "Grid/StagePreparationMultiPlayerRowView/Container/PlayerName [label \"Alice\"]", rows);
-					Assert.Contains(Room + "Grid/StagePreparationMultiPlayerRowView/Container/PlayerName [label \"Bob\"]", rows);
+					Assert.Contains(Room + "Grid/StagePreparationMultiPlayerRowView#2/Container/PlayerName [label \"Bob\"]", rows);
 				}
 				Tap(a, Room + "BtnGrid/BtnGo");
 				Tap(a, "DialogView/Container/Button/Grid/BtnPositive");
