@@ -81,8 +81,8 @@ namespace Monsum.Tests
 			Server.Seed.user.characters.Add(second.ToObject<Monsum.GameServer.UserCharacterInfo>());
 			OpenCharacterMenu();
 			Tap(Menu + "BtnSellChara");
-			Tap(Icon + "#3"); // the two Cinders outside the decks, after the fighter and the deck's Cinder
-			Tap(Icon + "#4");
+			TapIcon(4); // the two characters outside the decks, each by its place in the list
+			TapIcon(5);
 			WaitFor(Sell + "SelectCountBackground/Label [label \"character_select_count  2/10\"]");
 			Tap(Sell + "BtnSubmit");
 			Tap("PopupView/Container/Button/Grid/BtnPositive");
@@ -243,7 +243,7 @@ namespace Monsum.Tests
 			Server.Seed.user.characters.First(x => x.id == 4).lock_flag = true;
 			OpenCharacterMenu();
 			Tap(Menu + "BtnCharaBox");
-			WaitFor("CharacterListIconView#3/CharacterIconLockView");
+			WaitFor("/CharacterIconLockView");
 			TapIcon(4);
 			var detail = "MainScene/UI Root/Container/CharacterDetailSceneView/Container/";
 			WaitFor(detail + "BtnLock/Sprite [sprite ico_lock]");

@@ -244,11 +244,9 @@ namespace Monsum.Tests
 				TutorialTests.Restart();
 				FriendsAfterStart();
 				Tap(Menu + "BtnFriendRequestList");
-				WaitFor(RequestRow + "UserName [label \"Bob\"]");
+				WaitFor(RequestRow.Replace("FriendListRowView/", "FriendListRowView#2/") + "UserName [label \"Bob\"]");
 				Assert.Equal(new[] { "Cleo", "Bob" }, Names("FriendRequestListSceneView"));
-				var bobRow = UnityEngine.Object.FindObjectsOfType<UILabel>().First(x => x.text == "Bob" && x.name == "UserName").transform.parent.Find("BtnAction").gameObject;
-				bobRow.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-				Engine.RunFrames(2);
+				Tap(RequestRow.Replace("FriendListRowView/", "FriendListRowView#2/") + "BtnAction");
 				Tap(Popup + "Button/Grid/BtnPositive");
 				WaitFor(Popup + "Title [label \"friend_approve_complete\"]");
 				Tap(Popup + "Button/Grid/BtnPositive");

@@ -76,13 +76,9 @@ namespace Monsum.Tests
 		// The play button of the gacha row titled `title`, tapped as a finger on it.
 		static void PlayOnce(string title)
 		{
-			WaitFor(Label(Row + "Title/Label", title));
-			var row = UnityEngine.Object.FindObjectsOfType<App.View.Gacha.GachaRowView>()
-				.First(x => x.transform.Find("Title/Label").GetComponent<UILabel>().text == title).transform.Find("Grid/GachaPlayButtonView").gameObject;
-			row.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			row.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			row.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-			Engine.RunFrames(2);
+			for (int i = 0; i < 1200 && !Rows.Contains(Label(Row + "Title/Label", title)); i += 10) Engine.RunFrames(10);
+			var line = Screen.Split('\n').First(x => x.EndsWith("/Title/Label [label \"" + title + "\"]") && x.Contains("GachaRowView"));
+			Tap(line.Substring(0, line.IndexOf("/Title/Label [")) + "/Grid/GachaPlayButtonView");
 		}
 
 		[Fact]
