@@ -63,7 +63,8 @@ namespace UnityEngine
 			OpenedUrls.Clear();
 		}
 
-		public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL: " + url); }
+		// Another app opens the URL (a browser, LINE): one line on the player's output, as a phone service's call.
+		public static void OpenURL(string url) { OpenedUrls.Add(url); lock (Console.Out) Console.Out.WriteLine("OpenURL: " + url); }
 		public static void Quit() { Engine.QuitRequested = true; }
 		public static void Quit(int exitCode) { Quit(); }
 		internal static void RaiseLog(string text, LogType type)
