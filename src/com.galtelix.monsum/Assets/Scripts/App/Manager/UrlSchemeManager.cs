@@ -166,11 +166,6 @@ namespace App.Manager
                 yield return new WaitForSeconds(CoroutineWaitSeconds);
             }
 
-            if (!MonsumCache.IsTutorialCompleted)
-            {
-                yield break;
-            }
-
             while (this.ActiveScene == null)
             {
                 yield return new WaitForSeconds(CoroutineWaitSeconds);
@@ -201,6 +196,12 @@ namespace App.Manager
                 DialogManager.Instance.IsOpened)
             {
                 yield return new WaitForSeconds(CoroutineWaitSeconds);
+            }
+
+            // チュートリアルの完了はホーム取得後に分かるので、ここで確認する
+            if (!MonsumCache.IsTutorialCompleted)
+            {
+                yield break;
             }
 
             // マルチプレイルームに入室する
