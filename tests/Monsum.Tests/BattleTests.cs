@@ -120,7 +120,7 @@ namespace Monsum.Tests
 			Tap("PopupView/Container/Button/Grid/BtnPositive");
 			WaitFor(Popup + "ContinuePopupView/FreeStone [label \"possession: 50default_item_unit\"]");
 			Tap(Popup + "ContinuePopupView/BtnFreeStone");
-			WaitFor(Popup + "PopupContentsMessageView/Message [label \"popup_battle_continue_confirm\"]");
+			WaitFor(Popup + "PopupContentsMessageView/Message [label \"Continue for Magic stone x5?\"]");
 			Assert.DoesNotContain("POST /api/v1/quest/stages/continue.json 200", Server.Requests);
 			Tap("PopupView/Container/Button/Grid/BtnPositive");
 			WaitFor(View + "PlayerBar/label [label \"2050/2050\"]");

@@ -173,7 +173,7 @@ namespace Monsum.Tests
 			WaitFor(Dialog + "Message [label \"dialog_message_user_name_no_inputed\"]");
 			Tap(Dialog + "Button/Grid/BtnPositive");
 			SubmitName("ABCDEFGHIJ");
-			WaitFor(Dialog + "Message [label \"dialog_message_warning_length_limit_over\"]");
+			WaitFor(Dialog + "Message [label \"Use 9 characters or fewer.\"]");
 			Assert.DoesNotContain(Server.Requests, x => x.Contains("profiles"));
 			Assert.Equal("Tester", Server.User.name);
 		}

@@ -85,7 +85,7 @@ namespace Monsum.Tests
 			OpenShopPage();
 			Press(ShopMenu + "BtnRecoveryStamina");
 			Press(Popup + "Contents/StaminaRecoveryView/BtnFreeStone");
-			WaitFor("popup_stamina_recovery_confirm");
+			WaitFor(Label(Popup + "Contents/PopupContentsMessageView/Message", "Recover stamina for Magic stone x5?"));
 			Press(Yes);
 			WaitFor(Label(Dialog + "Message", "stamina_recovery_complete_dialog_message"));
 			Assert.Contains(Label(Header + "Stamina/LabelCurrent", "30"), Screen);
@@ -117,12 +117,12 @@ namespace Monsum.Tests
 			WaitFor(Label(Popup + "Contents/ExpandCharacterBoxView/BoxLimit", "max_character 50"));
 			Press(Popup + "Contents/ExpandCharacterBoxView/BtnFreeStone");
 			Press(Yes);
-			WaitFor(Label(Dialog + "Message", "dialog_expand_character_box_success"));
+			WaitFor(Label(Dialog + "Message", "The box now holds 55 characters."));
 			Press(Dialog + "Button/Grid/BtnPositive");
 			Press(ShopMenu + "BtnExpandFriendBox");
 			Press(Popup + "Contents/ExpandFriendBoxView/BtnFreeStone");
 			Press(Yes);
-			WaitFor(Label(Dialog + "Message", "dialog_expand_friend_box_success"));
+			WaitFor(Label(Dialog + "Message", "You can now have 25 friends."));
 			Assert.Equal(55, Server.User.max_character);
 			Assert.Equal(25, Server.User.max_friend);
 			Assert.Equal(40, Server.User.Amount("free_stone"));

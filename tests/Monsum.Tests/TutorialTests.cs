@@ -105,7 +105,7 @@ namespace Monsum.Tests
 			TapFinger("BtnStartSynthesis");
 			WaitFor(Root + "SynthesisResultSceneView/Container/BtnSkip/Label [label \"btn_ok\"]"); // the level up shown
 			Tap(Root + "SynthesisResultSceneView/Container/BtnSkip"); // then the potential opens
-			WaitFor("PotentialUp/Description [label \"synthesis_hp_up\"]");
+			WaitFor("PotentialUp/Description [label \"HP +50\"]");
 			Explanation("msg_intro_12");
 			TapFinger("BtnSynthesisResultOk");
 		}
