@@ -64,7 +64,7 @@ namespace Monsum.Tests
 			WaitFor(Sell + "MedalConversionView/Bronze/EndCount [label \"2\"]");
 			Tap(Sell + "BtnSubmit");
 			Tap("PopupView/Container/Button/Grid/BtnPositive");
-			WaitFor("DialogView/Container/Message [label \"character_sell_complete_dialog_message\"]");
+			WaitFor("DialogView/Container/Message [label \"Characters sold: 1\"]");
 			WaitFor(Sell + "Possession/Value [label \"character_possession    3/  50\"]");
 			Assert.Equal(3, IconCount);
 			Assert.Contains("DELETE /api/v1/fireball/discard_sell.json 200", Server.Requests);
@@ -231,6 +231,36 @@ namespace Monsum.Tests
 			WaitFor(detail + "BtnLock/Sprite [sprite ico_unlock]");
 			Assert.Contains("PUT /api/v1/fireball/acardships/4/unlock.json 200", Server.Requests);
 			Assert.False(Server.User.Character(4).lock_flag);
+		}
+
+		// Waits until the box shows these icons in this order, each as the status the sort shows and the job: "500 Fig".
+		static void WaitForIcons(params string[] expected)
+		{
+			var icon = "ViewCacheController/CharacterSelectScrollView/Scroll/Table/CharacterListIconView/";
+			Func<string[]> icons = () =>
+			{
+				var texts = Screen.Split('\n').Where(x => x.StartsWith(icon + "Status [") || x.StartsWith(icon + "Job/Label [")).Select(x => x.Split('"')[1]).ToArray();
+				return Enumerable.Range(0, texts.Length / 2).Select(i => texts[2 * i] + " " + texts[2 * i + 1]).ToArray();
+			};
+			for (int i = 0; i < 600 && !icons().SequenceEqual(expected); i += 10) Engine.RunFrames(10);
+			Assert.Equal(expected, icons());
+		}
+
+		[Fact]
+		public void BoxFiltersByRoleAndSortsByHitPoints()
+		{
+			OpenCharacterMenu();
+			Tap(Menu + "BtnCharaBox");
+			var header = "ViewCacheController/CharacterSelectScrollView/Panel/Header/CharacterFilterSortHeaderView/";
+			WaitFor(Label(header + "Sort/Label", "character_sort_type_role_label"));
+			Tap(header + "Filter/RollType/AttackerM");
+			WaitForIcons("character_status_level1 Mag", "character_status_level1 Mag");
+			Tap(header + "Filter/RollType/All");
+			Tap(header + "Sort/Btn");
+			Tap("PopupView/Container/Contents/CharacterFilterSortPopupView(Clone)/Sort/HitPoint");
+			Tap("PopupView/Container/Button/Grid/BtnPositive");
+			WaitFor(Label(header + "Sort/Label", "character_sort_type_hp_label"));
+			WaitForIcons("500 Fig", "480 Clr", "420 Mag", "420 Mag");
 		}
 	}
 }
