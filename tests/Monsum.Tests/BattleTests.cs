@@ -145,5 +145,36 @@ namespace Monsum.Tests
 			Assert.DoesNotContain(Server.Requests, x => x.Contains("continue"));
 			Assert.Equal(3, Server.User.Amount("free_stone"));
 		}
+
+		// A finger on the menu button at the top of the battle: the pause menu with the stage and its missions.
+		static void OpenPauseMenu()
+		{
+			Player.Drag(new Vector2(320, 568), new Vector2(320, 568), View + "header/top/MenuButton");
+			WaitFor("PopupView/Container/Title [label \"phase_paused\"]");
+		}
+
+		[Fact]
+		public void RetireFromThePauseMenuLeavesTheQuestBattleForHome()
+		{
+			EnterQuestBattle();
+			OpenPauseMenu();
+			Assert.Contains(Popup + "MenuPopUp(Clone)/stage_name [label \"Meadow 1 (1/1)\"]", Screen);
+			Assert.Contains(Popup + "MenuPopUp(Clone)/mission_grid/mission2/mission_name [label \"Clear within 10 turns\"]", Screen);
+			Tap("PopupView/Container/Button/Grid/BtnNegative");
+			WaitFor("PopupView/Container/Title [label \"ui_battle_description_retire\"]");
+			for (int i = 0; i < 600 && Screen.Split('\n').Count(x => x.StartsWith("PopupView/Container/Title")) > 1; i += 5) Engine.RunFrames(5); // the menu closes
+			Tap("PopupView/Container/Button/Grid/BtnPositive");
+			WaitFor("MainScene/UI Root/Container/HomeSceneView/Container/MyPage/Menu/BtnQuest [button]", 1800);
+			Assert.DoesNotContain("BattleScene", Screen);
+			Assert.DoesNotContain(Server.Requests, x => x.Contains("result"));
+		}
+
+		[Fact]
+		public void TutorialBattleCannotBeRetired()
+		{
+			EnterTutorialBattle();
+			OpenPauseMenu();
+			Assert.Contains("PopupView/Container/Button/Grid/BtnNegative [button disabled]", Screen);
+		}
 	}
 }
