@@ -121,5 +121,22 @@ namespace Monsum.Tests
 			Assert.True(PhotonNetwork.insideLobby);
 			Assert.DoesNotContain(Server.Requests, x => x.Contains("/quest/"));
 		}
+
+		[Fact]
+		public void LineInviteCarriesTheRoomsUrl()
+		{
+			Register();
+			Tap("PopupView/Container/BtnClose"); // the news of the first visit
+			OpenFirstStage();
+			Tap(Menu + "Host/BtnMulti");
+			Tap(Prep + "Panel/Multi/BtnLine");
+			WaitFor("PopupView/Container/Title [label \"multi_play_line_check_main_title\"]");
+			Tap("PopupView/Container/Button/Grid/BtnPositive"); // btn_open_line
+			for (int i = 0; i < 600 && Application.OpenedUrls.Count == 0; i += 10) Engine.RunFrames(10);
+			var url = Application.OpenedUrls.Single();
+			Assert.StartsWith("http://line.me/R/msg/text/?", url);
+			var message = WWW.UnEscapeURL(url.Substring(url.IndexOf('?') + 1));
+			Assert.Matches(@"^Let's play Green meadow: Meadow 1 together! http://game\.example/multi/\?lk=[0-9a-f]{32}&sn=" + Server.User.search_number + "\n", message);
+		}
 	}
 }
