@@ -236,10 +236,10 @@ namespace Monsum.Tests
 		// Waits until the box shows these icons in this order, each as the status the sort shows and the job: "500 Fig".
 		static void WaitForIcons(params string[] expected)
 		{
-			var icon = "ViewCacheController/CharacterSelectScrollView/Scroll/Table/CharacterListIconView/";
+			var icon = new System.Text.RegularExpressions.Regex(@"^ViewCacheController/CharacterSelectScrollView/Scroll/Table/CharacterListIconView(#\d+)?/(Status|Job/Label) \[");
 			Func<string[]> icons = () =>
 			{
-				var texts = Screen.Split('\n').Where(x => x.StartsWith(icon + "Status [") || x.StartsWith(icon + "Job/Label [")).Select(x => x.Split('"')[1]).ToArray();
+				var texts = Screen.Split('\n').Where(x => icon.IsMatch(x)).Select(x => x.Split('"')[1]).ToArray();
 				return Enumerable.Range(0, texts.Length / 2).Select(i => texts[2 * i] + " " + texts[2 * i + 1]).ToArray();
 			};
 			for (int i = 0; i < 600 && !icons().SequenceEqual(expected); i += 10) Engine.RunFrames(10);
