@@ -48,9 +48,11 @@ namespace Monsum.Tests
 			Engine.RunFrames(300);
 			Player.Tap(Result + "BattleResult2SceneView");
 
-			// The support user, then home.
+			// The support user, then the first home's login bonus and the home.
 			WaitFor(Result + "SupportUserListSceneView/Container/Table/SupportUserRowView/LabelName [label \"Aria\"]");
 			Tap(Result + "SupportUserListSceneView/Container/BtnOk");
+			WaitFor("LoginBonusSceneView/TapScreen");
+			Player.Tap("MainScene/UI Root/Container/LoginBonusSceneView/Container");
 			WaitFor("MainScene/UI Root/Container/HomeSceneView/Container/MyPage/Menu/BtnQuest [button]");
 			Assert.DoesNotContain("BattleScene", Screen);
 		}
@@ -61,7 +63,6 @@ namespace Monsum.Tests
 		{
 			Register("Tester");
 			Tap("PopupView/Container/BtnClose");
-			LayCharacterBundles();
 			Tap("MainScene/UI Root/Container/HomeSceneView/Container/MyPage/Menu/BtnQuest");
 			Tap("MainScene/UI Root/Container/QuestSelectSceneView/Normal/Scroll/Table/1");
 			Tap("MainScene/UI Root/Container/StageSelectSceneView/Container/Scroll/Table/1");

@@ -28,7 +28,6 @@ namespace Monsum.Tests
 			Tap(Popup + "BtnClose");
 			Press(Footer + "BtnGacha");
 			WaitFor(GachaMenu + "BtnPremium [button]");
-			LayCharacterBundles();
 		}
 
 		// The premium gacha's screen and the stone choice of its one-draw button.
@@ -74,6 +73,35 @@ namespace Monsum.Tests
 			Assert.Contains("POST /api/v1/gacha/play.json 200", Server.Requests);
 		}
 
+		// The play button of the gacha row titled `title`, tapped as a finger on it.
+		static void PlayOnce(string title)
+		{
+			for (int i = 0; i < 1200 && !Rows.Contains(Label(Row + "Title/Label", title)); i += 10) Engine.RunFrames(10);
+			var line = Screen.Split('\n').First(x => x.EndsWith("/Title/Label [label \"" + title + "\"]") && x.Contains("GachaRowView"));
+			Tap(line.Substring(0, line.IndexOf("/Title/Label [")) + "/Grid/GachaPlayButtonView");
+		}
+
+		[Fact]
+		public void OnceOnlyDiscountGachaIsBoughtOnceAtItsPrice()
+		{
+			OpenGachaPage();
+			Press(GachaMenu + "BtnPremium");
+			PlayOnce("First-time gacha");
+			WaitFor(Label(Popup + "Contents/GachaDiscountOnlyOnceConfirmPopupView/CurrentChargeStoneAmount/Label", "possession: 3default_item_unit"));
+			Tap(Popup + "Button/Grid/BtnNegative"); // its OK
+			WatchToResult();
+			Assert.Contains(Label(Result + "Container/Panel/Table/CharacterIconView/Job/Label", "Clr"), Screen);
+			Assert.Equal(0, Server.User.Amount("charge_stone"));
+			Assert.Equal(50, Server.User.Amount("free_stone"));
+			Assert.Equal("m0001_01_v01", Server.User.characters.Last().character_key);
+
+			// No longer offered: back on the gacha screen, the premium gacha stands alone.
+			Tap(Result + "BtnOK");
+			WaitFor(Label(Row + "Title/Label", "Premium gacha"));
+			Assert.DoesNotContain("First-time gacha", Screen);
+			Assert.Single(Server.Requests, x => x == "POST /api/v1/gacha/play.json 200");
+		}
+
 		[Fact]
 		public void FriendGachaDrawsAsOftenAsTheFriendPointsAllow()
 		{
@@ -83,7 +111,7 @@ namespace Monsum.Tests
 			WaitFor(Label(FriendPopup + "FriendPoint/Label", "possession : 600friend_point_unit"));
 			Tap(FriendPopup + "BtnContinuous");
 			WatchToResult();
-			Assert.Equal(3, Screen.Split('\n').Count(x => x.EndsWith("Table/CharacterIconView")));
+			Assert.Equal(3, Rows.Count(x => x.EndsWith("Table/CharacterIconView")));
 			Assert.Equal(0, Server.User.Amount("friend_point"));
 			Assert.Equal(new[] { "z0004_01_v01", "c0135_02_v01", "c0135_02_v01" }, Server.User.characters.Skip(4).Select(x => x.character_key));
 

@@ -80,16 +80,10 @@ namespace Monsum.Tests
 			Engine.RunFrames(2);
 		}
 
-		protected static string Label(string path, string text) { return path + " [label \"" + text + "\"]"; }
+		// The screen's lines with the n-th of same-named objects written as the first: a list's rows read together.
+		protected static string[] Rows { get { return System.Text.RegularExpressions.Regex.Replace(Screen, "#[0-9]+", "").Split('\n'); } }
 
-		// The characters' pictures that the download step keeps: asset bundles are not served here, so a test lays
-		// blank ones for the seed's character families.
-		protected static void LayCharacterBundles()
-		{
-			var dir = Path.Combine(Application.persistentDataPath, "downloaded/character");
-			Directory.CreateDirectory(dir);
-			foreach (var family in new[] { "z0004", "c0135", "m0001" }) File.WriteAllBytes(Path.Combine(dir, family), new byte[1]);
-		}
+		protected static string Label(string path, string text) { return path + " [label \"" + text + "\"]"; }
 
 		// From the start of the game to the title screen.
 		protected static void OpenTitle()
@@ -100,14 +94,20 @@ namespace Monsum.Tests
 			WaitFor("TitleScene/UI Root/Container/TitleSceneView/Container/TapToStart");
 		}
 
-		// A new player: the title screen, a nickname, registration, then the home screen.
-		protected void Register(string name = "Tester")
+		// A new player: the title screen, a nickname, registration, then the home screen. Unless `newUser`, the server's user
+		// is one whose tutorial is done and who had today's login bonus, so that the download step leads to the plain home.
+		protected void Register(string name = "Tester", bool newUser = false)
 		{
+			if (!newUser)
+			{
+				Server.Seed.user.tutorial_battle_complete = Server.Seed.user.tutorial_complete = true;
+				Server.Seed.user.login_bonus_day = DateTime.UtcNow.ToString("yyyy-MM-dd");
+			}
 			OpenTitle();
 			Player.Tap("TitleScene/UI Root/Container/TitleSceneView/Container");
 			var view = "TitleScene/UI Root/Container/UserInfoUpdateSceneView/Container/Window/";
 			WaitFor(view + "BtnSubmit");
-			GameObject.Find(view + "InputField").GetComponent<UIInput>().value = name;
+			Player.Type(view + "InputField", name);
 			Tap(view + "BtnSubmit");
 			WaitFor("DownloadSceneView/Container/DownloadStatusPanel/Container/TapScreen");
 			Player.Tap("DownloadScene/UI Root/Container/DownloadSceneView/Container");
