@@ -86,7 +86,7 @@ namespace Monsum.Tests
 			WaitFor(Sell + "SelectCountBackground/Label [label \"character_select_count  2/10\"]");
 			Tap(Sell + "BtnSubmit");
 			Tap("PopupView/Container/Button/Grid/BtnPositive");
-			WaitFor("DialogView/Container/Message [label \"character_sell_complete_dialog_message\"]");
+			WaitFor("DialogView/Container/Message [label \"Characters sold: 2\"]");
 			Assert.Equal(3, IconCount);
 			Assert.Null(Server.User.Character(4));
 			Assert.Null(Server.User.Character(5));
@@ -273,14 +273,14 @@ namespace Monsum.Tests
 			Tap(Menu + "BtnCharaBox");
 			var header = "ViewCacheController/CharacterSelectScrollView/Panel/Header/CharacterFilterSortHeaderView/";
 			WaitFor(Label(header + "Sort/Label", "character_sort_type_role_label"));
-			Tap(header + "Filter/RollType/AttackerM");
-			WaitForIcons("character_status_level1 Mag", "character_status_level1 Mag");
+			Tap(header + "Filter/RollType/Attacker");
+			WaitForIcons("character_status_level1 Fig", "character_status_level30 Fig");
 			Tap(header + "Filter/RollType/All");
 			Tap(header + "Sort/Btn");
 			Tap("PopupView/Container/Contents/CharacterFilterSortPopupView(Clone)/Sort/HitPoint");
 			Tap("PopupView/Container/Button/Grid/BtnPositive");
 			WaitFor(Label(header + "Sort/Label", "character_sort_type_hp_label"));
-			WaitForIcons("500 Fig", "480 Clr", "420 Mag", "420 Mag");
+			WaitForIcons("1500 Fig", "500 Fig", "480 Clr", "420 Mag");
 		}
 	}
 }

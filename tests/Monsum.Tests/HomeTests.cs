@@ -53,7 +53,7 @@ namespace Monsum.Tests
 				if (name == "") Assert.DoesNotContain("DialogView", Screen);
 				else
 				{
-					Assert.Contains(Label("DialogView/Container/Message", name == "   " ? "dialog_message_user_name_no_inputed" : "dialog_message_warning_length_limit_over"), Screen);
+					Assert.Contains(Label("DialogView/Container/Message", name == "   " ? "dialog_message_user_name_no_inputed" : "Use 9 characters or fewer."), Screen);
 					Tap("DialogView/Container/Button/Grid/BtnPositive");
 				}
 			}
