@@ -195,7 +195,8 @@ public static class Player
 		Input.SetMouseButton(0, false);
 	}
 
-	// The active objects under each root, by path (the n-th of same-named children as `Name#n`), with label texts, sprite names and button states.
+	// The active objects under each root, by path (the n-th of same-named children as `Name#n`), with label texts, sprite names and button states,
+	// uGUI texts and dropdowns' chosen options, the states that animators play by name and the cameras' poses.
 	public static string Screen()
 	{
 		var text = new StringBuilder();
@@ -212,6 +213,10 @@ public static class Player
 			if (c is UILabel) text.Append(" [label \"").Append(((UILabel)c).text).Append("\"]");
 			else if (c is UISprite) text.Append(" [sprite ").Append(((UISprite)c).spriteName).Append("]");
 			else if (c is UIButton) text.Append(((UIButton)c).isEnabled ? " [button]" : " [button disabled]");
+			else if (c is UnityEngine.UI.Text) text.Append(" [text \"").Append(((UnityEngine.UI.Text)c).text).Append("\"]");
+			else if (c is UnityEngine.UI.Dropdown d && d.options.Count > 0) text.Append(" [dropdown \"").Append(d.options[d.value].text).Append("\"]");
+			else if (c is Animator a && a.playingName != null) text.Append(" [animator \"").Append(a.playingName).Append("\"]");
+			else if (c is Camera) text.Append(" [camera ").Append(c.transform.position).Append(" ").Append(c.transform.eulerAngles).Append("]");
 		}
 		text.AppendLine();
 		var children = Shown(t);

@@ -47,12 +47,15 @@ namespace UnityEngine
 
 		public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
 		public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
-		public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
+		public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); playingName = stateName; }
+		/// <summary>For the player's screen: the state that code played by name, null if none or played by hash.</summary>
+		public string playingName { get; private set; }
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{
 			bool same = stateNameHash == stateHash && !stopped;
 			float from = same && float.IsNegativeInfinity(normalizedTime) ? ElapsedNormalized() : (float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime);
 			stateHash = stateNameHash;
+			playingName = null;
 			lastSeconds = -1f;
 			played.Add(stateNameHash);
 			startNormalized = from;
@@ -67,7 +70,7 @@ namespace UnityEngine
 		internal void Step()
 		{
 			if (!enabled || runtimeAnimatorController == null || runtimeAnimatorController.animationClips.Length == 0) { return; }
-			if (stateHash == 0) { Play(runtimeAnimatorController.animationClips[0].name); lastSeconds = -1f; }
+			if (stateHash == 0) { Play(StringToHash(runtimeAnimatorController.animationClips[0].name)); lastSeconds = -1f; }
 			AnimationClip c = Clip(stateHash);
 			if (c == null || stopped) { return; }
 			float now = ElapsedNormalized() * (c.length > 0f ? c.length : 1f);

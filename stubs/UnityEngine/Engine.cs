@@ -137,7 +137,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Runs one frame: time, scene loads, Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, end of frame, destroys.</summary>
+		/// <summary>Runs one frame: time, scene loads, Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, OnGUI, end of frame, destroys.</summary>
 		public static void RunFrame()
 		{
 			Time.Advance();
@@ -151,6 +151,8 @@ namespace UnityEngine
 			Invokes.Run();
 			Coroutines.Resume(Coroutines.Next);
 			Phase("LateUpdate");
+			Event.current = Input.MouseEvent();
+			Phase("OnGUI");
 			Coroutines.Resume(Coroutines.EndOfFrame);
 			ProcessDestroys();
 			Input.EndFrame();

@@ -89,8 +89,17 @@ namespace UnityEngine
 			touchList.Add(new Touch { fingerId = fingerId, position = position, rawPosition = position, phase = phase, tapCount = 1, deltaTime = Time.Step });
 		}
 
+		// The event OnGUI gets this frame: the left button going down or up, held and moved since the last frame, else a repaint.
+		static Vector3 lastMousePosition;
+		internal static Event MouseEvent()
+		{
+			EventType type = GetMouseButtonDown(0) ? EventType.MouseDown : GetMouseButtonUp(0) ? EventType.MouseUp : GetMouseButton(0) && mousePosition != lastMousePosition ? EventType.MouseDrag : EventType.Repaint;
+			return new Event { type = type, mousePosition = new Vector2(mousePosition.x, Screen.height - mousePosition.y) };
+		}
+
 		internal static void EndFrame()
 		{
+			lastMousePosition = mousePosition;
 			prevKeys.Clear();
 			foreach (var p in keys) prevKeys[p.Key] = p.Value;
 			prevButtons.Clear();
@@ -107,7 +116,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			touchList.Clear(); keys.Clear(); prevKeys.Clear(); axes.Clear(); buttons.Clear(); prevButtons.Clear();
-			mousePosition = Vector3.zero;
+			mousePosition = lastMousePosition = Vector3.zero;
 			multiTouchEnabled = true;
 		}
 	}
