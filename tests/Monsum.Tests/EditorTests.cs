@@ -146,25 +146,25 @@ namespace Monsum.Tests
 
 			Call("CharacterModelViewer.OnBtnEnterKeyClick true");
 			Assert.DoesNotContain(Viewer + "Canvas/enemyPanel", Screen);
-			Func<string> shown = () =>
-			{
-				Call("CharacterModelViewer.OnBtnEnterKeyClick true");
-				Engine.RunFrames(5);
-				return string.Join(" ", Screen.Split('\n').Where(x => x.StartsWith(Viewer + "Model/") && x.Split('/').Length == 4));
-			};
+			Func<string, string> shown = prefix => Screen.Split('\n').FirstOrDefault(x => x.StartsWith(prefix));
+			const string Chosen = Viewer + "Canvas/playerPanel/characterDropDown ", Model = Viewer + "Model/", Camera = "CharacterModelViewer/Main Camera ";
 			Call("CharacterModelViewer.OnBtnNextClick");
-			Assert.Equal(Viewer + "Model/z0004_01_v01", shown());
 			Call("CharacterModelViewer.OnBtnNextClick");
-			Assert.Equal(Viewer + "Model/z0004_02_v01", shown());
+			Assert.Equal(Chosen + "[dropdown \"z0004_02_v01\"]", shown(Chosen));
 			Call("CharacterModelViewer.OnBtnPreviousClick");
-			Assert.Equal(Viewer + "Model/z0004_01_v01", shown());
+			Assert.Equal(Chosen + "[dropdown \"z0004_01_v01\"]", shown(Chosen));
+			Assert.Null(shown(Model));
+			Call("CharacterModelViewer.OnBtnEnterKeyClick true");
+			Engine.RunFrames(5);
+			Assert.Equal(Model + "z0004_01_v01", shown(Model));
 
 			Call("CharacterModelViewer.OnBtnRunAnimationClick 1");
-			Assert.True(GameObject.Find(Viewer + "Model/z0004_01_v01").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Move"));
-			var camera = GameObject.FindWithTag("MainCamera").transform;
-			var pose = camera.position + " " + camera.rotation;
+			Assert.Equal(Model + "z0004_01_v01 [animator \"Move\"]", shown(Model));
+			var pose = shown(Camera);
+			Player.Run("drag 100 100 200 150", Console.Out);
+			Assert.NotEqual(pose, shown(Camera));
 			Call("CharacterModelViewer.OnBtnResetCameraClick");
-			Assert.Equal(pose, camera.position + " " + camera.rotation);
+			Assert.Equal(pose, shown(Camera));
 		}
 	}
 }
