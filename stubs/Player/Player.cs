@@ -166,7 +166,9 @@ public static class Player
 			var parameter = method.GetParameters()[0].ParameterType;
 			args = new[] { parameter.IsEnum ? Enum.Parse(parameter, argument) : Convert.ChangeType(argument, parameter, System.Globalization.CultureInfo.InvariantCulture) };
 		}
-		method.Invoke(target, args);
+		// An exception in the called method is logged, as the editor logs it, and the player goes on.
+		try { method.Invoke(target, args); }
+		catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
 		Engine.RunFrame();
 	}
 
