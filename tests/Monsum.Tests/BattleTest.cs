@@ -8,6 +8,8 @@ namespace Monsum.Tests
 	{
 		protected const string View = "BattleScene/UI Root/Container/BattleSceneView/";
 		protected const string Pull = View + "pull_touch";
+		protected const string Main = "MainScene/UI Root/Container/";
+		protected const string Result = "BattleResultScene/UI Root/Container/";
 
 		protected static MasterController Master { get { return MasterController.Instance; } }
 
@@ -17,6 +19,25 @@ namespace Monsum.Tests
 			Register("Tester", newUser: true);
 			WaitFor(Pull, 3000);
 			WaitForTurn(0);
+		}
+
+		// From a stage's row, alone with the support user at `support`, through the battle won by shots to the results.
+		protected void WinStage(string row, string support)
+		{
+			Tap(Main + "StageSelectSceneView/Container/Scroll/Table/" + row);
+			Tap(Main + "MultiPlaySelectMenuView/Panel/MultiMenu/Host/BtnSolo");
+			Tap("StagePreparationScene/UI Root/Container/SupportUserSelectSceneView/Container/Scroll/Table/" + support);
+			Tap("StagePreparationScene/UI Root/Container/StagePreparationSceneView/Panel/BtnPreparation");
+			WaitFor(Pull, 3000);
+			var units = Master.unitsController;
+			for (int turn = 0; turn < 8 && units.enemies.Count > 0; turn++)
+			{
+				WaitForTurn(units.battleIdActivePlayer);
+				if (units.enemies.Count > 0) ShootAtEnemy();
+			}
+			WaitFor(View + "BattleUIMenusManager/win_ui", 1800);
+			Player.Tap(View + "BattleUIMenusManager/win_ui");
+			WaitFor(Result + "BattleResult1SceneView/Container/StageMissionReward/1/Label", 1800);
 		}
 
 		// Runs frames until the battle waits for the player `active` to be pulled.

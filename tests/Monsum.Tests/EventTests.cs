@@ -9,8 +9,6 @@ namespace Monsum.Tests
 	// and the event medal shop where they are exchanged.
 	public class EventTests : BattleTest
 	{
-		const string Main = "MainScene/UI Root/Container/";
-		const string Result = "BattleResultScene/UI Root/Container/";
 		const string Shop = Main + "MedalExchangeEventSceneView/";
 
 		void Home()
@@ -25,20 +23,7 @@ namespace Monsum.Tests
 			Home();
 			Tap(Main + "HomeSceneView/Container/MyPage/Banner/ScrollView/Container/0");
 			WaitFor(Label(Main + "StageSelectSceneView/Container/Scroll/Table/1/Stage/LabelName", "Festival 1"));
-			Tap(Main + "StageSelectSceneView/Container/Scroll/Table/1");
-			Tap(Main + "MultiPlaySelectMenuView/Panel/MultiMenu/Host/BtnSolo");
-			Tap("StagePreparationScene/UI Root/Container/SupportUserSelectSceneView/Container/Scroll/Table/00000");
-			Tap("StagePreparationScene/UI Root/Container/StagePreparationSceneView/Panel/BtnPreparation");
-			WaitFor(Pull, 3000);
-			var units = MasterController.Instance.unitsController;
-			for (int turn = 0; turn < 8 && units.enemies.Count > 0; turn++)
-			{
-				WaitForTurn(units.battleIdActivePlayer);
-				if (units.enemies.Count > 0) ShootAtEnemy();
-			}
-			WaitFor(View + "BattleUIMenusManager/win_ui", 1800);
-			Player.Tap(View + "BattleUIMenusManager/win_ui");
-			WaitFor(Result + "BattleResult1SceneView/Container/StageMissionReward/1/Label", 1800);
+			WinStage("1", "00000");
 			Assert.Equal(new[] { "quest_event_20001_1" }, Server.User.cleared_stages);
 			Assert.Equal(3, Server.User.Amount("medal_event"));
 		}

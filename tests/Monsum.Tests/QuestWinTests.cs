@@ -8,28 +8,12 @@ namespace Monsum.Tests
 {
 	public class QuestWinTests : BattleTest
 	{
-		const string Main = "MainScene/UI Root/Container/";
-		const string Result = "BattleResultScene/UI Root/Container/";
-
 		// From the home, the first stage with the support user of row `support`, shot at until the enemy falls, then the win.
 		void WinFirstStage(string support)
 		{
 			Tap(Main + "HomeSceneView/Container/MyPage/Menu/BtnQuest");
 			Tap(Main + "QuestSelectSceneView/Normal/Scroll/Table/1");
-			Tap(Main + "StageSelectSceneView/Container/Scroll/Table/1");
-			Tap(Main + "MultiPlaySelectMenuView/Panel/MultiMenu/Host/BtnSolo");
-			Tap("StagePreparationScene/UI Root/Container/SupportUserSelectSceneView/Container/Scroll/Table/" + support);
-			Tap("StagePreparationScene/UI Root/Container/StagePreparationSceneView/Panel/BtnPreparation");
-			WaitFor(Pull, 3000);
-			var units = MasterController.Instance.unitsController;
-			for (int turn = 0; turn < 8 && units.enemies.Count > 0; turn++)
-			{
-				WaitForTurn(units.battleIdActivePlayer);
-				if (units.enemies.Count > 0) ShootAtEnemy();
-			}
-			WaitFor(View + "BattleUIMenusManager/win_ui", 1800);
-			Player.Tap(View + "BattleUIMenusManager/win_ui");
-			WaitFor(Result + "BattleResult1SceneView/Container/StageMissionReward/1/Label", 1800);
+			WinStage("1", support);
 		}
 
 		[Fact]
