@@ -21,14 +21,19 @@ namespace Monsum.Tests
 			WaitForTurn(0);
 		}
 
-		// From a stage's row, alone with the support user at `support`, through the battle won by shots to the results.
-		protected void WinStage(string row, string support)
+		// From a stage's row, alone with the support user at `support`, into the battle.
+		protected static void EnterStage(string row, string support)
 		{
 			Tap(Main + "StageSelectSceneView/Container/Scroll/Table/" + row);
 			Tap(Main + "MultiPlaySelectMenuView/Panel/MultiMenu/Host/BtnSolo");
 			Tap("StagePreparationScene/UI Root/Container/SupportUserSelectSceneView/Container/Scroll/Table/" + support);
 			Tap("StagePreparationScene/UI Root/Container/StagePreparationSceneView/Panel/BtnPreparation");
 			WaitFor(Pull, 3000);
+		}
+
+		// Each player in turn shoots at the enemy until it falls; then the win is tapped.
+		protected static void ShootUntilWon()
+		{
 			var units = Master.unitsController;
 			for (int turn = 0; turn < 8 && units.enemies.Count > 0; turn++)
 			{
@@ -37,6 +42,13 @@ namespace Monsum.Tests
 			}
 			WaitFor(View + "BattleUIMenusManager/win_ui", 1800);
 			Player.Tap(View + "BattleUIMenusManager/win_ui");
+		}
+
+		// From a stage's row through the battle won by shots to the results.
+		protected static void WinStage(string row, string support)
+		{
+			EnterStage(row, support);
+			ShootUntilWon();
 			WaitFor(Result + "BattleResult1SceneView/Container/StageMissionReward/1/Label", 1800);
 		}
 

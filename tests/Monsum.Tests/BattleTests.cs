@@ -65,11 +65,7 @@ namespace Monsum.Tests
 			Tap("PopupView/Container/BtnClose");
 			Tap("MainScene/UI Root/Container/HomeSceneView/Container/MyPage/Menu/BtnQuest");
 			Tap("MainScene/UI Root/Container/QuestSelectSceneView/Normal/Scroll/Table/1");
-			Tap("MainScene/UI Root/Container/StageSelectSceneView/Container/Scroll/Table/1");
-			Tap("MainScene/UI Root/Container/MultiPlaySelectMenuView/Panel/MultiMenu/Host/BtnSolo");
-			Tap("StagePreparationScene/UI Root/Container/SupportUserSelectSceneView/Container/Scroll/Table/00000");
-			Tap("StagePreparationScene/UI Root/Container/StagePreparationSceneView/Panel/BtnPreparation");
-			WaitFor(Pull, 3000);
+			EnterStage("1", "00000");
 			WaitForTurn(0);
 		}
 

@@ -86,6 +86,18 @@ namespace Monsum.Tests
 
 		protected static string Label(string path, string text) { return path + " [label \"" + text + "\"]"; }
 
+		// The app starts again on the same device: the notice, the title, and the download screen tapped.
+		protected static void Relaunch()
+		{
+			Engine.Reset();
+			Player.Start("TitleScene");
+			Tap("TitleScene/UI Root/Container/PurcharseNoticeSceneView/TouchScreen");
+			WaitFor("TitleSceneView/Container/TapToStart");
+			Player.Tap("TitleScene/UI Root/Container/TitleSceneView/Container");
+			WaitFor("DownloadSceneView/Container/DownloadStatusPanel/Container/TapScreen");
+			Player.Tap("DownloadScene/UI Root/Container/DownloadSceneView/Container");
+		}
+
 		// From the start of the game to the title screen.
 		protected static void OpenTitle()
 		{

@@ -22,11 +22,7 @@ namespace Monsum.Tests
 			Tap("PopupView/Container/BtnClose");
 			Tap(Home + "MyPage/Menu/BtnQuest");
 			Tap("MainScene/UI Root/Container/QuestSelectSceneView/Normal/Scroll/Table/1");
-			Tap("MainScene/UI Root/Container/StageSelectSceneView/Container/Scroll/Table/1");
-			Tap("MainScene/UI Root/Container/MultiPlaySelectMenuView/Panel/MultiMenu/Host/BtnSolo");
-			Tap("StagePreparationScene/UI Root/Container/SupportUserSelectSceneView/Container/Scroll/Table/00000");
-			Tap("StagePreparationScene/UI Root/Container/StagePreparationSceneView/Panel/BtnPreparation");
-			WaitFor(Pull, 3000);
+			EnterStage("1", "00000");
 			WaitForTurn(0);
 			ShootAtEnemy();
 			if (!midShot) WaitForTurn(1);
@@ -35,13 +31,7 @@ namespace Monsum.Tests
 		// The app starts again: the notice, the title, the download screen, whose tap asks whether to go back to the battle.
 		void Restart()
 		{
-			Engine.Reset();
-			Player.Start("TitleScene");
-			Tap("TitleScene/UI Root/Container/PurcharseNoticeSceneView/TouchScreen");
-			WaitFor("TitleSceneView/Container/TapToStart");
-			Player.Tap("TitleScene/UI Root/Container/TitleSceneView/Container");
-			WaitFor("DownloadSceneView/Container/DownloadStatusPanel/Container/TapScreen");
-			Player.Tap("DownloadScene/UI Root/Container/DownloadSceneView/Container");
+			Relaunch();
 			WaitFor("PopupView/Container/Contents/PopupContentsMessageView/Message [label \"msgBox_confirm_battle_resume_content\"]");
 		}
 

@@ -70,15 +70,7 @@ namespace Monsum.Tests
 			Player.Tap(BattleTutorial + "tutorialView/dialog/screen_touch");
 			Engine.RunFrames(10);
 			Assert.DoesNotContain(BattleTutorial, Screen); // the tutorial's end: the battle goes on as any
-			var units = Master.unitsController;
-			for (int turn = 0; turn < 8 && units.enemies.Count > 0; turn++)
-			{
-				WaitForTurn(units.battleIdActivePlayer);
-				if (units.enemies.Count > 0) ShootAtEnemy();
-			}
-			WaitFor(View + "BattleUIMenusManager/win_ui", 1800);
-			Player.Tap(View + "BattleUIMenusManager/win_ui");
-			const string Result = "BattleResultScene/UI Root/Container/";
+			ShootUntilWon();
 			WaitFor(Result + "BattleResult1SceneView/Container/FirstClearReward", 1800);
 			Engine.RunFrames(300);
 			Player.Tap(Result + "BattleResult1SceneView");
@@ -111,13 +103,7 @@ namespace Monsum.Tests
 		// Restarts the game: the title, the download step and the home again.
 		internal static void Restart()
 		{
-			Engine.Reset();
-			Player.Start("TitleScene");
-			Tap("TitleScene/UI Root/Container/PurcharseNoticeSceneView/TouchScreen");
-			WaitFor("TitleSceneView/Container/TapToStart");
-			Player.Tap("TitleScene/UI Root/Container/TitleSceneView/Container");
-			WaitFor("DownloadSceneView/Container/DownloadStatusPanel/Container/TapScreen");
-			Player.Tap("DownloadScene/UI Root/Container/DownloadSceneView/Container");
+			Relaunch();
 			WaitFor(Root + "HomeSceneView/Container/MyPage/Menu/BtnQuest [button]");
 		}
 
