@@ -248,14 +248,33 @@ namespace Monsum.GameServer
                 throw BadRequest("No character " + characterKey + ".");
             }
             var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            var c = new UserCharacterInfo
+            var c = this.AtLevel(new UserCharacterInfo
             {
                 character_key = characterKey, id = u.characters.Select(x => x.id).DefaultIfEmpty(0).Max() + 1,
-                hit_point = (int)master["hit_point_min"], physical_attack = (int)master["physical_attack_min"], magic_attack = (int)master["magic_attack_min"],
-                physical_defense = (int)master["physical_defense_min"], magic_defense = (int)master["magic_defense_min"], locomotion = (int)master["locomotion"],
                 obtain_exp = (int)this.Seed.Master("official_rarity_infos", (string)master["official_rarity_key"])["obtain_exp"], created_times = now, updated_times = now,
-            };
+            });
             u.characters.Add(c);
+            return c;
+        }
+
+        /// <summary>The stat <paramref name="name"/> of the character <paramref name="master"/> at <paramref name="level"/>, as the client computes it
+        /// (DomainModelUtils.CalculateStat): from its _min at level 1 to its _max at level 99.</summary>
+        static int Stat(JObject master, string name, int level)
+        {
+            float min = (float)master[name + "_min"], max = (float)master[name + "_max"];
+            return (int)Math.Round(min + (max - min) * ((float)(Math.Min(Math.Max(level, 1), 99) - 1) / (99 - 1)));
+        }
+
+        /// <summary>Gives <paramref name="c"/> its character's stats at its level, as the client's UserCharacterInfo(csv, level) does.</summary>
+        UserCharacterInfo AtLevel(UserCharacterInfo c)
+        {
+            var master = this.Seed.Master("character_infos", c.character_key);
+            c.hit_point = Stat(master, "hit_point", c.level);
+            c.physical_attack = Stat(master, "physical_attack", c.level);
+            c.magic_attack = Stat(master, "magic_attack", c.level);
+            c.physical_defense = Stat(master, "physical_defense", c.level);
+            c.magic_defense = Stat(master, "magic_defense", c.level);
+            c.locomotion = (int)master["locomotion"];
             return c;
         }
 
@@ -600,6 +619,7 @@ namespace Monsum.GameServer
             var materials = Ids(r.Body["selected_ids"]).Select(x => u.Character(x)).Where(x => x != null && x != baseCharacter).ToList();
             baseCharacter.exp += materials.Sum(x => x.obtain_exp);
             var rarity = this.Seed.Master("official_rarity_infos", (string)this.Seed.Master("character_infos", baseCharacter.character_key)["official_rarity_key"]);
+            int before = baseCharacter.level;
             baseCharacter.level = this.Seed.static_data["character_level_infos"].Where(x => (int)x["exp"] <= baseCharacter.exp)
                 .Select(x => (int)x["level"]).DefaultIfEmpty(1).Max();
             baseCharacter.level = Math.Min(baseCharacter.level, (int)rarity["level_max"]);
@@ -608,10 +628,13 @@ namespace Monsum.GameServer
             var role = (string)this.Seed.Master("job_infos", (string)master["job_key"])["role_key"];
             baseCharacter.potential_level = Math.Min(this.Seed.static_data["potential_infos"].Count(x => (string)x["role_key"] == role), baseCharacter.potential_level +
                 materials.Count(x => (string)this.Seed.Master("character_infos", x.character_key)["family_key"] == (string)master["family_key"]));
-            baseCharacter.updated_times = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            // One status a level gained: the level and what its stats add (the client adds them to the base's).
+            var levelUps = Enumerable.Range(before + 1, Math.Max(0, baseCharacter.level - before)).Select(x => new JObject(new JProperty("level", x),
+                new[] { "hit_point", "physical_attack", "magic_attack", "physical_defense", "magic_defense" }.Select(y => new JProperty(y, Stat(master, y, x) - Stat(master, y, x - 1))))).ToList();
+            this.AtLevel(baseCharacter).updated_times = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             this.RemoveCharacters(u, materials.Select(x => x.id));
             return Obj("combine_result_type", "great", "magnification", 1.0, "exp_end", baseCharacter.exp, "potential_level_end", baseCharacter.potential_level,
-                "level_up_status_infos", new JArray(), "user_character_infos", u.characters);
+                "level_up_status_infos", levelUps, "user_character_infos", u.characters);
         }
 
         JObject JobChange(Request r)

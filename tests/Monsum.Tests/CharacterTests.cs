@@ -170,15 +170,23 @@ namespace Monsum.Tests
 			WaitFor("SynthesisSelectSceneView/Container/OperationPanel/PlusLevel/ValueTo [label \"→  [00ff00]2[-]\"]");
 			Tap("MainScene/UI Root/Container/SynthesisSelectSceneView/Container/OperationPanel/BtnOK");
 			Tap(confirm + "BtnSubmit");
-			WaitFor("MainScene/UI Root/Container/SynthesisResultSceneView/Container/BaseCharacterContainer/SynthesisBaseCharacterView/Name [label \"Zephyr\"]");
+			var result = "MainScene/UI Root/Container/SynthesisResultSceneView/Container/";
+			WaitFor(result + "BaseCharacterContainer/SynthesisBaseCharacterView/Name [label \"Zephyr\"]");
+			WaitFor(result + "BaseCharacterContainer/SynthesisBaseCharacterView/Status/HP/Plus [label \"[ff0000](+10)[-]\"]"); // the level-up step
+			Assert.Contains(result + "UpEffect/LevelUpLogo\n", Screen);
+			Assert.Contains(result + "BaseCharacterContainer/SynthesisBaseCharacterView/Status/PhysicsAttack [label \"102\"]", Screen);
 			Assert.Contains("PUT /api/v1/fireball/combine.json 200", Server.Requests);
 			Assert.Null(Server.User.Character(4));
-			Assert.Equal(100, Server.User.Character(1).exp);
-			Assert.Equal(2, Server.User.Character(1).level);
+			var c = Server.User.Character(1);
+			Assert.Equal(new[] { 2, 100, 510, 102, 41, 82, 51 }, new[] { c.level, c.exp, c.hit_point, c.physical_attack, c.magic_attack, c.physical_defense, c.magic_defense });
 			Tap("GlobalMenuController/Container/GlobalFooter/BtnBack");
 			WaitFor("CharacterBoxSceneView/Container/FooterPanel/Possession/Value [label \"   3/  50\"]");
 			WaitFor("CharacterListIconView/Status [label \"character_status_level2\"]");
 			Assert.Equal(3, IconCount);
+			Tap("GlobalMenuController/Container/GlobalFooter/BtnBack");
+			Tap(Menu + "BtnCharaBox");
+			TapIcon(1);
+			WaitFor("CharacterDetailSceneView/Container/ContainerScroll/Scroll/UIWrap/0/Character/Status/HP [label \"510\"]");
 		}
 
 		[Fact]

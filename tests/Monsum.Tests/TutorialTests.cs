@@ -191,7 +191,7 @@ namespace Monsum.Tests
 			FriendGacha();
 			Assert.Equal(0, Server.User.Amount("friend_point"));
 			Synthesis();
-			Assert.Equal(1, Server.User.Character(1).potential_level);
+			Assert.Equal(new[] { 1, 3, 520 }, new[] { Server.User.Character(1).potential_level, Server.User.Character(1).level, Server.User.Character(1).hit_point });
 			JobChange();
 
 			// The tutorial ends with the news, then the finger of the first quest on the home.
