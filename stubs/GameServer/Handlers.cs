@@ -660,7 +660,9 @@ namespace Monsum.GameServer
             // The tutorial's last request: its job change, after the tutorial mission's reward.
             u.tutorial_complete = u.tutorial_complete || u.missions.Any(x => x.mission_key == this.Seed.Config("tutorial_mission_key") && x.collected_flag);
             c.character_key = (string)next["key"];
-            c.updated_times = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            c.level = 1;
+            c.exp = 0;
+            this.AtLevel(c).updated_times = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             return Obj("user_character_infos", u.characters, "item_amount_infos", u.items);
         }
 

@@ -230,7 +230,11 @@ namespace Monsum.Tests
 			WaitFor("DialogView/Container/Message [label \"job_change_dialog_result_message\"]");
 			WaitFor("CharacterDetailSceneView/Container/Header/Name [label \"Zephyr Axe\"]");
 			Assert.Contains("PUT /api/v1/fireball/job_change.json 200", Server.Requests);
-			Assert.Equal("z0004_02_v01", Server.User.Character(4).character_key);
+			WaitFor("CharacterDetailSceneView/Container/ContainerScroll/Scroll/UIWrap/0/Character/CharacterModel/LevelLavel [label \"Lv:1\"]");
+			Assert.Contains("CharacterDetailSceneView/Container/ContainerScroll/Scroll/UIWrap/0/Character/Status/HP [label \"650\"]", Screen);
+			var c = Server.User.Character(4);
+			Assert.Equal("z0004_02_v01", c.character_key);
+			Assert.Equal(new[] { 1, 0, 650, 130, 50, 100, 60 }, new[] { c.level, c.exp, c.hit_point, c.physical_attack, c.magic_attack, c.physical_defense, c.magic_defense });
 			foreach (var item in new[] { "proof_fighter", "crystal_fire", "jewel_red", "book_fighter" }) Assert.Equal(1, Server.User.Amount(item));
 		}
 

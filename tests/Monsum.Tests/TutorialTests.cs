@@ -193,6 +193,7 @@ namespace Monsum.Tests
 			Synthesis();
 			Assert.Equal(new[] { 1, 3, 520 }, new[] { Server.User.Character(1).potential_level, Server.User.Character(1).level, Server.User.Character(1).hit_point });
 			JobChange();
+			Assert.Equal(new[] { 1, 650 }, new[] { Server.User.Character(1).level, Server.User.Character(1).hit_point });
 
 			// The tutorial ends with the news, then the finger of the first quest on the home.
 			WaitFor("PopupView/Container/Title [label \"news\"]");
