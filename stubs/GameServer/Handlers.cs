@@ -570,10 +570,13 @@ namespace Monsum.GameServer
             int beforeRank = u.rank, beforeExp = u.exp, exp = (int)stage["exp"];
             u.exp += exp;
             u.rank = this.Seed.static_data["user_rank_infos"].Where(x => (int)x["exp"] <= u.exp).Select(x => (int)x["rank"]).DefaultIfEmpty(u.rank).Max();
+            var gift = this.Seed.rankup_gift.ToObject<GiftshipInfo>();
+            gift.amount *= Math.Max(0, u.rank - beforeRank);
+            this.Grant(u, gift);
             var rankup = Obj("recovery_time_left_stamina", 0, "before_max_friend", u.max_friend, "max_friend", u.max_friend,
                 "before_current_stamina", u.current_stamina, "current_stamina", u.current_stamina, "before_max_stamina", u.max_stamina, "max_stamina", u.max_stamina,
                 "before_rank", beforeRank, "rank", u.rank, "before_exp_current", beforeExp, "exp_current", u.exp, "exp_begin", this.RankExp(u.rank),
-                "exp_end", this.RankExp(u.rank + 1), "giftship_info", new GiftshipInfo { object_key = this.Seed.Config("free_stone_item_key") });
+                "exp_end", this.RankExp(u.rank + 1), "giftship_info", gift);
             var supportId = (int)preparation["support_user_id"];
             var tokkou = Obj("item_key", "", "amount_infos", new JArray(), "tokkou_infos", new JArray(), "leverage", 0.0, "amount_base", 0, "amount_plus", 0);
             return Obj("stage_name", stage["name"], "drop_reward_item_infos", drops, "submission_reward_item_infos", rewards["submission_reward_item_infos"],

@@ -19,6 +19,7 @@ namespace Monsum.GameServer
         public List<JObject> gachas = new List<JObject>();
         public List<JObject> medal_shop = new List<JObject>();
         public JObject login_bonus = new JObject();          // the daily bonus: its giftship_infos one a day, in order
+        public JObject rankup_gift = new JObject();          // the gift of each rank that a win gains
         public List<JObject> banners = new List<JObject>();
         public List<JObject> waiting_quests = new List<JObject>(); // quest_key, begin_in: seconds from now
         public List<JObject> medal_shop_events = new List<JObject>();

@@ -19,6 +19,7 @@ namespace Monsum.Tests
 		[Fact]
 		public void QuestStageWonFromHomeIsClearedWithItsRewards()
 		{
+			Server.Seed.user.exp = 70; // the stage's 30 raise the rank to 2
 			Register();
 			Tap("PopupView/Container/BtnClose");
 			WinFirstStage("00002");
@@ -27,12 +28,14 @@ namespace Monsum.Tests
 			WaitFor(Result + "BattleResult1SceneView/Container/FirstClearReward/Stage/Box/TreasureBoxView(Clone)/GiftshipIconView(Clone)/Label [label \"×5\"]");
 			Assert.Contains("POST /api/v1/quest/stages/result.json 200", Server.Requests);
 			Assert.Equal(new[] { "quest_normal_10001_1" }, Server.User.cleared_stages);
-			Assert.Equal(55, Server.User.Amount("free_stone"));
+			Assert.Equal(58, Server.User.Amount("free_stone")); // the first clear's 5 and the rank-up gift's 3
 			Assert.Equal(32, Server.User.Amount("medal_bronze"));
 			Engine.RunFrames(300);
 			Player.Tap(Result + "BattleResult1SceneView");
 			WaitFor(Result + "BattleResult2SceneView/Container/RankupInfo/Exp/Label [label \"30\"]");
-			Assert.Equal(30, Server.User.exp);
+			Assert.Equal(new[] { 100, 2 }, new[] { Server.User.exp, Server.User.rank });
+			WaitFor("PopupView/Container/Contents/RankupPopupView/Message [label \"Rank-up gift: Magic stone x3\"]");
+			Tap("PopupView/Container/Button/Grid/BtnPositive");
 			Engine.RunFrames(300);
 			WaitFor(Result + "BattleResult2SceneView/Container/Reward/Scroll/Table/000/GiftshipIconView(Clone)/Label [label \"×2\"]");
 			Player.Tap(Result + "BattleResult2SceneView");
