@@ -260,7 +260,7 @@ namespace UnityEngine
 		{
 			GameObject go = FindReal(name);
 			GameObject root = go == null ? SceneManager.PlaceholderRoot() : null;
-			if (root == null || string.IsNullOrEmpty(name) || name.IndexOf('/') >= 0 || !root.activeInHierarchy || name == root.name) return go;
+			if (root == null || string.IsNullOrEmpty(name) || name.IndexOf('/') >= 0 || !root.activeInHierarchy || name == root.name || SceneManager.IsSceneName(name)) return go;
 			Transform t = root.transform.Find(name);
 			return t == null || !t.gameObject.activeInHierarchy ? null : t.gameObject;
 		}

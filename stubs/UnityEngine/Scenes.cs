@@ -60,6 +60,13 @@ namespace UnityEngine.SceneManagement
 			return i != null && i.loaded && Object.Alive(i.root) ? i.root : null;
 		}
 
+		/// <summary>Whether a name is one of the game's scenes: a member of its own `SceneTypes` enum, as Unity's build settings list them.</summary>
+		internal static bool IsSceneName(string name)
+		{
+			Type t = Engine.FindType("SceneTypes", typeof(Enum));
+			return t != null && Enum.IsDefined(t, name);
+		}
+
 		internal static bool IsSceneRoot(GameObject go) { return scenes.Exists(s => s.loaded && ReferenceEquals(s.root, go)); }
 
 		public static int sceneCount { get { return scenes.FindAll(s => s.loaded).Count; } }
