@@ -19,7 +19,7 @@ public class PhotonController : Photon.MonoBehaviour
 {
     // プレイヤーの操作完了のリストを作る
     // 全員の操作が完了したら、SyncBattleDataを送信
-    private List<string> readyNextActionPlayerUIDs;
+    private List<string> readyNextActionPlayerUIDs = new List<string>();
 
     private byte[] saveData;
     private string nextActionName;
@@ -79,7 +79,6 @@ public class PhotonController : Photon.MonoBehaviour
     /// </summary>
     public void Init()
     {
-        readyNextActionPlayerUIDs = new List<string>();
         saveData = null;
         nextActionName = null;
         isNextActionComplete = true;
