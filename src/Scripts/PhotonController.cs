@@ -248,6 +248,8 @@ public class PhotonController : Photon.MonoBehaviour
             case "SyncBattleDataNextStage":
                 LoadStageInfo(saveBytes);
                 BlockTouchController.Instance.SetActive(false, 0f);
+                MasterController.Instance.battleUIController.ResumeOperation();
+                MasterController.Instance.unitsController.SetCountTurnTimeCoroutine(true);
                 break;
 
             case "Win":

@@ -263,6 +263,8 @@ private App.Api.Stages.PreparationResponse _preparationResponse;
                             }
                             if(PhotonNetwork.inRoom)
                             {
+                                battleUIController.CancelOperation();
+                                unitsController.SetCountTurnTimeCoroutine(false);
                                 MasterController.Instance.turnsController.SyncBattleData("SyncBattleDataNextStage");
                             }
                             else
