@@ -73,19 +73,19 @@ namespace Monsum.Tests
 			}
 		}
 
-		// Runs 20 frames on both programs side by side, as two phones run at once.
-		static void Frames(Phone a, Phone b)
+		// Runs 20 frames on A and `framesB` on B side by side, as two phones run at once.
+		static void Frames(Phone a, Phone b, int framesB = 20)
 		{
-			var other = new Thread(() => b.Send("frames 20"));
+			var other = new Thread(() => b.Send("frames " + framesB));
 			other.Start();
 			a.Send("frames 20");
 			other.Join();
 		}
 
 		// Runs frames on both programs until `done`; fails after `rounds`.
-		static void Together(Phone a, Phone b, Func<bool> done, int rounds = 200)
+		static void Together(Phone a, Phone b, Func<bool> done, int rounds = 200, int framesB = 20)
 		{
-			for (int i = 0; i < rounds && !done(); i++) Frames(a, b);
+			for (int i = 0; i < rounds && !done(); i++) Frames(a, b, framesB);
 			Assert.True(done(), "not reached in " + rounds + " rounds\nA:\n" + a.Screen + "\nB:\n" + b.Screen);
 		}
 
@@ -166,6 +166,9 @@ namespace Monsum.Tests
 				}
 				Tap(a, Room + "BtnGrid/BtnGo");
 				Tap(a, "DialogView/Container/Button/Grid/BtnPositive");
+				// The two phones never run in step: until the first turn shows on both, the guest's runs three times as fast.
+				var first = Units + "1/_graphicController/unitEffects/center/active_player001";
+				Together(a, b, () => a.Shows(first) && b.Shows(first), framesB: 60);
 
 				// A's three units take their turns, the first aimed at the enemy (B sees its damage), two aside;
 				// then B's unit: its shot fells the enemy and both win.
