@@ -416,7 +416,7 @@ namespace App.View.StagePreparation
                 };
 
             isAutoScroll = true;
-            var deckIndex = deckInfos.IndexWhere(x => x.id == (deckId ?? MonsumCache.CurrentDeck.id));
+            var deckIndex = deckInfos.OrderBy(x => x.position).ToArray().IndexWhere(x => x.id == (deckId ?? MonsumCache.CurrentDeck.id));
             AdjustScroll(deckIndex, false);
         }
 
