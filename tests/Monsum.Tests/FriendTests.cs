@@ -151,6 +151,20 @@ namespace Monsum.Tests
 		}
 
 		[Fact]
+		public void RequestListUnreachableShowsTheGamesErrorThenTheMenuAgain()
+		{
+			OpenFriends();
+			Engine.RunFrames(120); // the menu has faded in
+			Server.Stop(); // the network is gone
+			Tap(Menu + "BtnFriendRequestList");
+			WaitFor(Popup + "Title [label \"popup_title_api_error\"]");
+			Tap(Popup + "Button/Grid/BtnPositive"); // btn_cancel
+			Engine.RunFrames(120);
+			Assert.DoesNotContain("FriendScene/UI Root/Fade", Screen);
+			Assert.Contains(Menu + "BtnFriendRequestList [button]", Screen);
+		}
+
+		[Fact]
 		public void RejectingOneRequestMakesNoFriend()
 		{
 			OpenFriends();

@@ -166,6 +166,10 @@ namespace App.Scene.Friend
                                         this.FadeIn();
                                     });
                             }
+                            else
+                            {
+                                this.FadeIn();
+                            }
                         }, null, true, false, true);
                     });
                     this.FadeOut(onComplete: action);
