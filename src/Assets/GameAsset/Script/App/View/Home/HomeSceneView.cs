@@ -325,9 +325,9 @@ namespace App.View.Home
 				var page = CurrentPageIndex;
 				if ((int)SelectedPage == CurrentPageIndex) {
 					if (dragStartOffsetX - scrollViewPanel1.clipOffset.x > DragThrethold) {
-						page--;
+						page = Mathf.Max(page - 1, 0);
 					} else if (dragStartOffsetX - scrollViewPanel1.clipOffset.x < -DragThrethold) {
-						page++;
+						page = Mathf.Min(page + 1, pageViews.Length - 1);
 					}
 				}
 				var newPage = (FooterMenuPages)Enum.ToObject(typeof(FooterMenuPages), page);
