@@ -637,7 +637,7 @@ namespace App.Scene.Battle.Controller
             {
                 unitsController.players[i].battleUnitInfo.ApplyHateBS();
                 
-                bool isPlayerEffectSpecialApplied = unitsController.players[i].battleUnitInfo.ApplyPoisonBS() || unitsController.players[i].battleUnitInfo.ApplyRecoveryBS();
+                bool isPlayerEffectSpecialApplied = unitsController.players[i].battleUnitInfo.ApplyPoisonBS() | unitsController.players[i].battleUnitInfo.ApplyRecoveryBS();
                 if (isPlayerEffectSpecialApplied)
                 {
                     effectSpecialApplied = true;
@@ -660,7 +660,7 @@ namespace App.Scene.Battle.Controller
             
             unitsController.enemies.ForEach(x =>
             {
-                bool isEnemyEffectSpecialApplied = x.battleUnitInfo.ApplyPoisonBS() || x.battleUnitInfo.ApplyRecoveryBS();
+                bool isEnemyEffectSpecialApplied = x.battleUnitInfo.ApplyPoisonBS() | x.battleUnitInfo.ApplyRecoveryBS();
                 if (isEnemyEffectSpecialApplied)
                 {
                     effectSpecialApplied = true;
