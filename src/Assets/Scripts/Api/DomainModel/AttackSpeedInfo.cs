@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using App.Api.EnumModel;
 using App.Data.Cache;
 using App.Util;
@@ -34,7 +35,7 @@ namespace App.Api.DomainModel
 		public AttackSpeedInfo(string[] csv)
 		{
 			key = !string.IsNullOrEmpty(csv[0]) ? csv[0] : AttackType.normal.ToString();
-			speed = !string.IsNullOrEmpty(csv[1]) ? float.Parse(csv[1]) : 0;
+			speed = !string.IsNullOrEmpty(csv[1]) ? float.Parse(csv[1], CultureInfo.InvariantCulture) : 0;
 			start_sound_key = csv[2];
 			loop_sound_key = csv[3];
 			block_collision_sound_key = csv[4];
