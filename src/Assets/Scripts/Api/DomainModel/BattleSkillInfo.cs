@@ -75,6 +75,7 @@ namespace App.Api.DomainModel
 		{
 			key = battleStateInfo.battleSkillType.ToString();
 			name = battleStateInfo.battleSkillType.ToString();
+			battle_skill_key = battleStateInfo.battleSkillType.ToString();
 			turn_duration = battleStateInfo.turns;
 			percentage = battleStateInfo.percentageDamagePerTurn;
 		}
