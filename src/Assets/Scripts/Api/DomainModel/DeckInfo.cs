@@ -60,7 +60,7 @@ namespace App.Api.DomainModel
 			get
 			{
 				return this.user_character_info_ids.Select (x =>
-					MonsumCache.DynamicData.user_character_infos.First (y => y.id == x)
+					MonsumCache.DynamicData.user_character_infos.FirstOrDefault (y => y.id == x)
 				).ToArray ();
 			}
 		}
