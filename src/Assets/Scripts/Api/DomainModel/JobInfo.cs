@@ -46,6 +46,7 @@ namespace App.Api.DomainModel
             lawful_flag = jobCharacterMaster.lawful_flag;
             parent_job_key = jobCharacterMaster.parent_job_key;
             descendant_index = jobCharacterMaster.descendant_index;
+            root_job_key = jobCharacterMaster.root_job_key;
             crystal_item_key = jobCharacterMaster.crystal_item_key;
             book_item_key = jobCharacterMaster.book_item_key;
             critical_rate = jobCharacterMaster.critical_rate;
