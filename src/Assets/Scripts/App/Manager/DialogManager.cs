@@ -157,15 +157,16 @@ namespace App.Manager
                 // Call onClose EventAction
                 if (OnClose != null) OnClose();
 
-                dialogView.Close(animate, () =>
+                var closingView = dialogView;
+                closingView.Close(animate, () =>
                 {
                     if (onComplete != null)
                     {
                         onComplete();
                     }
 
-                    NGUITools.Destroy(dialogView.gameObject);
-                    dialogView = null;
+                    NGUITools.Destroy(closingView.gameObject);
+                    if (dialogView == closingView) dialogView = null;
                 });
             }
         }
