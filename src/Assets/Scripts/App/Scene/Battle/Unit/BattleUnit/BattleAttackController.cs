@@ -56,7 +56,7 @@ namespace App.Scene.Battle.Unit {
           finalDamage += increasedDamageBackHit;
         }
         if (this.IsCritic) {
-          finalDamage *= this.critical_rate;
+          finalDamage *= this.critical_damage_mult;
         }
         finalDamage = defender.abilitiesChecker.CalculateDefenseAbilityDamage(this, attributeType, finalDamage);
         finalDamage = Mathf.Clamp(finalDamage, 1, 99999);
