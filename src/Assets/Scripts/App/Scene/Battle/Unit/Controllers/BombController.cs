@@ -45,7 +45,7 @@ namespace App.Scene.Battle.Unit {
       this.pathBomb = new Vector3[3];
       this.pathBomb[0] = this.transform.position;
       this.pathBomb[2] = CalculateDest(attacker, target, attackInfo.distance);
-      this.pathBomb[1] = new Vector3((this.transform.position.x + target.x) * 0.5f, CalculateHeight(this.pathBomb[0], this.pathBomb[2], attackInfo.angle), (this.transform.position.z + target.z) * 0.5f);
+      this.pathBomb[1] = new Vector3((this.transform.position.x + this.pathBomb[2].x) * 0.5f, CalculateHeight(this.pathBomb[0], this.pathBomb[2], attackInfo.angle), (this.transform.position.z + this.pathBomb[2].z) * 0.5f);
       this.enableUpdate = true;
     }
 
