@@ -46,6 +46,7 @@ namespace App.Scene.Battle.Unit {
 
     public override void InitData<T>(T battleUnitInfo, Vector3 attacker, Vector3 target, AttackInfo attackInfo) {
       this.enableUpdate = false;
+      this.hitEffect = null;
       this.idsHit = new List<int>();
       this.StartCoroutine(this.DelayAttack(battleUnitInfo, target, attackInfo));
     }
@@ -80,8 +81,9 @@ namespace App.Scene.Battle.Unit {
       yield return new WaitForSeconds(attackInfo.time);
 
       Common.Singleton<EffectManager>.Instance.Despawn(laserSkyMark, "pool_effects");
-      if (!string.IsNullOrEmpty(this.effectType)) {
-        Destroy(this.hitEffect.gameObject);
+      if (this.hitEffect != null) {
+        Common.Singleton<EffectManager>.Instance.Despawn(this.hitEffect, "pool_effects");
+        this.hitEffect = null;
       }
     }
 
