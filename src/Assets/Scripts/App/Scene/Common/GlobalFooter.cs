@@ -33,10 +33,12 @@ namespace App.Scene.Common
 
         }
 
+        private bool _canGoBack = true;
         internal bool CanGoBack
         {
             set
             {
+                this._canGoBack = value;
                 var backBtnSpriteKey = value ? LocalizationKey.menu_back_enabled : LocalizationKey.menu_back_disabled;
                 this.backButtonForegroundSprite.spriteName = MonsumLocalization.Get(backBtnSpriteKey);
                 this.backButton.InteractionEnabled = this.BackButtonEnabled && value;
@@ -51,7 +53,7 @@ namespace App.Scene.Common
             set
             {
                 this._backButtonEnabled = value;
-                this.backButton.InteractionEnabled = value;
+                this.backButton.InteractionEnabled = value && this._canGoBack;
                 this.backButton.SetGrayOut(!value);
             }
         }
