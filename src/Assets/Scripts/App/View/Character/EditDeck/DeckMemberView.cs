@@ -95,7 +95,7 @@ namespace App.View.Character.EditDeck
             set
             {
                 this.GetChildComponent<UILocalize>(Controls.MemberTypeLabel).key = CharacterDefine.GetLocalizeKey(value);
-                this.GetChildComponent<UISprite>(Controls.Background).spriteName = value == DeckMemberType.Leader ? "party_ri_win" : "party_sub_win.png";
+                this.GetChildComponent<UISprite>(Controls.Background).spriteName = value == DeckMemberType.Leader ? "party_ri_win" : "party_sub_win";
                 this.GetChildComponent<UISprite>(Controls.MemberTypeBackground).spriteName = value == DeckMemberType.Leader ? "pa_ri_win" : "pa_sub_win";
                 this.FindChildGO(Controls.LeaderIcon).SetActive(value == DeckMemberType.Leader);
                 var mtWidget = this.GetChildComponent<UIWidget>(Controls.MemberTypeContainer);
