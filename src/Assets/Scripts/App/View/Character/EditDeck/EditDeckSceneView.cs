@@ -196,7 +196,7 @@ namespace App.View.Character.EditDeck
 			};
 
 			isAutoScroll = true;
-			var targetDeckIndex = deckInfos.IndexWhere(x => x.id == (deckId.HasValue ? deckId.Value : MonsumCache.CurrentDeck.id));
+			var targetDeckIndex = deckInfos.OrderBy(x => x.position).ToArray().IndexWhere(x => x.id == (deckId.HasValue ? deckId.Value : MonsumCache.CurrentDeck.id));
 			AdjustScroll(targetDeckIndex, false);
 		}
 
