@@ -40,8 +40,9 @@ namespace Monsum.Tests
 			ShootAtEnemy();
 			WaitFor("UnitsUI/quest_enemy(Clone)/damage_label(Clone)/grid/number [sprite");
 			Engine.RunFrames(60);
-			// Without the skill this shot takes 205 to 214 (BattleTests); the skill adds a fifth of the attack to the whole party.
-			Assert.True(300 - enemy.hit_point > 214, "damage " + (300 - enemy.hit_point));
+			// Without the skill this shot takes 205 to 214 (BattleTests); the skill adds a fifth of the attack to the whole party:
+			// attack 120 gives 131.23, and the swing adds 95 to 104.
+			Assert.InRange(300 - enemy.hit_point, 226, 235);
 			Assert.Contains(skill + "num_uses_label [label \"1\"]", Screen);
 		}
 	}

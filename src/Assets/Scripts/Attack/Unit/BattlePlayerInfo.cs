@@ -209,7 +209,7 @@ namespace App.Scene.Battle.Unit {
       finaldamage += abilitiesChecker.CalculateAttackAbilityDamage(defender, basedamage);
 
       if (IsSelectBattleSkill) {
-        finaldamage += CalculateBattleSkill(finaldamage);
+        finaldamage = CalculateBattleSkill(finaldamage);
       }
 
       finaldamage = defender.abilitiesChecker.CalculateDefenseAbilityDamage(this, attributeType, finaldamage);
@@ -225,7 +225,7 @@ namespace App.Scene.Battle.Unit {
         finaldamage += swing_width;
       
       if (IsCritic)
-        finaldamage *= critical_rate;
+        finaldamage *= critical_damage_mult;
 
       defender.damageInfo.accumulatedDamage += Mathf.RoundToInt(finaldamage);
       defender.lastAttackSourceType = attackSourceType;
