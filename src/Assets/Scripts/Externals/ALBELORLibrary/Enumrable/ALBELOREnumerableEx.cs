@@ -338,7 +338,7 @@ public static class ALBELOREnumerableEx {
             return source;
         }
         var pivot = source.First();
-        var lookup = source.ToLookup(x => x.CompareTo(pivot));
+        var lookup = source.ToLookup(x => Math.Sign(x.CompareTo(pivot)));
 
         return lookup[-1].QuickSort<T>().Concat(lookup[0]).Concat(lookup[1].QuickSort<T>());
     }
