@@ -21,8 +21,7 @@ namespace Monsum.Tests
 			Assert.Contains(View + "PlayerBar/label [label \"2050/2050\"]", Screen);
 			ShootAtEnemy();
 			WaitFor("UnitsUI/quest_enemy(Clone)/damage_label(Clone)/grid/number [sprite");
-			WaitForTurn(1);
-			ShootAtEnemy();
+			// The shot bounces into an ally, whose combo bullets fell the enemy.
 			WaitFor(View + "BattleUIMenusManager/win_ui", 1800);
 			Assert.DoesNotContain("POST /api/v1/quest/stages/result.json 200", Server.Requests);
 			Player.Tap(View + "BattleUIMenusManager/win_ui");
@@ -69,7 +68,8 @@ namespace Monsum.Tests
 			WaitForTurn(0);
 		}
 
-		// The enemy hits harder than the party can stand: after the first shot the party falls.
+		// The enemy stands the shot and the combo bullets of an ally it may hit, and hits harder than the party can stand:
+		// after the first shot the party falls.
 		void FallAfterTheFirstShot(string popupTitle)
 		{
 			ShootAtEnemy();
@@ -97,6 +97,7 @@ namespace Monsum.Tests
 		[Fact]
 		public void FallenPartyInTheTutorialContinuesFree()
 		{
+			Enemy["hit_point"] = 3000;
 			Enemy["physical_attack"] = 5000;
 			EnterTutorialBattle();
 			FallAfterTheFirstShot("ui_battle_tutorial_continue");
@@ -111,6 +112,7 @@ namespace Monsum.Tests
 		[Fact]
 		public void FallenPartyInAQuestPaysStonesToContinue()
 		{
+			Enemy["hit_point"] = 3000;
 			Enemy["physical_attack"] = 5000;
 			EnterQuestBattle();
 			FallAfterTheFirstShot("ui_battle_description_continue");
@@ -130,6 +132,7 @@ namespace Monsum.Tests
 		[Fact]
 		public void ContinueWithoutEnoughStonesLeadsToTheShop()
 		{
+			Enemy["hit_point"] = 3000;
 			Enemy["physical_attack"] = 5000;
 			Server.Seed.user.items.First(x => x.item_key == "free_stone").amount = 3;
 			EnterQuestBattle();

@@ -38,12 +38,14 @@ namespace Monsum.Tests
 		[Fact]
 		public void StoppedBattleResumesWithTheSavedHitPointsAndTurn()
 		{
+			// An enemy that stands the shot and the combo bullets of an ally it may hit.
+			((Newtonsoft.Json.Linq.JObject)Server.Seed.stages[0]["battle"]["enemy_dynamic_infos"][0])["hit_point"] = 3000;
 			PlayAShotAndStop();
 			int hp = Master.unitsController.enemies[0].battleUnitInfo.hit_point;
 			float bar = BossBar;
 			string party = PlayerBar;
-			Assert.InRange(hp, 1, 299);
-			Assert.Equal(hp / 300f, bar, 3);
+			Assert.InRange(hp, 1, 2999);
+			Assert.Equal(hp / 3000f, bar, 3);
 			Restart();
 			Tap("PopupView/Container/Button/Grid/BtnPositive");
 			WaitFor(Pull, 3000);

@@ -48,6 +48,8 @@ namespace Monsum.Tests
 		// pull, the special skill and a last touch; then shots until the win, the results and the day's login bonus.
 		void TutorialBattle()
 		{
+			// An enemy that stands the first turns' shots and the combo bullets of the allies they may hit.
+			((Newtonsoft.Json.Linq.JObject)Server.Seed.stages[0]["battle"]["enemy_dynamic_infos"][0])["hit_point"] = 500;
 			Register("Tester", newUser: true);
 			WaitFor(Pull, 3000);
 			WaitForTurn(0);

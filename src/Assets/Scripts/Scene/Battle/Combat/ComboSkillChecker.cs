@@ -273,11 +273,12 @@ namespace App.Scene.Battle.Combat
                         ? rmd.Next(Mathf.RoundToInt(-angleValue), Mathf.RoundToInt(angleValue))
                         : Random.Range(-angleValue, angleValue);
 
-                    targetEnemy = (targetEnemy - battlePlayerInfo.unitPlayerRef.transform.position).normalized *
-                                  comboSkillInfo.AttackInfo.distance;
+                    var aimPoint = battlePlayerInfo.unitPlayerRef.transform.position +
+                                   (targetEnemy - battlePlayerInfo.unitPlayerRef.transform.position).normalized *
+                                   comboSkillInfo.AttackInfo.distance;
                     var target = this.RotateTargetPoint(
                         battlePlayerInfo.unitPlayerRef.transform.position,
-                        targetEnemy,
+                        aimPoint,
                         angle);
                     attack = Singleton<AttackManager>.Instance.InstantiateAttack(
                         this.battlePlayerInfo,
