@@ -90,7 +90,7 @@ namespace App.Scene.Battle.Combat
         {
             get
             {
-                int num = this.DamageHate * (int)this.DamageMultpier + this.HateDataList.Sum(x => x.Value.CalculatedHate);
+                int num = Mathf.RoundToInt(this.DamageHate * this.DamageMultpier) + this.HateDataList.Sum(x => x.Value.CalculatedHate);
                 return num;
             }
         }
