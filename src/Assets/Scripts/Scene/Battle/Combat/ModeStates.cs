@@ -127,7 +127,7 @@ namespace App.Scene.Battle.Combat
 
         int getPhysicalThunder()
         {
-            return modeInfo.PointPatternInfo.magical_thunder_pt;
+            return modeInfo.PointPatternInfo.physical_thunder_pt;
         }
 
         int getPhysicalLight()
