@@ -23,7 +23,7 @@ namespace App.Scene.Battle.Unit {
             this.attackInfo = attackInfo;
             this.battleUnitInfo = battleUnitInfo;
 
-            this.initPosition = this.transform.forward * 0.1f;
+            this.initPosition = this.transform.position + this.transform.forward * 0.1f;
             
 
             this.enableUpdate = true;
