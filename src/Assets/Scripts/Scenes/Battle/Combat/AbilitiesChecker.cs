@@ -159,7 +159,7 @@ namespace App.Scene.Battle.Combat
 				bool isAbilityLabel = false;
 				if (x.AbilityGroupType == AbilityGroupType.destroy)
 				{
-					damage = DestroyAbility(x, damage);
+					damage = DestroyAbility(x, damage, defender);
 					if (defender.unitType == UnitType.Block)
 					{
 						isAbilityLabel = true;
@@ -349,9 +349,9 @@ namespace App.Scene.Battle.Combat
 			return hate;
 		}
 
-		private float DestroyAbility(AbilityInfo abilityInfo, float damage)
+		private float DestroyAbility(AbilityInfo abilityInfo, float damage, BattleUnitInfo defender)
 		{
-			if (battleUnitInfo.unitType == UnitType.Block)
+			if (defender.unitType == UnitType.Block)
 			{
 				if (abilityInfo.SubAbilityGroupType == SubAbilityGroupType.damage_up_percentage)
 				{
