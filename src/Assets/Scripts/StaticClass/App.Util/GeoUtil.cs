@@ -1,6 +1,7 @@
 namespace App.Util
 {
     using System;
+    using System.Globalization;
 
     public static class GeoUtil
     {
@@ -20,7 +21,7 @@ namespace App.Util
 
             ss = tmp_value;
 
-            return string.Format("{0}.{1}.{2}", dd, mm, ss.ToString("F3").TrimEnd('0'));
+            return string.Format("{0}.{1}.{2}", dd, mm, ss.ToString("F3", CultureInfo.InvariantCulture).TrimEnd('0'));
         }
 
         public static double ParseDmsToDegree(string value)
@@ -29,7 +30,7 @@ namespace App.Util
 
             var convValue = double.Parse(parts[0]) +
                 double.Parse(parts[1]) / Math.Pow(60, 1) +
-                double.Parse(parts[2] + "." + parts[3]) / Math.Pow(60, 2);
+                double.Parse(parts[2] + "." + parts[3], CultureInfo.InvariantCulture) / Math.Pow(60, 2);
 
             return convValue;
         }
