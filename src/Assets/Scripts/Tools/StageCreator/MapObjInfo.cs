@@ -29,7 +29,11 @@ namespace Tools.StageCreator
         {
             if (hasCollider)
             {
-                BoxCollider box = target.GetComponent<BoxCollider>() ?? target.AddComponent<BoxCollider>();
+                BoxCollider box = target.GetComponent<BoxCollider>();
+                if (box == null)
+                {
+                    box = target.AddComponent<BoxCollider>();
+                }
                 box.isTrigger = isTrigger;
                 box.center = collider.center;
                 box.size = collider.size;
