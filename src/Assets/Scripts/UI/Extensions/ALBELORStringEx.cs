@@ -138,7 +138,7 @@ public static class ALBELORStringEx
     /// </summary>
     public static bool IsSymbol(this string str)
     {
-        return IsMatch(str, @"[\p{IsBasicLatin} +
+        return IsMatch(str, @"[ -/:-@\[-\`\{-\~ +
                             @\p{IsCJKSymbolsandPunctuation} +
                             @\p{IsCJKCompatibility} +
                             @\p{IsSmallFormVariants} +
