@@ -24,6 +24,7 @@ public class ObservableNGUITrigger : ObservableTriggerBase {
 
     int continuedLongPressRepeatStartFrame;
     int continuedLongPressRepeatIntervalFrame;
+    IDisposable continuedLongPressSubscription;
 
     bool isDown = false;
     bool dragOuted = false;
@@ -97,7 +98,8 @@ public class ObservableNGUITrigger : ObservableTriggerBase {
         {
             onContinuedLongPress.OnNext(Unit.Default);
 
-            this.UpdateAsObservable().SkipUntil(Observable.DelayFrame(onContinuedLongPress, continuedLongPressRepeatStartFrame)).ThrottleFirstFrame(continuedLongPressRepeatIntervalFrame -1).TakeUntil(onRelease).RepeatUntilDestroy(this).Subscribe(_ =>
+            if (continuedLongPressSubscription != null) continuedLongPressSubscription.Dispose();
+            continuedLongPressSubscription = this.UpdateAsObservable().SkipUntil(Observable.DelayFrame(onContinuedLongPress, continuedLongPressRepeatStartFrame)).ThrottleFirstFrame(continuedLongPressRepeatIntervalFrame -1).TakeUntil(onRelease).RepeatUntilDestroy(this).Subscribe(_ =>
             {
                 onContinuedLongPress.OnNext(Unit.Default);
             }).AddTo(this);
