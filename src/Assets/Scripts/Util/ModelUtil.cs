@@ -29,6 +29,7 @@ namespace App.Util
             {
                 if(is3D){
                     modelGO = new GameObject ();
+                    modelGO.transform.SetParent(go.transform, false);
                 }else{
                     modelGO = NGUITools.AddChild(go);
                     modelGO.transform.localEulerAngles = new Vector3(0, 180);
@@ -93,6 +94,7 @@ namespace App.Util
             if (modelGO == null)
             {
                 modelGO = new GameObject();
+                modelGO.transform.SetParent(go.transform, false);
                 modelGO.name = MODEL;
             }
             else
