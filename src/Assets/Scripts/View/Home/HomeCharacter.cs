@@ -130,6 +130,7 @@ namespace App.View.Home
     private Action onRunCompletion;
     private Vector3 runningTo = Vector3.zero;
     private bool initialized;
+    private int skippedMessageCategories;
 
     private HomeCharacterMessageCategory _activeMessageCategory;
     private HomeCharacterMessageCategory ActiveMessageCategory
@@ -223,6 +224,11 @@ namespace App.View.Home
       if (!shouldShow)
       {
         ActiveMessageCategory++;
+        if (++skippedMessageCategories >= MessageCategoryMax)
+        {
+          skippedMessageCategories = 0;
+          return;
+        }
         ShowMessage();
         return;
       }
@@ -231,9 +237,15 @@ namespace App.View.Home
       if (availableMessages.IsEmpty())
       {
         ActiveMessageCategory++;
+        if (++skippedMessageCategories >= MessageCategoryMax)
+        {
+          skippedMessageCategories = 0;
+          return;
+        }
         ShowMessage();
         return;
       }
+      skippedMessageCategories = 0;
 
       HideMessage();
 
@@ -309,12 +321,12 @@ namespace App.View.Home
 
     internal void Run(Vector3 from, Vector3 to, Action completion, bool animation = true)
     {
-      onRunCompletion = completion;
       HideMessage();
 
       if (animation)
       {
         StopMotion();
+        onRunCompletion = completion;
 
         transform.parent.localPosition = from;
         iTweenWrapper.iTweenValueTo(gameObject, from, to, animation ? RunTime : 0.0f, v =>
