@@ -64,7 +64,7 @@ namespace App.Manager
 
         public Transform Spawn(string prefabName, Vector3 pos, Quaternion rotation, float sizeEffect = 1f, AttributeType attributeType = AttributeType.none, string poolName = "pool_effects")
         {
-            var result = Spawn(prefabName, pos, sizeEffect, attributeType, "pool_effects");
+            var result = Spawn(prefabName, pos, sizeEffect, attributeType, poolName);
             result.transform.localRotation = rotation;
             return result;
         }
