@@ -397,6 +397,9 @@ namespace App.View.Character.Common
                         Singleton<SoundManager>.Instance.PlaySe(SEType.S0002Button, 0);
                         OnLongPress(UserCharacterInfo);
                     }
+                }, () => {
+                    this.longPressStream = null;
+                    this.InitLongPress();
                 }).AddTo(this);
             }
         }
