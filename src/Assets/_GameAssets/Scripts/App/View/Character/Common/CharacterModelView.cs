@@ -51,7 +51,9 @@ namespace App.View.Character.Common
             }
             set {
                 _motion = value;
-                this.unitAnimationController.Play(value);
+                if (this.unitAnimationController != null) {
+                    this.unitAnimationController.Play(value);
+                }
             }
         }
 
@@ -195,6 +197,12 @@ namespace App.View.Character.Common
         {
             if (this.OnClickEnable == false) {
                 return;
+            }
+            if (this.modelOnDrag != null) {
+                this.modelOnDrag.Dispose();
+            }
+            if (this.modelOnClick != null) {
+                this.modelOnClick.Dispose();
             }
 
             //ドラック操作でキャラのY軸を回転
