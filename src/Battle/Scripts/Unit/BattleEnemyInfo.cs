@@ -358,7 +358,10 @@ namespace App.Scene.Battle.Unit
 
 		public override void DelayTurn(int delayCount)
 		{
-			this.battleAttackEnemyList.DelayTurn(delayCount);
+			if (this.battleAttackEnemyList != null)
+			{
+				this.battleAttackEnemyList.DelayTurn(delayCount);
+			}
 		}
 	}
 }
