@@ -609,6 +609,7 @@ namespace App.Data.Cache
 							completion ();
 						}
 					}, ex => {
+						cacheImageUrlList.Remove (x);
 						DeleteCachedImage (type, x);
 						endCount ++;
 						if (endCount + skipCount >= urls.Count ()) {
