@@ -354,7 +354,7 @@ namespace App.Api.Client
                             }
                             else if ((wwwException != null &&
                                 ((int)wwwException.StatusCode == 503 ||
-                                Regex.IsMatch(wwwException.ResponseHeaders["STATUS"], "503"))))
+                                (wwwException.ResponseHeaders.ContainsKey("STATUS") && Regex.IsMatch(wwwException.ResponseHeaders["STATUS"], "503")))))
                             {
                                 onMaintanance();
                             }
