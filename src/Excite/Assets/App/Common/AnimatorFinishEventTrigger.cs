@@ -14,6 +14,7 @@ namespace App.Common
 
             foreach (var clip in controller.animationClips)
             {
+                if (Array.Exists(clip.events, x => x.functionName == name && x.stringParameter == clip.name)) continue;
                 var e = new AnimationEvent();
                 e.functionName = name;
                 e.stringParameter = clip.name;
