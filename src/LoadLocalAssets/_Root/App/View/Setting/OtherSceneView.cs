@@ -61,6 +61,7 @@ namespace App.View.Setting
             gameObject.GetChildComponent<MonsumButton>(Controls.BtnTop)
                 .OnClickAsObservable()
                 .FirstOrDefault()
+                .TakeUntilDisable(this)
                 .Subscribe(_ => OnClickBtnTop())
                 .AddTo(this);
 
@@ -75,6 +76,7 @@ namespace App.View.Setting
                 .OnClickAsObservable()
                 .FirstOrDefault()
                 .RepeatUntilDisable(this)
+                .TakeUntilDisable(this)
                 .Subscribe(_ => StoneDetailPopupView.ShowPopup())
                 .AddTo(this);
         }
