@@ -24,7 +24,7 @@ namespace App.View.Setting
 
         enum Controls
         {
-            [StringValue("Container/Window/InputTitle")]
+            [StringValue("Container/Window")]
             Window,
 
             [StringValue("Container/Window/InputTitle")]
