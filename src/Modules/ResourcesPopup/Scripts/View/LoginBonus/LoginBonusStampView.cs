@@ -204,6 +204,7 @@ namespace App.View.LoginBonus
 
         private System.Collections.IEnumerator AsyncScaleAnimation (UniRx.IObserver<UniRx.Unit> observer)
         {
+            this.isScaleAnimate = true;
             iTweenWrapper.iTweenValueTo (gameObject,
                 FromScale,
                 ToScale,
@@ -230,6 +231,7 @@ namespace App.View.LoginBonus
         {
             var sprite = this.GetChildComponent<UISprite>(Controls.Sprite);
 
+            this.isAlphaAnimate = true;
             iTweenWrapper.iTweenValueTo (sprite.gameObject,
                 FromAlpha,
                 ToAlpha,
