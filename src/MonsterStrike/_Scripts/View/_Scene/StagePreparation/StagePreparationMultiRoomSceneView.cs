@@ -470,7 +470,7 @@ namespace App.View.StagePreparation
             };
 
             this.isAutoScroll = true;
-            var index = deckInfos.IndexWhere(x => x.id == (deckId ?? MonsumCache.CurrentDeck.id));
+            var index = this.deckViewList.FindIndex(x => x.DeckInfo.id == (deckId ?? MonsumCache.CurrentDeck.id));
 
             this.AdjustScroll(index, false);
         }
