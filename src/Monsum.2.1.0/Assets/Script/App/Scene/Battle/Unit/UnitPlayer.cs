@@ -1274,7 +1274,7 @@ namespace App.Scene.Battle.Unit
         private void PlayShotModified()
         {
             ShotInfo shotInfo = null;
-            if (masterController.saveLoadStageRuntime != null)
+            if (masterController.saveLoadStageRuntime != null && masterController.saveLoadStageRuntime.stageInfoRuntime != null)
             {
                 shotInfo = masterController.saveLoadStageRuntime.stageInfoRuntime.LoadShotInfo();
             }
