@@ -109,6 +109,11 @@ namespace Monsum.Tests
 			Assert.Equal(1, PhotonNetwork.room.playerCount);
 			Assert.DoesNotContain(Server.Requests, x => x.Contains("preparation"));
 			Assert.Equal(30, Server.User.current_stamina);
+			// The host leaves its room and opens another: the game connects again.
+			Tap(room + "BtnGrid/BtnCancel");
+			Tap(Prep + "Panel/Multi/BtnSecretCode");
+			WaitFor(room + "Grid/StagePreparationMultiPlayerRowView/Container/PlayerName [label \"Tester\"]");
+			Assert.True(PhotonNetwork.isMasterClient);
 		}
 
 		[Fact]

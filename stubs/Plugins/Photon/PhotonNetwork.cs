@@ -31,7 +31,7 @@ public static class PhotonNetwork
 
 	static PhotonNetwork() { lobby = TypedLobby.Default; }
 
-	public static bool connected { get { return connectionStateDetailed != ClientState.PeerCreated && connectionStateDetailed != ClientState.ConnectingToMasterserver; } }
+	public static bool connected { get { return connectionStateDetailed != ClientState.PeerCreated && connectionStateDetailed != ClientState.ConnectingToMasterserver && connectionStateDetailed != ClientState.Disconnected; } }
 	public static bool connectedAndReady { get { return connectionStateDetailed == ClientState.ConnectedToMaster || insideLobby || inRoom; } }
 	public static bool insideLobby { get { return connectionStateDetailed == ClientState.JoinedLobby; } }
 	public static bool inRoom { get { return connectionStateDetailed == ClientState.Joined; } }
@@ -59,7 +59,7 @@ public static class PhotonNetwork
 
 	public static bool ConnectUsingSettings(string gameVersion)
 	{
-		if (connectionStateDetailed != ClientState.PeerCreated) return false;
+		if (connectionStateDetailed != ClientState.PeerCreated && connectionStateDetailed != ClientState.Disconnected) return false;
 		connectionStateDetailed = ClientState.ConnectingToMasterserver;
 		Later(() =>
 		{
@@ -71,7 +71,7 @@ public static class PhotonNetwork
 			catch (Exception e)
 			{
 				Debug.LogWarning("Photon: no relay at " + url + ": " + e.Message);
-				connectionStateDetailed = ClientState.PeerCreated;
+				connectionStateDetailed = ClientState.Disconnected;
 				Send("OnFailedToConnectToPhoton", DisconnectCause.ExceptionOnConnect);
 				return;
 			}
@@ -84,7 +84,7 @@ public static class PhotonNetwork
 
 	public static void Disconnect()
 	{
-		if (connectionStateDetailed == ClientState.PeerCreated || connectionStateDetailed == ClientState.Disconnecting) return;
+		if (connectionStateDetailed == ClientState.PeerCreated || connectionStateDetailed == ClientState.Disconnecting || connectionStateDetailed == ClientState.Disconnected) return;
 		bool wasInRoom = inRoom;
 		if (peer != null)
 		{
@@ -98,7 +98,7 @@ public static class PhotonNetwork
 		connectionStateDetailed = ClientState.Disconnecting;
 		Later(() =>
 		{
-			connectionStateDetailed = ClientState.PeerCreated;
+			connectionStateDetailed = ClientState.Disconnected;
 			if (wasInRoom) Send("OnLeftRoom");
 			Send("OnDisconnectedFromPhoton");
 		});

@@ -110,7 +110,7 @@ namespace App.Scene.Main
             if (Application.internetReachability != NetworkReachability.NotReachable)
             {
                 PhotonNetwork.automaticallySyncScene = false;
-                if (PhotonNetwork.connectionStateDetailed == ClientState.PeerCreated)
+                if (PhotonNetwork.connectionStateDetailed == ClientState.PeerCreated || PhotonNetwork.connectionStateDetailed == ClientState.Disconnected)
                 {
                     PhotonNetwork.PhotonServerSettings.AppID = "YOUR_PHOTON_APP_ID";
                     PhotonNetwork.ConnectUsingSettings("0.5");
@@ -337,7 +337,9 @@ namespace App.Scene.Main
 
             if (_onJoinedLobby != null)
             {
-                _onJoinedLobby();
+                Action onJoinedLobby = _onJoinedLobby;
+                _onJoinedLobby = null;
+                onJoinedLobby();
             }
         }
 
