@@ -48,6 +48,10 @@ namespace App.Scene.Battle.UI
             {
                 damageTypes.Add( damageType );
             }
+            else
+            {
+                Destroy( damages[index] );
+            }
 
             switch( damageType ) 
             {
