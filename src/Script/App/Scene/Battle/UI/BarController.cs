@@ -89,6 +89,11 @@ namespace App.Scene.Battle.UI
 
         private void PlayAnimationUp()
         {
+            if (barAnimation == null)
+            {
+                return;
+            }
+
             var param = new Hashtable();
             param.Add("time", timeAnimation);
             param.Add("from", slider.value);
