@@ -21,7 +21,7 @@ namespace App.Scene.Battle.UI
         }
         public void CloseAllBanners()
         {
-            for(int i = transform.childCount-1; i > 0; i--) {
+            for(int i = transform.childCount-1; i >= 0; i--) {
                 var transformBanner = transform.GetChild(i);
                 transformBanner.GetComponent<TweenAlpha>().duration = 0.2f;
                 transformBanner.GetComponent<UIPlayTween>().Play(false);
