@@ -82,11 +82,11 @@ namespace App.Scene.Battle.UI
             var zNormalize = Mathf.Clamp(zValue, 0.0f, ZOOM_MAX_Z_VALUE);//0 ~ 40
             var scaleValue = 1.0f;
             //0 = (カメラと一番近い場所),40 = (カメラと一番遠い場所)
-            if (zNormalize > 0.0f && zNormalize < 90.0f)
+            if (zNormalize > 0.0f && zNormalize < ZOOM_MAX_Z_VALUE)
             {
                 scaleValue = 1.0f - zNormalize / ZOOM_MAX_Z_VALUE;
             }
-            else if (zNormalize > 90.0f)
+            else if (zNormalize >= ZOOM_MAX_Z_VALUE)
             {
                 scaleValue = 0.1f;
             }
