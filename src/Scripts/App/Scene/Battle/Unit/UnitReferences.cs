@@ -37,7 +37,13 @@ namespace App.Scene.Battle.Unit
 
             var www = new WWW(url);
             yield return www;
-            var bundle = www.assetBundle;
+            var bundle = string.IsNullOrEmpty(www.error) ? www.assetBundle : null;
+            if (bundle == null)
+            {
+                Debug.LogError("Failed to load asset bundle: " + url + " " + www.error);
+                www.Dispose();
+                yield break;
+            }
             //Init Data
             key = characterGraphicInfo.key;
             prefab = bundle.LoadAsset<GameObject>(characterGraphicInfo.prefab);
