@@ -90,8 +90,9 @@ public class PhotonController : Photon.MonoBehaviour
     /// </summary>
     public void CheckJoinPhotonPlayers()
     {
-        PhotonNetwork.playerList
-            .Where(x => JoinPhotonPlayers.All(y => y != x))
+        JoinPhotonPlayers
+            .Where(x => PhotonNetwork.playerList.All(y => y != x))
+            .ToList()
             .ForEach(
                 x =>
                 {
