@@ -116,6 +116,10 @@ namespace App.Scene.Battle.Stage
         private void Appear()
         {
             turnDurationCount = turnDuration;
+            if (isAppear)
+            {
+                return;
+            }
             SetShown(true);
             this.MoveTo(true, MovementSecond);
         }
