@@ -111,6 +111,7 @@ namespace App.Scene.Battle.UI.Menu
 				CharacterLevelLabel.gameObject.SetActive(true);
 			}
 
+			IconCollisionType.gameObject.SetActive(true);
 			switch (unitPlayer.userCharacterInfo.CharacterInfo.CollisionType)
 			{
 			case Api.EnumModel.CollisionType.penetration:
