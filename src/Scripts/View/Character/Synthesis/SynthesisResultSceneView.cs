@@ -225,6 +225,13 @@ namespace App.View.Character.Synthesis
 						}
 						isLevelUpAnimate = false;
 					});
+				} else {
+					btnLabel.text = MonsumLocalization.Get(LocalizationKey.btn_ok);
+
+					if( !needPlayPotentialAnimation ) {
+						isEndAnimate = true;
+					}
+					isLevelUpAnimate = false;
 				}
 			} else {
 				LevelUpStatusInfoList = combineResponse.level_up_status_infos.ToList();
