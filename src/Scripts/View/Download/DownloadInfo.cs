@@ -121,7 +121,7 @@ namespace App.View.Download
 		{
 			get
 			{
-				return NeedDownloadAssetBundleData.Data.Count > 0;
+				return NeedDownloadAssetBundleData.Data.Any(x => x.Value.Any());
 			}
 		}
 
