@@ -265,7 +265,7 @@ namespace App.View.Character.Detail {
         ) {
             SetInit(CharacterDetailSceneViewType.Box, userCharacterInfo, userCharacterInfo.CharacterInfo);
 			
-			this.FindChildGO(Controls.BtnLock).SetActive(false);
+			this.FindChildGO(Controls.BtnLock).SetActive(!disableLock);
         }
 		
         public bool BtnLockEnabled {
