@@ -307,6 +307,11 @@ namespace App.View.MedalExchange
                 CurrentContentTabType = MedalShopContentTabType.material;
             });
 
+            BtnOnClick(btnFilterTicket, () =>
+            {
+                CurrentContentTabType = MedalShopContentTabType.ticket;
+            });
+
             BtnOnClick(btnFilterOther, () =>
             {
                 CurrentContentTabType = MedalShopContentTabType.other;
