@@ -115,7 +115,7 @@ namespace App.Scene.Battle.Unit
         Stats CalculateStat(ModeInfo modeInfo,Stats baseStats)
         {
             baseStats.physical_attack = Mathf.RoundToInt(baseStats.physical_attack * modeInfo.new_physical_attack);
-            baseStats.physical_defense = Mathf.RoundToInt(baseStats.physical_defense * modeInfo.new_physical_attack);
+            baseStats.physical_defense = Mathf.RoundToInt(baseStats.physical_defense * modeInfo.new_physical_defense);
             baseStats.magic_attack = Mathf.RoundToInt(baseStats.magic_attack * modeInfo.new_magical_attack);
             baseStats.magic_defense = Mathf.RoundToInt(baseStats.magic_defense * modeInfo.new_magical_defense);
             return baseStats;
