@@ -78,6 +78,11 @@ namespace UniRx
 			});
 		}
 
+		public static IObservable<T> TakeWhile<T>(this IObservable<T> source, Func<T, bool> predicate)
+		{
+			return Relay<T, T>(source, o => x => { bool pass; if (!Try(o.OnError, predicate, x, out pass)) return; if (pass) o.OnNext(x); else o.OnCompleted(); });
+		}
+
 		/// <summary>Passes values only after other has sent one.</summary>
 		public static IObservable<T> SkipUntil<T, TOther>(this IObservable<T> source, IObservable<TOther> other)
 		{

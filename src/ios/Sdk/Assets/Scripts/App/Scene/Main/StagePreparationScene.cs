@@ -192,13 +192,17 @@ namespace App.Scene.Main
 
 				if (this.rowViewPosition == Vector3.zero)
 				{
-					SupportUserRowView rowView = null;
-
-					while ((rowView = sceneView.GetTopRowView()) == null)
-					{
-						System.Threading.Thread.Sleep(100);
-					}
-					this.rowViewPosition = rowView.transform.position;
+					Observable.EveryUpdate()
+						.TakeWhile(_ => this.ActiveSceneView == sceneView)
+						.Select(_ => sceneView.GetTopRowView())
+						.Where(topRowView => topRowView != null)
+						.Take(1)
+						.Subscribe(topRowView =>
+						{
+							this.rowViewPosition = topRowView.transform.position;
+							QuestTutorialView.ShowIcon(this.rowViewPosition, Vector3.zero, FingerDimensions.BottomRight);
+						}).AddTo(this);
+					return;
 				}
 
 				QuestTutorialView.ShowIcon(this.rowViewPosition, Vector3.zero, FingerDimensions.BottomRight);
