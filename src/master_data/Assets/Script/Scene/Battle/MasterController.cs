@@ -487,6 +487,8 @@ public class MasterControllerPhoton : Photon.MonoBehaviour
     /// </summary>
 	IEnumerator WaitLeavePlayerChangeCoroutine(string leavePlayerUid)
 	{
+        // 呼び出し元で参加者リストが更新されるのを1フレーム待つ
+        yield return null;
         // unitsControllerの読み込みを待つ
         while(MasterController.Instance.unitsController == null)
         {
