@@ -179,7 +179,7 @@ namespace App.View
         {
             if (this != Instance)
             {
-                Destroy(this);
+                Destroy(this.gameObject);
                 return;
             }
             DontDestroyOnLoad(this.gameObject);
