@@ -2,6 +2,7 @@ using UnityEngine;
 using App.Api.EnumModel;
 using App.Define.Resource;
 using System;
+using System.Globalization;
 
 namespace App.Data.Master
 {
@@ -27,7 +28,7 @@ namespace App.Data.Master
 			this.csvFiles = CsvFilePath.AttacksSpeed.StringValue ();
 
 			this.attack_type = !string.IsNullOrEmpty(csv[0]) ? (AttackType)System.Enum.Parse(typeof(AttackType), csv[0]) : AttackType.normal;
-			this.speed = !string.IsNullOrEmpty(csv[1]) ? float.Parse(csv[1]) : 0f;
+			this.speed = !string.IsNullOrEmpty(csv[1]) ? float.Parse(csv[1], CultureInfo.InvariantCulture) : 0f;
 			this.sound_start_key = csv[2];
 			this.sound_loop_key = csv[3];
 			this.block_collision_sound_key = csv[4];
