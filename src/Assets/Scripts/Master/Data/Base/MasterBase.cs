@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 namespace App.Data.Base {
 	public abstract class MasterBase {
@@ -37,7 +38,7 @@ namespace App.Data.Base {
 
 		protected float CastToFloat( string value ) {
 			float _value = 0f;
-			if( !float.TryParse( value, out _value ) ) {
+			if( !float.TryParse( value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _value ) ) {
 				return 0f;
 			}
 			return _value;
