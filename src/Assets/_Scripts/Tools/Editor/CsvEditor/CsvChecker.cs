@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using App.Define;
 using App.Util;
@@ -673,7 +674,7 @@ namespace Tools.CsvEditor
            
             try
             {
-                float_value = string.IsNullOrEmpty(value) ? 0f : float.Parse(value);
+                float_value = string.IsNullOrEmpty(value) ? 0f : float.Parse(value, CultureInfo.InvariantCulture);
             }
             catch
             {
