@@ -22,7 +22,11 @@ namespace Tools.StageCreator
 
         public void RestoreData(GameObject target)
         {
-            BoxCollider box = target.GetComponent<BoxCollider>() ?? target.AddComponent<BoxCollider>();
+            BoxCollider box = target.GetComponent<BoxCollider>();
+            if (box == null)
+            {
+                box = target.AddComponent<BoxCollider>();
+            }
             if (collider != null)
             {
                 box.center = collider.center;
