@@ -90,8 +90,7 @@ namespace App.Scene.Battle.Combat
         {
             get
             {
-                int num = Mathf.RoundToInt(this.DamageHate * this.DamageMultpier) + this.HateDataList.Sum(x => x.Value.CalculatedHate);
-                return num;
+                return Mathf.RoundToInt(this.DamageHate * this.DamageMultpier) + this.HateDataList.Sum(x => x.Value.CalculatedHate);
             }
         }
 

@@ -205,13 +205,11 @@ namespace App.Scene.Battle.Unit
 		}
 		public virtual int CalculateMagicalAttack(DamageFormulaType formulaType = DamageFormulaType.none, float damage_value = 0f, bool logCombat = true)
 		{
-			int result = this.result_stats.magic_attack;
-			return result;
+			return this.result_stats.magic_attack;
 		}
 		public virtual int CalculatePhysicalAttack(DamageFormulaType formulaType = DamageFormulaType.none, float damage_value = 0f, bool logCombat = true)
 		{
-			int result = this.result_stats.physical_attack;
-			return result;
+			return this.result_stats.physical_attack;
 		}
 		public virtual int CalculateDefense(BattleUnitInfo defender, DamageFormulaType formulaType = DamageFormulaType.none, bool logCombat = true)
 		{
