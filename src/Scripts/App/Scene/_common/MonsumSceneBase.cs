@@ -1556,7 +1556,7 @@ namespace App.Scene.Common
 				},
 				false,
 				true,
-				290
+				UiDefine.APIErrorPopupDepth
 			);
 		}
 
@@ -1604,7 +1604,7 @@ namespace App.Scene.Common
 						},
 						false,
 						true,
-						290
+						UiDefine.APIErrorPopupDepth
 					);
 				},
 				onRequireTitle: () =>

@@ -336,7 +336,7 @@ namespace App.Api.Client
                                     {
                                         TitleKey = LocalizationKey.btn_retry,
                                         OnClick = () => PopupManager.Instance.Close(retryAction)
-                                    }, false, true, 290);
+                                    }, false, true, UiDefine.APIErrorPopupDepth);
                             }
                             else if (error is TimeoutException)
                             {
@@ -547,7 +547,7 @@ namespace App.Api.Client
                      {
                          TitleKey = LocalizationKey.btn_ok,
                          OnClick = () => PopupManager.Instance.Close(() => onClose.Invoke(false))
-                     }, false, true, 290);
+                     }, false, true, UiDefine.APIErrorPopupDepth);
             }
             else
             {
@@ -563,7 +563,7 @@ namespace App.Api.Client
                          {
                              TitleKey = LocalizationKey.btn_retry,
                              OnClick = () => PopupManager.Instance.Close(() => onClose.Invoke(true))
-                         }, false, true, 290);
+                         }, false, true, UiDefine.APIErrorPopupDepth);
                 }
                 else
                 {
@@ -580,7 +580,7 @@ namespace App.Api.Client
                         {
                             TitleKey = LocalizationKey.btn_retry,
                             OnClick = () => PopupManager.Instance.Close(() => onClose.Invoke(true))
-                        }, false, true, 290);
+                        }, false, true, UiDefine.APIErrorPopupDepth);
                 }
             }
         }
@@ -597,7 +597,7 @@ namespace App.Api.Client
                     {
                         TitleKey = LocalizationKey.btn_retry,
                         OnClick = () => PopupManager.Instance.Close(onRetry),
-                    }, false, true, 290);
+                    }, false, true, UiDefine.APIErrorPopupDepth);
             }
             else
             {
@@ -614,7 +614,7 @@ namespace App.Api.Client
                     {
                         TitleKey = LocalizationKey.btn_retry,
                         OnClick = () => PopupManager.Instance.Close(onRetry),
-                    }, false, true, 290);
+                    }, false, true, UiDefine.APIErrorPopupDepth);
             }
         }
 
@@ -627,7 +627,7 @@ namespace App.Api.Client
                 {
                     TitleKey = LocalizationKey.btn_ok,
                     OnClick = () => PopupManager.Instance.CloseAll(onRequireTitle),
-                }, false, true, 290);
+                }, false, true, UiDefine.APIErrorPopupDepth);
             LoadingView.Instance.LoadingType = LoadingView.LoadingTypes.None;
         }
     }
