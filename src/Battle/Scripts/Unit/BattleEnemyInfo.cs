@@ -292,8 +292,8 @@ namespace App.Scene.Battle.Unit
 					{
 						random = new System.Random();
 					}
-					int num = Mathf.Min(battleSkillInfo.fixed_value, list.Count);
-					for (int i = 0; i < num; i++)
+					int reviveCount = Mathf.Min(battleSkillInfo.fixed_value, list.Count);
+					for (int i = 0; i < reviveCount; i++)
 					{
 						int index = random.Next(0, list.Count);
 						UnitEnemy unitEnemy = list[index];
@@ -327,22 +327,21 @@ namespace App.Scene.Battle.Unit
 
 		public int CalculateDamage(BattleUnitInfo defender, DamageFormulaType formulaType = DamageFormulaType.none, AttributeType attributeType = AttributeType.none, float damage_value = 0f, AttackSourceType attackSourceType = AttackSourceType.normal)
 		{
-			float num = 0f;
-			float num2 = 0f;
-			float num3 = 0f;
+			float damage = 0f;
+			float baseDamage = 0f;
 			this.CalculateStats();
 			defender.CalculateStats();
-            num2 = Mathf.Clamp(CalculateBaseDamage(defender, formulaType, damage_value), 0f, 99999f);
+            baseDamage = Mathf.Clamp(CalculateBaseDamage(defender, formulaType, damage_value), 0f, 99999f);
 			attributeType = this.GetAttributrType(attributeType);
-			num += CalculateWeakDamage(defender, attributeType, num2);
-			num += this.abilitiesChecker.CalculateAttackAbilityDamage(defender, num2);
-			num = defender.abilitiesChecker.CalculateDefenseAbilityDamage(this, attributeType, num);
-			num = Mathf.Clamp(num, 1f, 99999f);
+			damage += CalculateWeakDamage(defender, attributeType, baseDamage);
+			damage += this.abilitiesChecker.CalculateAttackAbilityDamage(defender, baseDamage);
+			damage = defender.abilitiesChecker.CalculateDefenseAbilityDamage(this, attributeType, damage);
+			damage = Mathf.Clamp(damage, 1f, 99999f);
 			PlaySoundAttack(defender);
-			defender.damageInfo.accumulatedDamage += Mathf.RoundToInt(num);
+			defender.damageInfo.accumulatedDamage += Mathf.RoundToInt(damage);
 			defender.lastAttackSourceType = attackSourceType;
 			base.objectsDealDamage.Add(defender);
-			return Mathf.RoundToInt(num);
+			return Mathf.RoundToInt(damage);
 		}
 
 		public override void SynchronizeBattleInfo(UnitRuntime rumtime)

@@ -251,12 +251,12 @@ namespace App.Scene.Battle.Unit
 		}
 		public float CalculateDirectDamage(BattleUnitInfo defender, DamageFormulaType formulaType, float fix_value)
 		{
-			float num = fix_value;
+			float damage = fix_value;
 			if (formulaType == DamageFormulaType.direct)
 			{
-				num = this.CalculateBaseDamage(num, (float)this.CalculateDefense(defender, formulaType, true));
+				damage = this.CalculateBaseDamage(damage, (float)this.CalculateDefense(defender, formulaType, true));
 			}
-			return num;
+			return damage;
 		}
 		public float CalculateBaseDamage(BattleUnitInfo defender, DamageFormulaType formulaType, float damage_value)
 		{
@@ -264,15 +264,15 @@ namespace App.Scene.Battle.Unit
 			{
 				return this.CalculateDirectDamage(defender, formulaType, damage_value);
 			}
-			float num = 0f;
+			float damage = 0f;
 			int attack = this.CalculateAttack(formulaType, 0f, true);
 			int defense = this.CalculateDefense(defender, formulaType, true);
-			num = this.CalculateBaseDamage((float)attack, (float)defense);
+			damage = this.CalculateBaseDamage((float)attack, (float)defense);
 			if (formulaType != DamageFormulaType.none)
 			{
-				num *= damage_value;
+				damage *= damage_value;
 			}
-			return num;
+			return damage;
 		}
 		private float CalculateBaseDamage(float attack, float defense)
 		{
@@ -280,15 +280,15 @@ namespace App.Scene.Battle.Unit
 			{
 				return attack + Mathf.Sqrt(attack * 3f) - Mathf.Sqrt(defense * 3f);
 			}
-			float num = 0f;
-			float num2 = attack / (attack + defense);
-			float num3 = Mathf.Log(attack, defense);
-			num = attack * num2 * num3;
-			if (num > attack)
+			float damage = 0f;
+			float attackRatio = attack / (attack + defense);
+			float attackLog = Mathf.Log(attack, defense);
+			damage = attack * attackRatio * attackLog;
+			if (damage > attack)
 			{
-				num = attack + Mathf.Sqrt(attack * 3f) - Mathf.Sqrt(defense * 3f);
+				damage = attack + Mathf.Sqrt(attack * 3f) - Mathf.Sqrt(defense * 3f);
 			}
-			return num;
+			return damage;
 		}
 		public virtual void DelayTurn(int delayCount)
 		{
@@ -335,14 +335,14 @@ namespace App.Scene.Battle.Unit
 		protected void AddBattleSkillRandomPlayer(CombatBattleSkillInfo combatBattleSkillInfo)
 		{
 			List<UnitPlayer> players = Singleton<MasterController>.Instance.unitsController.players;
-			int num = (int)Util.MonsumUtil.GenerateRandomNumber(0, players.Count);
-			this.ApplyBattleSkill(combatBattleSkillInfo, players[num].battleUnitInfo);
+			int index = (int)Util.MonsumUtil.GenerateRandomNumber(0, players.Count);
+			this.ApplyBattleSkill(combatBattleSkillInfo, players[index].battleUnitInfo);
 		}
 		protected void AddBattleSkillRandomEnemy(CombatBattleSkillInfo combatBattleSkillInfo)
 		{
 			List<UnitEnemy> enemies = Singleton<MasterController>.Instance.unitsController.enemies;
-			int num = (int)Util.MonsumUtil.GenerateRandomNumber(0, enemies.Count);
-			this.ApplyBattleSkill(combatBattleSkillInfo, enemies[num].battleUnitInfo);
+			int index = (int)Util.MonsumUtil.GenerateRandomNumber(0, enemies.Count);
+			this.ApplyBattleSkill(combatBattleSkillInfo, enemies[index].battleUnitInfo);
 		}
 		protected void AddBattleSkillAllEnemies(CombatBattleSkillInfo combatBattleSkillInfo)
 		{
@@ -362,29 +362,29 @@ namespace App.Scene.Battle.Unit
 		}
 		public bool ApplyBattleSkill(CombatBattleSkillInfo combatBattleSkillInfo, BattleUnitInfo targetBattleUnitInfo)
 		{
-			bool flag = false;
+			bool isInvalid = false;
 			if (combatBattleSkillInfo.battleSkillInfo.BattleSkillType == BattleSkillType.poison && targetBattleUnitInfo.abilitiesChecker.HasInvalidAbility(SubAbilityGroupType.invalid_poison))
 			{
-				flag = true;
+				isInvalid = true;
 				Singleton<MasterController>.Instance.battleUIController.abilityLabelController.SetRow(targetBattleUnitInfo.abilitiesChecker.GetAttackAbilityInfo(SubAbilityGroupType.invalid_poison).name);
 			}
 			else
 			{
 				if (combatBattleSkillInfo.battleSkillInfo.BattleSkillType == BattleSkillType.paralysis && targetBattleUnitInfo.abilitiesChecker.HasInvalidAbility(SubAbilityGroupType.invalid_paralysis))
 				{
-					flag = true;
+					isInvalid = true;
 					Singleton<MasterController>.Instance.battleUIController.abilityLabelController.SetRow(targetBattleUnitInfo.abilitiesChecker.GetAttackAbilityInfo(SubAbilityGroupType.invalid_paralysis).name);
 				}
 				else
 				{
 					if (combatBattleSkillInfo.battleSkillInfo.IsDebuff && targetBattleUnitInfo.abilitiesChecker.HasInvalidAbility(SubAbilityGroupType.invalid_debuff))
 					{
-						flag = true;
+						isInvalid = true;
 						Singleton<MasterController>.Instance.battleUIController.abilityLabelController.SetRow(targetBattleUnitInfo.abilitiesChecker.GetAttackAbilityInfo(SubAbilityGroupType.invalid_debuff).name);
 					}
 					else
 					{
-						bool flag2 = true;
+						bool applyEffectIcon = true;
 						ActiveBattleSkillInfo activeBattleSkillInfo = null;
 						if (combatBattleSkillInfo.battleSkillInfo.IsClear)
 						{
@@ -416,9 +416,9 @@ namespace App.Scene.Battle.Unit
 						}
 						else
 						{
-							activeBattleSkillInfo = targetBattleUnitInfo.activeBattleSkillList.Add(combatBattleSkillInfo, targetBattleUnitInfo, ref flag2);
+							activeBattleSkillInfo = targetBattleUnitInfo.activeBattleSkillList.Add(combatBattleSkillInfo, targetBattleUnitInfo, ref applyEffectIcon);
 						}
-						if (flag2)
+						if (applyEffectIcon)
 						{
 							this.ShowEffect(combatBattleSkillInfo, activeBattleSkillInfo, targetBattleUnitInfo);
 							if (!combatBattleSkillInfo.battleSkillInfo.IsGrant)
@@ -434,7 +434,7 @@ namespace App.Scene.Battle.Unit
 					}
 				}
 			}
-			if (flag)
+			if (isInvalid)
 			{
 				Transform top = targetBattleUnitInfo.baseGraphicController.unitEffects.top;
 				Singleton<EffectManager>.Instance.Spawn(EffectType.invalid_special_state.ToString(), top.position, top, 1f, AttributeType.none, "pool_effects");

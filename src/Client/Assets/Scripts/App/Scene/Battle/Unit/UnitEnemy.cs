@@ -251,10 +251,10 @@ namespace App.Scene.Battle.Unit
 		{
 			isDead = true;
 			isReady = false;
-			float num = 0f;
+			float deadDelay = 0f;
 			if (player != null)
 			{
-				num = Mathf.Clamp(2f * player.movementUnit.percentageMov, 1f, 2f);
+				deadDelay = Mathf.Clamp(2f * player.movementUnit.percentageMov, 1f, 2f);
 			}
 			masterController.battleData.detailData.AddKillEnemy(enemyDynamicInfo.EnemyInfo.key, 1);
 			if (battleUnitInfo.damageInfo.overKillDamage > 0)
@@ -265,11 +265,11 @@ namespace App.Scene.Battle.Unit
 			masterController.battleData.detailData.break_object_keys.Add(base.gameObject.name);
 			if (enemyDynamicInfo.EnemyType == EnemyType.boss)
 			{
-				Invoke("DeadBossCall", num);
+				Invoke("DeadBossCall", deadDelay);
 			}
 			else
 			{
-				Invoke("Dead", num);
+				Invoke("Dead", deadDelay);
 			}
 		}
 
@@ -886,13 +886,13 @@ namespace App.Scene.Battle.Unit
 
 		public void SetLayer(string layerName)
 		{
-			int num = LayerMask.NameToLayer(layerName);
-			if (num < 0 || num > 31)
+			int layer = LayerMask.NameToLayer(layerName);
+			if (layer < 0 || layer > 31)
 			{
 				UnityEngine.Debug.Log(string.Concat(new object[]
 				{
 					"SetLayer Failure  layer = ",
-					num,
+					layer,
 					", layerName = ",
 					layerName
 				}));
@@ -902,7 +902,7 @@ namespace App.Scene.Battle.Unit
 				Transform[] componentsInChildren = GetComponentsInChildren<Transform>(true);
 				componentsInChildren.ForEach(delegate(Transform x)
 				{
-					x.gameObject.layer = num;
+					x.gameObject.layer = layer;
 				});
 			}
 		}
