@@ -254,7 +254,7 @@ namespace App.Scene.Battle.Unit
 			float damage = fix_value;
 			if (formulaType == DamageFormulaType.direct)
 			{
-				damage = this.CalculateBaseDamage(damage, (float)this.CalculateDefense(defender, formulaType, true));
+				damage = this.CalculateBaseDamage(damage, this.CalculateDefense(defender, formulaType, true));
 			}
 			return damage;
 		}
@@ -267,7 +267,7 @@ namespace App.Scene.Battle.Unit
 			float damage = 0f;
 			int attack = this.CalculateAttack(formulaType, 0f, true);
 			int defense = this.CalculateDefense(defender, formulaType, true);
-			damage = this.CalculateBaseDamage((float)attack, (float)defense);
+			damage = this.CalculateBaseDamage(attack, defense);
 			if (formulaType != DamageFormulaType.none)
 			{
 				damage *= damage_value;
@@ -295,7 +295,7 @@ namespace App.Scene.Battle.Unit
 		}
 		protected bool ChanceApplyBattleSkill(CombatBattleSkillInfo combatBattleSkillInfo)
 		{
-			return (combatBattleSkillInfo.isSelected || this.unitType != UnitType.Player) && (int)Util.MonsumUtil.GenerateRandomNumber(1, 101) <= combatBattleSkillInfo.battleSkillInfo.probability;
+			return (combatBattleSkillInfo.isSelected || this.unitType != UnitType.Player) && Util.MonsumUtil.GenerateRandomNumber(1, 101) <= combatBattleSkillInfo.battleSkillInfo.probability;
 		}
 		public void CalculateStats()
 		{
@@ -335,13 +335,13 @@ namespace App.Scene.Battle.Unit
 		protected void AddBattleSkillRandomPlayer(CombatBattleSkillInfo combatBattleSkillInfo)
 		{
 			List<UnitPlayer> players = Singleton<MasterController>.Instance.unitsController.players;
-			int index = (int)Util.MonsumUtil.GenerateRandomNumber(0, players.Count);
+			int index = Util.MonsumUtil.GenerateRandomNumber(0, players.Count);
 			this.ApplyBattleSkill(combatBattleSkillInfo, players[index].battleUnitInfo);
 		}
 		protected void AddBattleSkillRandomEnemy(CombatBattleSkillInfo combatBattleSkillInfo)
 		{
 			List<UnitEnemy> enemies = Singleton<MasterController>.Instance.unitsController.enemies;
-			int index = (int)Util.MonsumUtil.GenerateRandomNumber(0, enemies.Count);
+			int index = Util.MonsumUtil.GenerateRandomNumber(0, enemies.Count);
 			this.ApplyBattleSkill(combatBattleSkillInfo, enemies[index].battleUnitInfo);
 		}
 		protected void AddBattleSkillAllEnemies(CombatBattleSkillInfo combatBattleSkillInfo)
