@@ -68,8 +68,8 @@ namespace App.Scene.Battle.UI
             // score text
             var positionOnBody = new Vector3(target.transform.position.x, target.transform.position.y + target.GetComponent<Renderer>().bounds.size.y * 0.6f, target.transform.position.z);
             var screenPoint = cameraWorld.WorldToViewportPoint(positionOnBody);
-            var foo = cameraUI.ViewportToWorldPoint(screenPoint);
-            transform.position = new Vector3(foo.x, foo.y, 0.0f);
+            var uiPoint = cameraUI.ViewportToWorldPoint(screenPoint);
+            transform.position = new Vector3(uiPoint.x, uiPoint.y, 0.0f);
 
             transform.localScale = CalculateScale(target.transform.position.z);
             initScale = this.transform.localScale;
