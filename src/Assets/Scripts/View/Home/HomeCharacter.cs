@@ -223,26 +223,14 @@ namespace App.View.Home
 
       if (!shouldShow)
       {
-        ActiveMessageCategory++;
-        if (++skippedMessageCategories >= MessageCategoryMax)
-        {
-          skippedMessageCategories = 0;
-          return;
-        }
-        ShowMessage();
+        ShowNextCategoryMessage();
         return;
       }
 
       var availableMessages = characterMessages.Where(x => x.HomeCharacterMessageCategory == ActiveMessageCategory).ToArray();
       if (availableMessages.IsEmpty())
       {
-        ActiveMessageCategory++;
-        if (++skippedMessageCategories >= MessageCategoryMax)
-        {
-          skippedMessageCategories = 0;
-          return;
-        }
-        ShowMessage();
+        ShowNextCategoryMessage();
         return;
       }
       skippedMessageCategories = 0;
@@ -258,6 +246,18 @@ namespace App.View.Home
         .AddTo(this);
 
       ActiveMessageCategory++;
+    }
+
+    // The next category's message, unless every category has been skipped in a row.
+    private void ShowNextCategoryMessage()
+    {
+      ActiveMessageCategory++;
+      if (++skippedMessageCategories >= MessageCategoryMax)
+      {
+        skippedMessageCategories = 0;
+        return;
+      }
+      ShowMessage();
     }
 
     internal void StartRandomMotion()
