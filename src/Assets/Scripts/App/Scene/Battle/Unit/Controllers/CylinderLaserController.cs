@@ -81,10 +81,8 @@ namespace App.Scene.Battle.Unit {
       yield return new WaitForSeconds(attackInfo.time);
 
       Common.Singleton<EffectManager>.Instance.Despawn(laserSkyMark, "pool_effects");
-      if (this.hitEffect != null) {
-        Common.Singleton<EffectManager>.Instance.Despawn(this.hitEffect, "pool_effects");
-        this.hitEffect = null;
-      }
+      Common.Singleton<EffectManager>.Instance.Despawn(this.hitEffect, "pool_effects");
+      this.hitEffect = null;
     }
 
     System.Collections.IEnumerator AttackCompleteDelay() {
