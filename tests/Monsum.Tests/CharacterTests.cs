@@ -190,6 +190,27 @@ namespace Monsum.Tests
 		}
 
 		[Fact]
+		public void ModelTurnsToTheTapAfterACombineWithoutALevelUp()
+		{
+			OpenCharacterMenu();
+			Server.User.Character(4).obtain_exp = 10;
+			Tap(Menu + "BtnSynthesis");
+			TapIcon(1);
+			Tap("MainScene/UI Root/Container/SynthesisConfirmSceneView/Container/BtnAddMaterial");
+			TapIcon(4);
+			Tap("MainScene/UI Root/Container/SynthesisSelectSceneView/Container/OperationPanel/BtnOK");
+			Tap("MainScene/UI Root/Container/SynthesisConfirmSceneView/Container/BtnSubmit");
+			var result = "MainScene/UI Root/Container/SynthesisResultSceneView/Container/";
+			WaitFor(result + "BaseCharacterContainer/SynthesisBaseCharacterView/Exp/Current [label \"synthesis_current_exp_label: 10\"]");
+			WaitFor(result + "BtnSkip/Label [label \"btn_ok\"]"); // the model has run in, with no level to gain
+			Tap(result + "CharacterModel");
+			Engine.RunFrames(10); // the button's click comes 0.05 s after the tap
+			var motion = GameObject.Find(result + "CharacterModel").GetComponentInChildren<App.Scene.Battle.Unit.UnitAnimationController>();
+			Assert.Equal(App.Define.Battle.MotionName.Win, typeof(App.Scene.Battle.Unit.UnitAnimationController)
+				.GetField("currentAnimationType", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(motion));
+		}
+
+		[Fact]
 		public void CombineOfAGoneBaseRefreshesTheBoxFromTheServer()
 		{
 			OpenCharacterMenu();

@@ -35,7 +35,7 @@ namespace App.Api.DomainModel
 
         public EnemyStageInfo(string[] csv) : base(csv)
         {
-            this.csvFiles = CsvFilePath.Jobs.StringValue();
+            this.csvFiles = CsvFilePath.StageEnemy.StringValue();
 
             this.key = csv[0];
             this.name = csv[1];

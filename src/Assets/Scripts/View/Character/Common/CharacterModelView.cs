@@ -155,6 +155,7 @@ namespace App.View.Character.Common
                 this.ModelGO.transform.parent.localPosition = (Vector3)v;
             }, onComplete: v => {
                 this.Motion = MotionName.Wait;
+                this.isMotion = false;
                 if (onComplete != null) {                
                     onComplete();
                 }
